@@ -1,0 +1,79 @@
+using UnityEngine;
+
+public class Wall : MonoBehaviour
+{
+    public void Start()
+    {
+        var thisQuad = GetComponent<Quad>();
+        // One unit is taken off each size so edge strips centred on the bounds stay within them;
+        // the +2 lengths make the strips overlap at the corners.
+        var heightQuad = thisQuad.height - 1;
+        var widthQuad = thisQuad.width - 1;
+
+        //top
+        {
+            var gameObject = new GameObject();
+            gameObject.layer = base.gameObject.layer;
+            gameObject.transform.parent = transform;
+
+            // The edge strips sit 0.01 toward the camera so they draw over the quad itself.
+            gameObject.transform.localPosition = new Vector3(0, heightQuad / 2, -0.01f);
+            gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+            gameObject.transform.localEulerAngles = new Vector3(0, 0f, 0f);
+            var quad = gameObject.AddComponent<Quad>();
+            quad.width = widthQuad + 2;
+            quad.height = 2;
+
+            // Each strip uses the first style colour.
+            quad.material.color = StageUtils.styleColors[0];
+        }
+
+        //bottom
+        {
+            var gameObject = new GameObject();
+            gameObject.layer = base.gameObject.layer;
+            gameObject.transform.parent = transform;
+
+            gameObject.transform.localPosition = new Vector3(0, -heightQuad / 2, -0.01f);
+            gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+            gameObject.transform.localEulerAngles = new Vector3(0, 0, 0);
+            var quad = gameObject.AddComponent<Quad>();
+            quad.width = widthQuad + 2;
+            quad.height = 2;
+
+            quad.material.color = StageUtils.styleColors[0];
+        }
+
+        //left
+        {
+            var gameObject = new GameObject();
+            gameObject.layer = base.gameObject.layer;
+            gameObject.transform.parent = transform;
+
+            gameObject.transform.localPosition = new Vector3(-widthQuad / 2, 0, -0.01f);
+            gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+            gameObject.transform.localEulerAngles = new Vector3(0, 0f, 0f);
+            var quad = gameObject.AddComponent<Quad>();
+            quad.width = 2;
+            quad.height = heightQuad + 2;
+
+            quad.material.color = StageUtils.styleColors[0];
+        }
+
+        //right
+        {
+            var gameObject = new GameObject();
+            gameObject.layer = base.gameObject.layer;
+            gameObject.transform.parent = transform;
+
+            gameObject.transform.localPosition = new Vector3(widthQuad / 2, 0, -0.01f);
+            gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
+            gameObject.transform.localEulerAngles = new Vector3(0, 0, 0);
+            var quad = gameObject.AddComponent<Quad>();
+            quad.width = 2;
+            quad.height = heightQuad + 2;
+
+            quad.material.color = StageUtils.styleColors[0];
+        }
+    }
+}
