@@ -1,0 +1,39 @@
+using System.Linq;
+using System.Xml;
+using UnityEngine;
+using Vectrosity;
+using Xunit;
+
+public class ToolsTests
+{
+	[Fact]
+	public void EditorShowsACircleAndSavesItsPoints() {
+		string dir = Setup.Fresh();
+		var editor = new GameObject("Editor").AddComponent<ShapeEditorMain>();
+		StandIn.Step(1 / 60f);
+
+		Vector2[] line = GameObject.Find("Shape").GetComponent<VectorObject2D>().vectorLine.points2;
+		var center = new Vector2(960, 540);
+		Assert.True(line.Length > 8);
+		Assert.Equal(line[0], line[line.Length - 1]);
+		Assert.All(line, p => Assert.Equal(300, (p - center).magnitude, 2));
+
+		editor.OnSave();
+		var doc = new XmlDocument();
+		doc.Load(dir + "/Circle.xd");
+		var saved = doc.SelectNodes("/Root/P").Cast<XmlElement>()
+			.Select(e => new Vector2(float.Parse(e.GetAttribute("x")), float.Parse(e.GetAttribute("y"))) + center);
+		Assert.Equal(line.Take(line.Length - 1), saved);
+	}
+
+	[Fact]
+	public void LineTestDrawsOneLine() {
+		Setup.Fresh();
+		new GameObject("Test").AddComponent<Test>();
+		StandIn.Step(1 / 60f);
+
+		VectorLine line = GameObject.Find("Shape").GetComponent<VectorObject2D>().vectorLine;
+		Assert.Equal(new[] { new Vector2(0, 0), new Vector2(500, 500) }, line.points2);
+		Assert.Equal(Color.white, line.color);
+	}
+}
