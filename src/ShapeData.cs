@@ -18,7 +18,8 @@ public class ShapeData
 	}
 
 	/// <summary>
-	/// Writes persistentDataPath/name.xd: <Root><P x y/>...</Root>, one P per vertex.
+	/// Writes persistentDataPath/name.xd (and the debug .xml copy): a Root element with one P element
+	/// per vertex, its x and y as attributes.
 	/// </summary>
 	public void Save(string name) {
 		XmlDocument doc = new XmlDocument();
