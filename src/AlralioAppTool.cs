@@ -13,7 +13,7 @@ public class AlralioAppTool
 	private static float[] adsRewardedVideoWeight = null; 
 	private static bool adsWeightRandom = false;
 	public static AlralioChlCfg cfg = new AlralioChlCfg();
-	public static string defaultNoAdsPrefName = "NoAds";
+	public static string defaultNoAdsPrefName = "NoAd";
 
 	private static int __lastInterstitialShow = -1;
 	private static int __lastVideoShow = -1;

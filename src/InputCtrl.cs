@@ -320,7 +320,7 @@ public class InputCtrl
 
         _SetLeftEventMask(leftMode.type);
 
-        if (leftMode.type == InputCtrlType.HorzMove)
+        if (leftMode.type == InputCtrlType.TouchMoveLR)
         {
             GameMain.inst.leftBottomText.text = innerDisorder ? Lang.Get("TouchToMoveRLReverse") : Lang.Get("TouchToMoveRL");
             // The tip colour follows the stage, not the screen side: index 1 when the left side
@@ -444,7 +444,7 @@ public class InputCtrl
 
         _SetRightEventMask(rightMode.type);
 
-        if (rightMode.type == InputCtrlType.HorzMove)
+        if (rightMode.type == InputCtrlType.TouchMoveLR)
         {
             GameMain.inst.rightBottomText.text = innerDisorder ? Lang.Get("TouchToMoveRLReverse") : Lang.Get("TouchToMoveRL");
             GameMain.inst.rightBottomText.color = StageUtils.leftRightUITipsColor[reverse ? 0 : 1];
@@ -646,7 +646,7 @@ public class InputCtrl
         innerDisorder[0] = innerDisorder1;
         innerDisorder[1] = innerDisorder2;
 
-        if (mode1.type == InputCtrlType.HorzMove)
+        if (mode1.type == InputCtrlType.TouchMoveLR)
         {
             // Text already present is kept; RebuildCtrl clears it first so a new hint can be
             // written. The colour is always reapplied.
@@ -696,7 +696,7 @@ public class InputCtrl
             };
         }
 
-        if (mode2.type == InputCtrlType.HorzMove)
+        if (mode2.type == InputCtrlType.TouchMoveLR)
         {
             if (GameMain.inst.rightBottomText.text == string.Empty)
             {
@@ -810,11 +810,11 @@ public class InputCtrl
     public void _ApplyInputCtrlMode_Disorder(InputCtrlMode leftMode, InputCtrlMode rightMode, bool innerDisorderLeft, bool innerDisorderRight)
     {
         if (leftMode.type != InputCtrlType.NoManaged &&
-            leftMode.type != InputCtrlType.HorzMove &&
+            leftMode.type != InputCtrlType.TouchMoveLR &&
             leftMode.type != InputCtrlType.TouchMove &&
             leftMode.type != InputCtrlType.Tap &&
             rightMode.type != InputCtrlType.NoManaged &&
-            rightMode.type != InputCtrlType.HorzMove &&
+            rightMode.type != InputCtrlType.TouchMoveLR &&
             rightMode.type != InputCtrlType.TouchMove &&
             rightMode.type != InputCtrlType.Tap)
         {
