@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class AlralioDebug
+{
+	public static void Log(string msg)
+	{
+		Debug.Log(msg);
+	}
+}
