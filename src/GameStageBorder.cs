@@ -379,7 +379,7 @@ public class GameStageBorder
         rightBorder.layer = layer;
         rightBorder.transform.parent = stage;
         rightBorder.name = "Right";
-        leftBorder.AddComponent<StageSetter>().colorSetter = true;
+        rightBorder.AddComponent<StageSetter>().colorSetter = true;
 
         float adjust = 100;
         topBackground = new GameObject();
@@ -504,7 +504,7 @@ public class GameStageBorder
         rightBorder.layer = layer;
         rightBorder.transform.parent = stage;
         rightBorder.name = "Right";
-        leftBorder.AddComponent<StageSetter>().colorSetter = true;
+        rightBorder.AddComponent<StageSetter>().colorSetter = true;
 
         float adjust = 100;
         topBackground = new GameObject();
@@ -619,7 +619,7 @@ public class GameStageBorder
         rightBorder.layer = layer;
         rightBorder.transform.parent = stage;
         rightBorder.name = "Right";
-        leftBorder.AddComponent<StageSetter>().colorSetter = true;
+        rightBorder.AddComponent<StageSetter>().colorSetter = true;
 
         float adjust = 100;
         topBackground = new GameObject();

@@ -66,7 +66,7 @@ public class InputCtrl
     /// </summary>
     private static string[] o2_o2 = new string[] { "L1 R1 L2 R2", "L1 R1 R2 L2", "R1 L1 L2 R2", "R1 L1 R2 L2" };
     private static string[] d2_o2 = new string[] { "L2 R1 L1 R2", "L2 R1 R2 L1", "R1 L2 L1 R2", "R1 L2 R2 L1" };
-    private static string[] o2_d2 = new string[] { "L1 R2 L2 R1", "L1 R2 R1 L1", "R2 L1 L2 R1", "R2 L1 R1 L2" };
+    private static string[] o2_d2 = new string[] { "L1 R2 L2 R1", "L1 R2 R1 L2", "R2 L1 L2 R1", "R2 L1 R1 L2" };
     private string[] d2_d2 = new string[] { "L2 R2 L1 R1", "L2 R2 R1 L1", "R2 L2 L1 R1", "R2 L2 R1 L1" };
 
     /// <summary>
@@ -74,7 +74,7 @@ public class InputCtrl
     /// tokens match five slots.
     /// </summary>
     private static string[] o3_o3 = new string[] { "L1 R1 L2 L3 R2 R3", "L1 R1 L2 R2 L3 R3", "L1 R1 R2 L2 L3 R3", "L1 R1 R2 L2 R3 L3", "R1 L1 R2 L2 L3 R3", "R1 L1 L2 R2 R3 L3", "R1 R2 L1 L2 R3 L3", "R1 R2 L1 R3 L2 L3" };
-    private static string[] d3_o3 = new string[] { "L3 R1 L2 L1 R2 R3", "L2 R1 L3 R2 L1 R3", "L2 R1 R2 L1 L3 R3", "L2 R1 R2 L3 R3 L1", "R1 L2 R2 L3 L1 R3", "R1 L3 L2 R2 R1 L1", "R1 R2 L3 L2 R3 L1", "R1 R2 L3 R3 L2 L1" };
+    private static string[] d3_o3 = new string[] { "L3 R1 L2 L1 R2 R3", "L2 R1 L3 R2 L1 R3", "L2 R1 R2 L1 L3 R3", "L2 R1 R2 L3 R3 L1", "R1 L2 R2 L3 L1 R3", "R1 L3 L2 R2 R3 L1", "R1 R2 L3 L2 R3 L1", "R1 R2 L3 R3 L2 L1" };
     private static string[] o3_d3 = new string[] { "L1 R3 L2 L3 R2 R1", "L1 R2 L2 R3 L3 R1", "L1 R2 R3 L2 L3 R1", "L1 R3 R2 L2 R1 L3", "R2 L1 R3 L2 L3 R1", "R3 L1 L2 R2 R1 L3", "R3 R2 L1 L2 R1 L3", "R2 R3 L1 R1 L2 L3" };
     private static string[] d3_d3 = new string[] { "L3 R3 L1 L2 R2 R1", "L2 R2 L3 R3 L1 R1", "L2 R2 R3 L1 L3 R1", "L3 R3 R2 L2 R1 L1", "R2 L2 R3 L3 L1 R1", "R3 L3 L2 R2 R1 L1", "R3 R2 L3 L2 R1 L1", "R2 R3 L3 R1 L1 L2" };
 
@@ -165,7 +165,7 @@ public class InputCtrl
     public void Init()
     {
         stageCamera[0] = GameMain.inst.leftCamera;
-        stageCamera[1] = GameMain.inst.leftCamera;
+        stageCamera[1] = GameMain.inst.rightCamera;
 
         // -1 marks that no finger is tracked yet.
         fingerId[0]= fingerId[1] = -1;
@@ -191,7 +191,7 @@ public class InputCtrl
         else if (layout == InputLayout.Disorder)
         {
             // Unless both stages use buttons, this falls back to the Reverse arrangement.
-            _ApplyInputCtrlMode_Disorder( leftMode, rightMode, inneDisorderRight, innerDisOrderLeft);
+            _ApplyInputCtrlMode_Disorder( leftMode, rightMode, innerDisOrderLeft, inneDisorderRight);
         }
 
         this.layout = layout;

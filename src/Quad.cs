@@ -4,6 +4,7 @@ using UnityEngine;
 /// A width x height rectangle centred on the object, drawn with a material of its own. A copy
 /// starts with a material of its own too, with the colour and texture of the original's.
 /// </summary>
+[RequireComponent(typeof(MeshRenderer))]
 public class Quad : MonoBehaviour
 {
 	[SerializeField]

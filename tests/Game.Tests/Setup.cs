@@ -1,16 +1,19 @@
 using System;
 using System.IO;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
 /// Shared test setup: the engine stand-in is one global state, so every test starts from a reset
-/// with a save folder of its own.
+/// with a save folder of its own. Scenes and prefabs come from the start's builders.
 /// </summary>
 static class Setup
 {
+	public const float Frame = 1 / 60f;
+
 	public static string Fresh() {
 		StandIn.Reset();
 		string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
@@ -20,6 +23,36 @@ static class Setup
 
 	/// Steps frames of 1/60 s until the given time has passed.
 	public static void Run(float seconds) {
-		for (float t = 0; t < seconds; t += 1 / 60f) StandIn.Step(1 / 60f);
+		for (float t = 0; t < seconds; t += Frame) StandIn.Step(Frame);
+	}
+
+	/// Starts the program as the start does: scenes and prefabs registered, "Menu" loaded.
+	public static void Menu() {
+		Fresh();
+		Scenes.Register();
+		SceneManager.LoadScene("Menu");
+		StandIn.Step(Frame);
+	}
+
+	/// Plays two stages from the menu through the free-mode hand-off file that GameMain reads.
+	public static void Play(string left, string right, string layout = "Normal", bool leftInner = false, bool rightInner = false) {
+		File.WriteAllText(Path.Combine(Application.persistentDataPath, "TempLevel.xml"), string.Format(
+			"<Root><FreeLevel left=\"{0}\" right=\"{1}\" layout=\"{2}\" leftInnerDisorder=\"{3}\" rightInnerDisorder=\"{4}\"/></Root>",
+			left, right, layout, leftInner ? "true" : "false", rightInner ? "true" : "false"));
+		PlayerPrefs.SetInt("LevelMode", 1);
+		MenuMain.inst.LoadGame();
+		Run(2 * Frame);
+	}
+
+	public static void Tap(Vector2 p) {
+		StandIn.Touch(p, TouchPhase.Began);
+		StandIn.Step(Frame);
+		StandIn.Touch(p, TouchPhase.Ended);
+		StandIn.Step(Frame);
+	}
+
+	/// Where an object of a stage shows on the screen.
+	public static Vector2 ScreenOf(Component c, bool left = true) {
+		return Scenes.ScreenPoint(left ? GameMain.inst.leftCamera : GameMain.inst.rightCamera, c.transform.position);
 	}
 }

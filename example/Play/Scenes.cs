@@ -1,0 +1,180 @@
+using System;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+/// <summary>
+/// Does the engine's part that its scenes and prefabs did: builds the root objects of the "Menu"
+/// and "Game" scenes and the prefabs that level 1 plays, from blank objects and the game's own
+/// components. The tests use the same builders.
+/// </summary>
+public static class Scenes
+{
+	public static void Register() {
+		Prefab("SoundCtrl", go => {
+			var s = go.AddComponent<SoundCtrl>();
+			s.effectAudioSource = go.AddComponent<AudioSource>();
+			s.bgm = go.AddComponent<AudioSource>();
+			s.tick = new AudioClip[] { new AudioClip(), new AudioClip(), new AudioClip() };
+			s.bgmClip = new AudioClip[] { new AudioClip() };
+		});
+		Prefab("Stage/StageEmpty", go => go.AddComponent<StageEmpty>());
+		RegisterHitGrid();
+		RegisterFindColor();
+		StandIn.RegisterScene("Menu", BuildMenu);
+		StandIn.RegisterScene("Game", BuildGame);
+	}
+
+	/// Builds an object as a prefab asset: inactive while its fields are wired, then registered.
+	public static GameObject Prefab(string path, Action<GameObject> build) {
+		var go = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
+		go.SetActive(false);
+		build(go);
+		StandIn.RegisterPrefab(path, go);
+		return go;
+	}
+
+	public static T Add<T>(string name, Transform parent) where T : Component, new() {
+		var go = new GameObject(name);
+		go.transform.parent = parent;
+		return go.AddComponent<T>();
+	}
+
+	/// A UI element: a RectTransform at a screen position, with a component.
+	public static T UI<T>(string name, Transform parent, float x, float y, float w = 100, float h = 100) where T : Component, new() {
+		var go = new GameObject(name);
+		var rt = go.AddComponent<RectTransform>();
+		rt.parent = parent;
+		rt.localPosition = new Vector3(x, y, 0);
+		rt.sizeDelta = new Vector2(w, h);
+		return go.AddComponent<T>();
+	}
+
+	public static Button UIButton(string name, Transform parent, float x, float y) {
+		var b = UI<Button>(name, parent, x, y, 200, 80);
+		b.gameObject.AddComponent<Image>();
+		UI<Text>("Text", b.transform, 0, 0);
+		return b;
+	}
+
+	static void RegisterHitGrid() {
+		GameObject effect = Prefab("Prefab/TimesUp", go => go.AddComponent<SpriteRenderer>());
+		GameObject grid = Prefab("Prefab/HitGrid", go => {
+			go.AddComponent<Quad>();
+			go.AddComponent<CircleCollider2D>();
+			var g = go.AddComponent<HitGrid>();
+			g.ps = Add<ParticleSystem>("ps", go.transform);
+			g.timesUpEffect = g.timesUpYellowEffect = effect;
+			g.color1 = new Color(1f, 0.3f, 0.3f);
+			g.color2 = new Color(1f, 0.8f, 0.2f);
+		});
+		Prefab("Stage/StageHitGrid", go => {
+			var s = go.AddComponent<StageHitGrid>();
+			s.count = 5;
+			s.gridType = grid;
+		});
+	}
+
+	static void RegisterFindColor() {
+		GameObject grid = Prefab("Prefab/FindColorGrid", go => {
+			go.AddComponent<Quad>();
+			go.AddComponent<BoxCollider2D>();
+			go.AddComponent<FindColorGrid>();
+		});
+		Prefab("Stage/StageFindColor", go => {
+			var s = go.AddComponent<StageFindColor>();
+			s.gridCount = 5;
+			s.colors = new Color[] { new Color(0.2f, 0.5f, 0.9f), new Color(0.9f, 0.4f, 0.2f), new Color(0.3f, 0.7f, 0.3f) };
+			s.colorsMaxDiff = new Color[] { new Color(0.5f, 0.8f, 1f), new Color(1f, 0.7f, 0.5f), new Color(0.6f, 1f, 0.6f) };
+			s.gridType = grid;
+		});
+	}
+
+	static void BuildMenu() {
+		var menu = new GameObject("MenuMain").AddComponent<MenuMain>();
+		var canvas = new GameObject("Canvas").transform;
+		menu.debugMsg = UI<Text>("DebugMsg", canvas, 960, 40);
+		menu.levelSelectButton = UIButton("LevelSelect", canvas, 960, 700);
+		menu.hardModeButton = UIButton("HardMode", canvas, 960, 580);
+		menu.freeLevelButton = UIButton("FreeLevel", canvas, 960, 460);
+
+		var shop = UI<ShopMenu>("ShopMenu", canvas, 960, 540, 800, 800);
+		shop.gameObject.SetActive(false);
+		menu.shopMenu = shop.gameObject;
+		shop.BuyTestButton = UIButton("BuyTest", shop.transform, 0, 200).gameObject;
+		shop.ProVerBuyButton = UIButton("ProVerBuy", shop.transform, 0, 100).gameObject;
+		shop.ProVerBuyDesc = UI<Text>("ProVerBuyDesc", shop.transform, 0, 40);
+		shop.level = UI<RectTransform>("Level", shop.transform, 0, -100);
+		UI<Text>("Name", shop.level, -200, 0);
+		var stars = UI<RectTransform>("Stars", shop.level, 0, 0);
+		for (int i = 0; i < 3; i++) UI<Image>("Star" + i, stars, i * 60, 0, 50, 50);
+		UI<Text>("Record", shop.level, 200, 0);
+		shop.starSprite = Resources.Load<Sprite>("Icon/Star");
+		shop.starSpriteEmpty = Resources.Load<Sprite>("Icon/StarEmpty");
+		shop.respawnCountText = UI<Text>("RespawnCount", shop.transform, -200, -250);
+		shop.slowDownCountText = UI<Text>("SlowDownCount", shop.transform, 200, -250);
+		shop.respawnDescText = UI<Text>("RespawnDesc", shop.transform, -200, -300);
+		shop.slowDownDescText = UI<Text>("SlowDownDesc", shop.transform, 200, -300);
+		shop.proVerImage = UI<Image>("ProVer", shop.transform, 0, 300);
+	}
+
+	static void BuildGame() {
+		var main = new GameObject("GameMain").AddComponent<GameMain>();
+		main.leftCamera = GameCamera("LeftCamera");
+		main.rightCamera = GameCamera("RightCamera");
+
+		var canvas = new GameObject("Canvas").transform;
+		main.leftButtonPos = UI<RectTransform>("LeftButtonPos", canvas, 480, 0);
+		main.rightButtonPos = UI<RectTransform>("RightButtonPos", canvas, 1440, 0);
+		main.leftTopText = UI<Text>("LeftTopText", canvas, 480, 1040);
+		main.rightTopText = UI<Text>("RightTopText", canvas, 1440, 1040);
+		main.leftBottomText = UI<Text>("LeftBottomText", canvas, 480, 200);
+		main.rightBottomText = UI<Text>("RightBottomText", canvas, 1440, 200);
+		main.leftDescText = UI<Text>("LeftDesc", canvas, 480, 540);
+		main.rightDescText = UI<Text>("RightDesc", canvas, 1440, 540);
+		main.leftDescSmallText = UI<Text>("LeftDescSmall", canvas, 480, 900);
+		main.rightDescSmallText = UI<Text>("RightDescSmall", canvas, 1440, 900);
+		foreach (Text t in new[] { main.leftDescText, main.rightDescText, main.leftDescSmallText, main.rightDescSmallText })
+			t.gameObject.SetActive(false);
+		main.timerText = UI<Text>("Timer", canvas, 960, 1040);
+		main.starText = UI<Text>("Star", canvas, 960, 980);
+
+		main.levelPassTips = UI<LevelPassTips>("LevelPassTips", canvas, 960, 700);
+		main.levelPassTips.tips = UI<Image>("Tips", main.levelPassTips.transform, 0, 0).transform;
+		for (int i = 0; i < 4; i++) UI<Text>("Tip" + i, main.levelPassTips.tips, 0, 0);
+		main.levelPassTips.gameObject.SetActive(false);
+
+		main.howToTips = Add<HandPoint>("HowToTips", canvas).gameObject;
+		main.howToTips.SetActive(false);
+		main.loseWindow = UI<Image>("LoseWindow", canvas, 960, 540, 600, 400).gameObject;
+		main.loseWindow.SetActive(false);
+		main.resultWindow = UI<Image>("ResultWindow", canvas, 960, 540, 600, 400).gameObject;
+		main.resultText = UI<Text>("Result", main.resultWindow.transform, 0, 0);
+		main.resultWindow.SetActive(false);
+
+		main.buttonType = Prefab("Prefab/Button", go => {
+			go.AddComponent<RectTransform>().sizeDelta = new Vector2(200, 160);
+			var b = go.AddComponent<InputCtrlButton>();
+			var fields = typeof(InputCtrlButton).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+			foreach (var f in fields)
+				if (f.FieldType == typeof(Image)) f.SetValue(b, UI<Image>(f.Name, go.transform, 0, 0, 200, 160));
+		});
+		main.ButtonImage = new Sprite[14];
+		for (int i = 0; i < main.ButtonImage.Length; i++) main.ButtonImage[i] = Resources.Load<Sprite>("Button/" + i);
+	}
+
+	/// Where a world point shows on the screen through a game camera.
+	public static Vector2 ScreenPoint(Camera cam, Vector3 w) {
+		Rect r = cam.rect;
+		float h = cam.orthographicSize, wd = h * (r.width * Screen.width) / (r.height * Screen.height);
+		Vector3 c = cam.transform.position;
+		return new Vector2(r.x * Screen.width + (w.x - c.x + wd) / (2 * wd) * r.width * Screen.width,
+			r.y * Screen.height + (w.y - c.y + h) / (2 * h) * r.height * Screen.height);
+	}
+
+	static Camera GameCamera(string name) {
+		var cam = new GameObject(name).AddComponent<Camera>();
+		cam.gameObject.AddComponent<Physics2DRaycaster>();
+		return cam;
+	}
+}
