@@ -32,17 +32,22 @@ namespace UnityEngine.UI
 
 	public class Button : Selectable { }
 
+	/// A change of isOn calls the handlers the scene wired to onValueChanged, after the other
+	/// toggles of its group have gone off.
 	public class Toggle : Selectable
 	{
 		public ToggleGroup group;
+		public Events.UnityEvent<bool> onValueChanged = new Events.UnityEvent<bool>();
 		bool _isOn;
 		public bool isOn {
 			get { return _isOn; }
 			set {
+				if (_isOn == value) return;
 				_isOn = value;
 				if (value && group != null)
 					foreach (Toggle t in group.Members())
-						if (t != this) t._isOn = false;
+						if (t != this) t.isOn = false;
+				onValueChanged.Invoke(value);
 			}
 		}
 	}
@@ -60,7 +65,16 @@ namespace UnityEngine.UI
 
 	public class Slider : Selectable
 	{
-		public float value;
+		public Events.UnityEvent<float> onValueChanged = new Events.UnityEvent<float>();
+		float _value;
+		public float value {
+			get { return _value; }
+			set {
+				if (_value == value) return;
+				_value = value;
+				onValueChanged.Invoke(value);
+			}
+		}
 	}
 
 	public class RectOffset
@@ -73,6 +87,17 @@ namespace UnityEngine.UI
 		public Vector2 cellSize = new Vector2(100, 100);
 		public Vector2 spacing;
 		public RectOffset padding = new RectOffset();
+	}
+}
+
+namespace UnityEngine.Events
+{
+	/// The handlers a scene wires to a UI element's event, called in order.
+	public class UnityEvent<T0>
+	{
+		List<System.Action<T0>> calls = new List<System.Action<T0>>();
+		public void AddListener(System.Action<T0> call) { calls.Add(call); }
+		public void Invoke(T0 arg) { foreach (System.Action<T0> c in calls.ToArray()) c(arg); }
 	}
 }
 
