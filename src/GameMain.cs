@@ -327,7 +327,7 @@ public class GameMain : MonoBehaviour {
 	public void OnClickBack() {
 		Time.timeScale = 1;
 		Config.inGame = false;
-		SceneManager.LoadScene("Menu");
+		SceneManager.LoadScene(levelMode == 1 ? "FreeLevel" : "Menu");
 	}
 
 	/// <summary>
