@@ -23,6 +23,7 @@ public static class Scenes
 		RegisterFindColor();
 		StandIn.RegisterScene("Menu", BuildMenu);
 		StandIn.RegisterScene("Game", BuildGame);
+		StandIn.RegisterScene("FreeLevel", BuildFreeLevel);
 	}
 
 	/// Builds an object as a prefab asset: inactive while its fields are wired, then registered.
@@ -161,6 +162,89 @@ public static class Scenes
 		});
 		main.ButtonImage = new Sprite[14];
 		for (int i = 0; i < main.ButtonImage.Length; i++) main.ButtonImage[i] = Resources.Load<Sprite>("Button/" + i);
+	}
+
+	static void BuildFreeLevel() {
+		var main = new GameObject("FreeSelectMain").AddComponent<FreeSelectMain>();
+		main.disableColor = new Color(0.25f, 0.25f, 0.25f);
+		main.activeColor = Color.white;
+		main.activeColor2nd = new Color(0.8f, 0.8f, 0.8f);
+		main.highlightColor1 = new Color(1f, 0.8f, 0.2f);
+		main.highlightColor2 = new Color(0.3f, 0.8f, 0.6f);
+		var canvas = new GameObject("Canvas").transform;
+		main.loading = UI<Image>("Loading", canvas, 960, 540, 1920, 1080).gameObject;
+
+		var picker = UI<FreeStageSelectMenu>("StageSelectMenu", canvas, 960, 540, 1920, 1080);
+		picker.frame = UI<FreeStageSelectFrame>("Frame", picker.transform, 0, 0, 1600, 800);
+		picker.frame.selectStageNameText = UI<Text>("StageName", picker.transform, 0, 450);
+		picker.frame.selectStageLevelText = UI<Text>("StageLevel", picker.transform, 0, 400);
+		picker.frame.okButton = UIButton("OK", picker.transform, 300, -450).gameObject;
+		picker.frame.buttonType = Prefab("Prefab/FreeStageButton", go => {
+			go.AddComponent<RectTransform>().sizeDelta = new Vector2(200, 200);
+			go.AddComponent<Image>();
+			var b = go.AddComponent<FreeStageButton>();
+			b.stageIconImage = UI<Image>("Icon", go.transform, 0, 0, 160, 160);
+			b.levelText = UI<Text>("Level", go.transform, 0, -80);
+		});
+
+		var show = UI<FreeLevelShowMenu>("FreeLevelMenu", canvas, 960, 540, 1920, 1080);
+		show.Levels = new Transform[5];
+		show.levelSelectButtons = new FreeLevelSelectButton[5];
+		for (int i = 0; i < 5; i++) {
+			show.Levels[i] = UI<Image>("Level" + i, show.transform, 100, 0, 1400, 800).transform;
+			for (int q = 0; q < 3; q++) {
+				var quest = UI<FreeLevelQuest>("Quest" + q, show.Levels[i], 0, 200 - q * 200, 1200, 150).transform;
+				UI<Image>("StarOff", quest, -550, 0, 80, 80);
+				UI<Image>("StarOn", quest, -550, 0, 80, 80);
+				UI<Text>("Text", quest, 50, 0, 1000, 150).text = "<color=#_S_>" + FreeSelectMain.StageLevelNumber(i) + "-" + (q + 1) + "</color>";
+			}
+			var b = UI<FreeLevelSelectButton>("LevelButton" + i, show.transform, -800, 400 - i * 200, 160, 160);
+			b.gameObject.AddComponent<Image>();
+			b.showMenu = show;
+			b.level = i;
+			b.levelText = UI<Text>("Text", b.transform, 0, 0);
+			b.levelText.text = FreeSelectMain.StageLevelNumber(i);
+			show.levelSelectButtons[i] = b;
+		}
+
+		var select = UI<FreeLevelSelectMenu>("FreeLevelSelectMenu", canvas, 960, 540, 1920, 1080);
+		select.freeLevelMenu = show.gameObject;
+		show.freeLevelSelectMenu = select.gameObject;
+		select.leftSetting = SideSetting(select, picker, true, -480);
+		select.rightSetting = SideSetting(select, picker, false, 480);
+		select.layout = UI<FreeLevelLayout>("Layout", select.transform, 0, -300, 1200, 150);
+		var group = select.layout.gameObject.AddComponent<ToggleGroup>();
+		select.layout.LayoutDiffcultText = UI<Text>("LayoutDiffcult", select.layout.transform, 0, 120);
+		select.layout.layoutToggles = new Toggle[6];
+		for (int i = 0; i < 6; i++) {
+			var t = UI<Toggle>("L" + i, select.layout.transform, -500 + i * 200, 0, 150, 150);
+			t.gameObject.AddComponent<Image>();
+			UI<Image>("Checkmark", t.transform, 0, 0, 150, 150);
+			UI<Text>("Label", t.transform, 0, 0).text = i.ToString();
+			t.group = group;
+			t.onValueChanged.AddListener(t.gameObject.AddComponent<FreeLevelLayoutToggle>().OnSelectChanged);
+			t.onValueChanged.AddListener(on => select.layout.OnSelectChanged());
+			select.layout.layoutToggles[i] = t;
+		}
+
+		main.stageSelectMenu = picker.gameObject;
+		main.freeLevelMenu = show.gameObject;
+		main.freeLevelSelectMenu = select.gameObject;
+		foreach (GameObject menu in new[] { main.loading, main.stageSelectMenu, main.freeLevelMenu, main.freeLevelSelectMenu })
+			menu.SetActive(false);
+	}
+
+	static FreeLevelSideSetting SideSetting(FreeLevelSelectMenu menu, FreeStageSelectMenu picker, bool left, float x) {
+		var s = UI<FreeLevelSideSetting>(left ? "Left" : "Right", menu.transform, x, 100, 800, 500);
+		s.leftOrRight = left;
+		s.levelSelectMenu = menu;
+		s.stageSelectMenu = picker;
+		s.stageName = UI<Text>("StageName", s.transform, 0, 100);
+		s.stageLevel = UI<Text>("StageLevel", s.transform, 0, 0);
+		s.diffcultText = UI<Text>("DiffcultText", s.transform, 350, -150);
+		s.diffcultSlider = UI<Slider>("Diffcult", s.transform, 0, -150, 600, 60);
+		s.diffcultSlider.onValueChanged.AddListener(v => s.OnDiffcultChanged());
+		return s;
 	}
 
 	/// Where a world point shows on the screen through a game camera.
