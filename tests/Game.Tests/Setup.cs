@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -8,7 +9,8 @@ using Xunit;
 
 /// <summary>
 /// Shared test setup: the engine stand-in is one global state, so every test starts from a reset
-/// with a save folder of its own. Scenes and prefabs come from the start's builders.
+/// with a save folder of its own and no free-mode records cached from another. Scenes and prefabs
+/// come from the start's builders.
 /// </summary>
 static class Setup
 {
@@ -18,6 +20,7 @@ static class Setup
 		StandIn.Reset();
 		string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 		Application.persistentDataPath = dir;
+		typeof(FreeLevelRecord).GetField("doc", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		return dir;
 	}
 
