@@ -42,7 +42,6 @@ public class AchivementTests
 	[Fact]
 	public void ProgressComesFromDeathsAndStatAndUnlocksAtTheTarget() {
 		Setup.Fresh();
-		Stat.Load();
 		for (int i = 0; i < 99; i++) Achivement.AddManDieCount();
 		Assert.Equal("99/100", Achivement.GetProgress("ManDie"));
 		Assert.False(Achivement.IsUnlock("ManDie"));

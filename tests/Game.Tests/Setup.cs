@@ -21,6 +21,7 @@ static class Setup
 		string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 		Application.persistentDataPath = dir;
 		typeof(FreeLevelRecord).GetField("doc", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		Stat.Load();
 		return dir;
 	}
 
