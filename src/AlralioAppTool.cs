@@ -101,7 +101,7 @@ public class AlralioAppTool
 			};
 			callback.onInterstitialClick = delegate(string adsName, int index)
 			{
-				AnalyticsEvent(AlralioAnalyticsServerInterface.Event_Ads_Banner_Click, index, adsName);
+				AnalyticsEvent(AlralioAnalyticsServerInterface.Event_Ads_Interstitial_Click, index, adsName);
 			};
 			callback.onInterstitialLoadFail = delegate(string adsName, int index, string errorMsg)
 			{
@@ -119,7 +119,7 @@ public class AlralioAppTool
 			};
 			callback.onRewardedVideoLoadFail = delegate(string adsName, int index, string errorMsg)
 			{
-				AnalyticsEvent(AlralioAnalyticsServerInterface.Event_Ads_Interstitial_LoadFail, index, adsName);
+				AnalyticsEvent(AlralioAnalyticsServerInterface.Event_Ads_RewardedVideo_LoadFail, index, adsName);
 				if (_rewardedVideoLoadFail != null)
 					_rewardedVideoLoadFail(errorMsg);
 			};
@@ -156,6 +156,14 @@ public class AlralioAppTool
                 // tell networks apart.
                 _adsList[i].Init(cfg, i, callback);
             }            
+		}
+	}
+
+	public static void AutoAdsSetAdsCheck(IsNoAdsDelegate call)
+	{
+		for (int i = 0; i < _adsList.Count; i ++)
+		{
+			_adsList[i].SetAdsCheck(call);
 		}
 	}
 
@@ -552,15 +560,15 @@ public class AlralioAppTool
 
 	/// <summary>
 	/// Extra parameters are read as key/value pairs, so "userLevel", "5" becomes {userLevel: 5}. A
-	/// single value is ignored, and keys must be distinct because Dictionary.Add throws on
-	/// duplicates.
+	/// last value without a pair is ignored, and keys must be distinct because Dictionary.Add throws
+	/// on duplicates.
 	/// </summary>
 	private static void AnalyticsEvent(AlralioAnalyticsServerInterface interfaceType, int valueInt, string valueStr = "", float valueFloat = 0.0f, params string[] p)
 	{
 		Dictionary<string, string> d = new Dictionary<string, string>();
 		if (p.Length >= 2)
 		{
-			for (int i = 0; i < p.Length; i += 2)
+			for (int i = 0; i + 1 < p.Length; i += 2)
 			{
 				d.Add(p[i], p[i + 1]);
 			}
@@ -602,11 +610,11 @@ public class AlralioAppTool
 	}
 
 	/// <summary>
-	/// Every use is reported with value 1 and the item name, regardless of count.
+	/// Every use is reported with the count as value and the item name.
 	/// </summary>
 	public static void AnalyticsItemUse(string itemName, int count = 1)
 	{
-		AnalyticsEvent(AlralioAnalyticsServerInterface.Event_Item_Use, 1, itemName);
+		AnalyticsEvent(AlralioAnalyticsServerInterface.Event_Item_Use, count, itemName);
 	}
 
 	//--------------------------------------------------

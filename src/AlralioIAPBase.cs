@@ -40,7 +40,7 @@ public class AlralioIAPBase : IAlralioIAP
         items = p.items;
         consumeItems = p.consumeItems;
         msgReceiver = AlralioIAPMsgReceiver.FindOrCreate(this, msgReceiverName);
-        if (started)
+        if (!started)
         {
             started = true;
             iabSetup = true;
@@ -50,8 +50,8 @@ public class AlralioIAPBase : IAlralioIAP
 
     public virtual void Free()
     {
-        started = true;
-        iabSetup = true;
+        started = false;
+        iabSetup = false;
     }
 
     public virtual void Purchase(string id)

@@ -124,9 +124,9 @@ public class AlralioUtils
         if (root == null)
         {
             root = doc.CreateElement(key);
-            // The new element goes under the document's first child and stays in memory, so the
-            // next save writes it.
-            doc.FirstChild.AppendChild(root);
+            // The new element goes under the root element and stays in memory, so the next save
+            // writes it.
+            doc.DocumentElement.AppendChild(root);
         }
         return root;
     }

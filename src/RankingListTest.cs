@@ -9,7 +9,13 @@ using System;
 
 public class RankingListTest : MonoBehaviour
 {
-    private static string hostUrl = "http://rankapi.example/ranksystem";
+    /// <summary>
+    /// The ranking server's address, the setting RankingHostUrl of the channel config.
+    /// </summary>
+    private static string hostUrl
+    {
+        get { return AlralioAppTool.cfg.GetAppConfig("RankingHostUrl", string.Empty); }
+    }
 
     public class RspUserRank
     {
@@ -94,20 +100,20 @@ public class RankingListTest : MonoBehaviour
         else
         {
             Debug.Log(route + " : " + "[" + www.responseCode + "]" + www.downloadHandler.text);
+            int code = 0;
+            var rsp = default(Rsp);
             try
             {
-                var rsp = LitJson.JsonMapper.ToObject<Rsp>(www.downloadHandler.text);
-
-                // onRsp sits inside the try, so an exception it throws is also caught and leads to
-                // a second call with -10000.
-                onRsp(0, rsp);
+                rsp = LitJson.JsonMapper.ToObject<Rsp>(www.downloadHandler.text);
             }
             catch (System.Exception e)
             {
                 Debug.Log("json file is invalid: " + e.Message);
-                onRsp(-10000, default(Rsp));
+                code = -10000;
             }
+            onRsp(code, rsp);
         }
+        www.Dispose();
     }
 
     void Awake()
