@@ -156,6 +156,7 @@ public class GameMain : MonoBehaviour {
 		leftStage.StartGame();
 		rightStage.StartGame();
 		SoundCtrl.instance.PlayBGM();
+		AlralioAppTool.AnalyticsLevelStart(GetStatName(), levelIdx);
 	}
 
 	void Update() {
@@ -245,6 +246,7 @@ public class GameMain : MonoBehaviour {
 			return;
 		}
 		PlayerPrefs.SetInt("Respawn", respawn - 1);
+		AlralioAppTool.AnalyticsItemUse("Respawn");
 
 		Time.timeScale = 1;
 		loseWindow.SetActive(false);
@@ -276,9 +278,11 @@ public class GameMain : MonoBehaviour {
 		int score = GetScore();
 		if (star > 0) {
 			SoundCtrl.instance.PlayWin();
+			AlralioAppTool.AnalyticsLevelFinish(GetStatName(), levelIdx);
 		}
 		else {
 			SoundCtrl.instance.PlayLose();
+			AlralioAppTool.AnalyticsLevelFail(GetStatName(), levelIdx);
 		}
 		SaveResult(star, score);
 
@@ -339,6 +343,7 @@ public class GameMain : MonoBehaviour {
 			return;
 		}
 		PlayerPrefs.SetInt("SlowDown", slowDown - 1);
+		AlralioAppTool.AnalyticsItemUse("SlowDown");
 		Achivement.Unlock(AchivementType.SlowDown);
 		inSlowDown = true;
 		Time.timeScale = slowDownScale;

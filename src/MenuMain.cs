@@ -22,8 +22,6 @@ public class MenuMain : MonoBehaviour {
 	public Color colorHighlight = new Color(1f, 0.8f, 0.2f);
 	public Color colorHighlignt2 = new Color(0.3f, 0.8f, 0.6f);
 
-	static bool platformInit;
-
 	void Awake() {
 		inst = this;
 		Config.inGame = false;
@@ -33,15 +31,14 @@ public class MenuMain : MonoBehaviour {
 		LevelVersionUpdate.Check();
 		Achivement.GetAchivementFromStat();
 
-		if (!platformInit) {
-			platformInit = true;
-			AlralioAppTool.AnalyticsInit();
-			AlralioAppTool.AutoAdsInit(null);
-			AlralioAppTool.AutoAdsApplyFromAppConfig();
-			AlralioAppTool.InitShare(null, null);
-			AlralioAppTool.InitSystemUtils();
-			shopMenu.GetComponent<ShopMenu>().InitIAP();
-		}
+		AlralioAppTool.AnalyticsInit();
+		AlralioAppTool.AutoAdsInit(null);
+		AlralioAppTool.AutoAdsApplyFromAppConfig();
+		AlralioAppTool.AutoAdsSetAdsCheck(AlralioAppTool.DefaultNoAdsCheck);
+		AlralioAppTool.InitShare(null, null);
+		AlralioAppTool.InitSystemUtils();
+		shopMenu.GetComponent<ShopMenu>().InitIAP();
+		StartCoroutine(GarbageCtrl.Init());
 		shopMenu.GetComponent<ShopMenu>().InitProductionCount();
 	}
 
@@ -112,6 +109,15 @@ public class MenuMain : MonoBehaviour {
 			return;
 		}
 		SceneManager.LoadScene("FreeLevel");
+	}
+
+	/// <summary>
+	/// 打开评分页，解锁 LikeUs 成就
+	/// </summary>
+	public void OnClickRate() {
+		SoundCtrl.instance.PlayButtonClick();
+		AlralioAppTool.OpenAppRatePage();
+		Achivement.Unlock(AchivementType.LikeUs);
 	}
 
 	public void OnClickShopMenu() {
