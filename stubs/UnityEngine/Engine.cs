@@ -115,8 +115,9 @@ namespace UnityEngine
 
 	public static class Resources
 	{
-		/// Text assets are the files under Resources/ beside the running assembly; prefabs are those
-		/// the host registered; art and sound the repository lacks come back as blank placeholders.
+		/// Text assets are those the host registered, else the files under Resources/ beside the
+		/// running assembly; prefabs are those the host registered; art and sound the repository
+		/// lacks come back as blank placeholders.
 		public static Object Load(string path) {
 			return (Object)StandIn.LoadPrefab(path) ?? LoadText(path);
 		}
@@ -130,6 +131,9 @@ namespace UnityEngine
 		}
 
 		static TextAsset LoadText(string path) {
+			string registered;
+			if (StandIn.texts.TryGetValue(path, out registered))
+				return new TextAsset(Path.GetFileName(path), System.Text.Encoding.UTF8.GetBytes(registered));
 			string dir = Path.Combine(AppContext.BaseDirectory, "Resources", Path.GetDirectoryName(path) ?? "");
 			if (!Directory.Exists(dir)) return null;
 			foreach (string f in Directory.GetFiles(dir, Path.GetFileName(path) + ".*"))

@@ -15,6 +15,7 @@ namespace UnityEngine
 	{
 		internal static List<GameObject> roots = new List<GameObject>();
 		static Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+		internal static Dictionary<string, string> texts = new Dictionary<string, string>();
 		static Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		static List<Touch> queuedTouches = new List<Touch>();
 		static List<Object> destroyQueue = new List<Object>();
@@ -31,11 +32,12 @@ namespace UnityEngine
 		class Routine { public MonoBehaviour owner; public Stack<IEnumerator> stack = new Stack<IEnumerator>(); public object wait; public float resumeAt; public int readyFrame; public Coroutine handle; }
 		static List<Routine> routines = new List<Routine>();
 
-		/// Clears every object, prefab, scene, timer, tween, touch and setting between runs.
+		/// Clears every object, prefab, text, scene, timer, tween, touch and setting between runs.
 		public static void Reset() {
 			foreach (GameObject go in roots.ToArray()) MarkDestroyed(go);
 			roots.Clear();
 			prefabs.Clear();
+			texts.Clear();
 			scenes.Clear();
 			queuedTouches.Clear();
 			destroyQueue.Clear();
@@ -63,6 +65,9 @@ namespace UnityEngine
 			prefab._active = true;
 			prefabs[path] = prefab;
 		}
+
+		/// Makes a text into a text asset under a Resources path, in place of the file there.
+		public static void RegisterText(string path, string text) { texts[path] = text; }
 
 		/// The builder makes the root objects of a scene; it runs when the scene is loaded.
 		public static void RegisterScene(string name, Action build) { scenes[name] = build; }
