@@ -71,7 +71,7 @@ public class HitGrid : MonoBehaviour, IPointerDownHandler
 
                 if (mode == 0)
                 {
-                    // The colour fades from the warning colour toward the base style colour as
+                    // The colour fades from the base style colour toward the warning colour as
                     // time runs out. The divisor is 0.25 s short of the full duration, so the
                     // ratio starts slightly above 1.
                     var c = Color.Lerp(color1, StageUtils.styleColors[0], timer / (upDuration - 0.25f));

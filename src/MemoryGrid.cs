@@ -175,8 +175,8 @@ public class MemoryGrid : MonoBehaviour, IPointerDownHandler, IPointerUpHandler{
 	
 	public void OnPointerDown( PointerEventData data){
 		// Taps during the memory countdown are ignored so the order cannot be entered while
-		// numbers are still shown.
-		if( stage.inMemoryTime )
+		// numbers are still shown; so are taps before the next board and after a loss.
+		if( stage.inMemoryTime || stage.inRightWait || StageUtils.IsStageStop( stage ) )
 			return;
 		
 		// A cell answered correctly stays locked, so tapping it again never counts as wrong.

@@ -59,6 +59,11 @@ public class FindColorGrid : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 
 	public void OnPointerDown(PointerEventData data)
 	{
+		if (StageUtils.IsStageStop(stage) || stage.inRightWait)
+		{
+			return;
+		}
+
 		if (isDiff)
 		{
 			stage.SetRight();
@@ -130,7 +135,7 @@ public class StageFindColor : MonoBehaviour, IStage
 
 	bool isStartGame;
 
-	bool inRightWait;
+	public bool inRightWait { get; private set; }
 
 	GameTimer gameTimer;
 
@@ -172,7 +177,8 @@ public class StageFindColor : MonoBehaviour, IStage
 		topText.text = string.Format("{0}", Lang.Get("CompleteOne"));
 		Invoke("_Next", waitTime);
 
-		// Hides every tile except the correct one during the pause, leaving the answer on screen.
+		// Hides every tile except the correct one during the pause, leaving the answer on screen;
+		// taps wait for the next board.
 		foreach (var g in grids)
 		{
 			if (diffOne.gameObject != g)
@@ -410,8 +416,10 @@ public class StageFindColor : MonoBehaviour, IStage
 	{
 		isOver = false;
 		gameTimer.Resume();
-		// Respawn keeps the current board and its mistake count, and only refills the time.
+		// Respawn refills the time and deals a fresh board, as the lost one shows its answer and
+		// its mistakes.
 		curTimer = questionTime;
 		CancelInvoke();
+		_Next();
 	}
 }

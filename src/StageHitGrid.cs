@@ -125,11 +125,11 @@ public class StageHitGrid : MonoBehaviour, IStage, ISetLose {
 		int count;
 
 		if (mode == 0) {
-			if (genCounter != 0 && genCounter % 3 == 0) {
+			if (genCounter != 0 && genCounter % 6 == 0) {
 				// The int Random.Range excludes its upper bound, so this yields 3 or 4 tiles plus
 				// the star bonus.
 				count = Random.Range(3+ starAddCount, 5 + starAddCount);
-			} else if (genCounter != 0 && genCounter % 6 == 0) {
+			} else if (genCounter != 0 && genCounter % 3 == 0) {
 				count = Random.Range(2 + starAddCount, 4 + starAddCount);
 			} else {
 				count = Random.Range(1 + starAddCount, 3 + starAddCount);

@@ -71,7 +71,7 @@ public class StageMemory : MonoBehaviour, IStage{
 		return m;
 	}
 	
-	bool inRightWait = false;
+	public bool inRightWait{get;private set;}
 	
 	int[] answerArray;
 	int curAnswerPos;
@@ -267,20 +267,20 @@ public class StageMemory : MonoBehaviour, IStage{
 	
 	/// <summary>
 	/// Chooses the stronger setup for one or two stars from the starting mode and interfere level.
-	/// Some branches set gridCount, which _CreateNumbers then overwrites with nextGridCount.
+	/// The grid size applies from the next board.
 	/// </summary>
 	void UpgradeStarAdd(int starCount){
 		if( orignInterfere == 0 && orignMode == Mode.Order ){
 			if( starCount == 1 ){
 				interfere = 1;
 				mode = Mode.Order;
-				gridCount = 5;
+				nextGridCount = 5;
 				wrongCount = 3;
 			}
 			else if( starCount == 2 ){
 				interfere = 2;
 				mode = Mode.Order;
-				gridCount = 5;
+				nextGridCount = 5;
 				wrongCount = 3;
 				nextNumberCount = orignNumberCount + 1;
 			}
@@ -289,13 +289,13 @@ public class StageMemory : MonoBehaviour, IStage{
 			if( starCount == 1 ){
 				interfere = 2;
 				mode = Mode.Order;
-				gridCount = 5;
+				nextGridCount = 5;
 				wrongCount = 3;
 			}
 			else if( starCount == 2 ){
 				interfere = 2;
 				mode = Mode.Order;
-				gridCount = 6;
+				nextGridCount = 6;
 				wrongCount = 3;
 				nextNumberCount = orignNumberCount + 1;
 			}
@@ -509,7 +509,9 @@ public class StageMemory : MonoBehaviour, IStage{
 	public void Respawn(){
 		isOver = false;
 		gameTimer.Resume();
-		// Cancels any pending _Next call.
+		// Cancels any pending _Next call and deals a fresh board, as the lost one shows its
+		// answers and its mistakes.
 		CancelInvoke();
+		_Next();
 	}
 }

@@ -170,6 +170,10 @@ public class StageNumber : MonoBehaviour, IStage {
 			return;
 		}
 
+		if (rightShown || wrongShown) {
+			return;
+		}
+
 		if (answer == answerInput) {
 			right.SetActive (true);
 			wrong.SetActive (false);
