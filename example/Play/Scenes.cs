@@ -21,6 +21,8 @@ public static class Scenes
 		Prefab("Stage/StageEmpty", go => go.AddComponent<StageEmpty>());
 		RegisterHitGrid();
 		RegisterFindColor();
+		RegisterMemory();
+		RegisterNumber();
 		StandIn.RegisterScene("Menu", BuildMenu);
 		StandIn.RegisterScene("Game", BuildGame);
 	}
@@ -87,6 +89,45 @@ public static class Scenes
 			s.colors = new Color[] { new Color(0.2f, 0.5f, 0.9f), new Color(0.9f, 0.4f, 0.2f), new Color(0.3f, 0.7f, 0.3f) };
 			s.colorsMaxDiff = new Color[] { new Color(0.5f, 0.8f, 1f), new Color(1f, 0.7f, 0.5f), new Color(0.6f, 1f, 0.6f) };
 			s.gridType = grid;
+		});
+	}
+
+	static void RegisterMemory() {
+		GameObject grid = Prefab("Prefab/MemoryGrid", go => {
+			go.AddComponent<Quad>();
+			go.AddComponent<BoxCollider2D>();
+			var g = go.AddComponent<MemoryGrid>();
+			g.numberTex = new Texture[9];
+			for (int i = 0; i < g.numberTex.Length; i++) g.numberTex[i] = Resources.Load<Texture>("Number/" + i);
+			g.unknown = Resources.Load<Texture>("Number/Unknown");
+		});
+		Prefab("Stage/StageMemory", go => {
+			var s = go.AddComponent<StageMemory>();
+			s.gridCount = 4;
+			s.gridType = grid;
+		});
+	}
+
+	/// The keypad keys are children named after their key (digits, C, E), as NumberButton reads them.
+	static void RegisterNumber() {
+		var sprites = new Sprite[15];
+		for (int i = 0; i < sprites.Length; i++) sprites[i] = Resources.Load<Sprite>("Number/" + i);
+		Prefab("Stage/StageNumber", go => {
+			var s = go.AddComponent<StageNumber>();
+			s.numberQuestion = Add<NumberShow>("Question", go.transform);
+			s.numberQuestion.transform.localPosition = new Vector3(-100, 130, 0);
+			s.numberAnswer = Add<NumberShow>("Answer", go.transform);
+			s.numberAnswer.transform.localPosition = new Vector3(-100, 70, 0);
+			s.numberQuestion.numberSprite = s.numberAnswer.numberSprite = sprites;
+			s.right = Add<SpriteRenderer>("Right", go.transform).gameObject;
+			s.wrong = Add<SpriteRenderer>("Wrong", go.transform).gameObject;
+			string keys = "789456123C0E";
+			for (int i = 0; i < keys.Length; i++) {
+				var key = Add<SpriteRenderer>(keys[i].ToString(), go.transform);
+				key.transform.localPosition = new Vector3(i % 3 * 90 - 90, 10 - i / 3 * 55, 0);
+				key.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(80, 45);
+				key.gameObject.AddComponent<NumberButton>().stage = s;
+			}
 		});
 	}
 
