@@ -207,12 +207,10 @@ public class ActCage : MonoBehaviour {
 					}, true);
 				}
 			}
-
-			// The beat only moves forward on a beat that spawned, so with a mask that blocks beat
-			// 0 nothing ever spawns.
-			curTimeOrder ++;
-			curTimeOrder %= 3;
 		}
+
+		curTimeOrder ++;
+		curTimeOrder %= 3;
 	}
 
 	public void Respawn()

@@ -125,7 +125,9 @@ public class Ball : MonoBehaviour {
 								// Bat sets it to -9999, so the zigzag begins only once the falling
 								// ball drops below 60% of the table height.
 								if (shakeTimer < -1000) {
-									rigid.velocity = new Vector3 (UnityEngine.Random.Range (0.9f, 1.0f) * (UnityEngine.Random.Range (0, 2) == 0 ? -1 : 1), -0.6f, 0);
+									var zv = new Vector3 (UnityEngine.Random.Range (0.9f, 1.0f) * (UnityEngine.Random.Range (0, 2) == 0 ? -1 : 1), -0.6f, 0);
+									zv.Normalize ();
+									rigid.velocity = zv * superSpeed;
 									shakeTimer = shakeDuration;
 								}
 
