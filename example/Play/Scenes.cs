@@ -21,6 +21,9 @@ public static class Scenes
 		Prefab("Stage/StageEmpty", go => go.AddComponent<StageEmpty>());
 		RegisterHitGrid();
 		RegisterFindColor();
+		RegisterFindDiff();
+		RegisterActMan();
+		RegisterPingPong();
 		StandIn.RegisterScene("Menu", BuildMenu);
 		StandIn.RegisterScene("Game", BuildGame);
 	}
@@ -87,6 +90,90 @@ public static class Scenes
 			s.colors = new Color[] { new Color(0.2f, 0.5f, 0.9f), new Color(0.9f, 0.4f, 0.2f), new Color(0.3f, 0.7f, 0.3f) };
 			s.colorsMaxDiff = new Color[] { new Color(0.5f, 0.8f, 1f), new Color(1f, 0.7f, 0.5f), new Color(0.6f, 1f, 0.6f) };
 			s.gridType = grid;
+		});
+	}
+
+	static void RegisterFindDiff() {
+		GameObject grid = Prefab("Prefab/FindDiffGrid", go => {
+			go.AddComponent<Quad>();
+			go.AddComponent<BoxCollider2D>();
+			go.AddComponent<FindDiffGrid>();
+		});
+		Prefab("Stage/StageFindDiff", go => {
+			var s = go.AddComponent<StageFindDiff>();
+			s.gridCount = 6;
+			s.shapes = new Sprite[3];
+			s.shapesDiff = new Sprite[3];
+			for (int i = 0; i < 3; i++) {
+				s.shapes[i] = Resources.Load<Sprite>("FindDiff/Shape" + i);
+				s.shapesDiff[i] = Resources.Load<Sprite>("FindDiff/ShapeDiff" + i);
+			}
+			s.gridType = grid;
+		});
+	}
+
+	static void RegisterActMan() {
+		GameObject knife = Prefab("Prefab/ActKnife", go => {
+			go.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("ActMan/Knife");
+			go.AddComponent<BoxCollider2D>().size = new Vector2(30, 4);
+			go.AddComponent<ActKnife>();
+		});
+		GameObject cage = Prefab("Prefab/ActCage", go => {
+			go.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("ActMan/Cage");
+			var c = go.AddComponent<ActCage>();
+			c.knifeType = new GameObject[] { knife };
+			var bg = Add<Quad>("Bg", go.transform);
+			bg.width = 300;
+			bg.height = 120;
+			bg.transform.localPosition = new Vector3(0, 50, 1);
+			c.bg = bg.gameObject;
+			var floor = Add<Quad>("Floor", go.transform);
+			floor.width = 300;
+			floor.height = 2;
+			floor.transform.localPosition = new Vector3(0, -1, 0);
+			c.floor = floor.gameObject;
+		});
+		GameObject man = Prefab("Prefab/ActMan", go => {
+			go.AddComponent<SpriteRenderer>();
+			var box = go.AddComponent<BoxCollider2D>();
+			box.size = new Vector2(10, 24);
+			box.offset = new Vector2(0, 12);
+			go.AddComponent<Rigidbody2D>().gravityScale = 0;
+			var m = go.AddComponent<ActMan>();
+			m.standSprite = Resources.Load<Sprite>("ActMan/Stand");
+			m.fallSprite = Resources.Load<Sprite>("ActMan/Fall");
+			m.grabSprite = Resources.Load<Sprite>("ActMan/Grab");
+			m.dieSprite = Resources.Load<Sprite>("ActMan/Die");
+		});
+		Prefab("Stage/StageActMan", go => {
+			var s = go.AddComponent<StageActMan>();
+			s.cageType = cage;
+			s.manType = man;
+			s.manCount = 2;
+			s.enableFall = s.enableGrab = s.enableDodge = true;
+		});
+	}
+
+	static void RegisterPingPong() {
+		GameObject bat = Prefab("Prefab/PingPongBat", go => {
+			var q = go.AddComponent<Quad>();
+			q.width = 60;
+			q.height = 6;
+			go.AddComponent<BoxCollider2D>().size = new Vector2(60, 6);
+		});
+		GameObject ball = Prefab("Prefab/Ball", go => {
+			var q = go.AddComponent<Quad>();
+			q.width = q.height = 8;
+			go.AddComponent<CircleCollider2D>().radius = 4;
+			go.AddComponent<Rigidbody2D>().gravityScale = 0;
+			var b = go.AddComponent<Ball>();
+			b.ps = Add<ParticleSystem>("ps", go.transform).gameObject;
+			b.psLong = Add<ParticleSystem>("psLong", go.transform).gameObject;
+		});
+		Prefab("Stage/StagePingPong1", go => {
+			var s = go.AddComponent<StagePingPong>();
+			s.batType = s.uncleBatType = bat;
+			s.ballType = ball;
 		});
 	}
 

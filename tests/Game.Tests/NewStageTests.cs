@@ -1,0 +1,144 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// StageFindDiff, StageActMan and StagePingPong played on the left against StageEmpty, with a
+/// revive in stock.
+/// </summary>
+public class NewStageTests
+{
+	static T[] All<T>() where T : Object {
+		return Object.FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
+	}
+
+	static GameMain Play(string stage) {
+		Setup.Menu();
+		PlayerPrefs.SetInt("Respawn", 1);
+		Setup.Play(stage, "StageEmpty");
+		return GameMain.inst;
+	}
+
+	static void LoseAndRevive(GameMain main) {
+		Assert.Equal(main.loseColor, main.leftCamera.backgroundColor);
+		Setup.Run(1.3f);
+		Assert.True(main.loseWindow.activeSelf);
+		main.OnClickRespawn();
+	}
+
+	static void Hit(GameObject go, GameObject other) {
+		go.SendMessage("OnCollisionEnter2D", new Collision2D { gameObject = other });
+	}
+
+	static FindDiffGrid Odd() {
+		var grids = All<FindDiffGrid>();
+		return grids.Single(g => grids.Count(o => o.transform.Find("Shape").GetComponent<SpriteRenderer>().sprite == g.transform.Find("Shape").GetComponent<SpriteRenderer>().sprite) == 1);
+	}
+
+	[Fact]
+	public void FindDiffScoresTheOddTileAndAllowsFewerMistakesWithStars() {
+		var main = Play("StageFindDiff");
+		var timer = All<StageFindDiff>()[0].GetTimer();
+		Assert.Equal(16, All<FindDiffGrid>().Length);
+		Setup.Tap(Setup.ScreenOf(Odd()));
+		Setup.Tap(Setup.ScreenOf(Odd()));
+		Assert.Equal(1, timer.GetScore());
+
+		Setup.Run(0.5f);
+		var wrong = All<FindDiffGrid>().First(g => g != Odd());
+		for (int i = 0; i < 3; i++) Setup.Tap(Setup.ScreenOf(wrong));
+		LoseAndRevive(main);
+		Setup.Tap(Setup.ScreenOf(Odd()));
+		Assert.Equal(2, timer.GetScore());
+
+		while (timer.GetStar() < 1) {
+			for (int i = 0; i < 20; i++) StandIn.Step(0.25f);
+			Setup.Tap(Setup.ScreenOf(Odd()));
+			Setup.Run(0.5f);
+		}
+		Setup.Tap(Setup.ScreenOf(Odd()));
+		Setup.Run(0.5f);
+		Assert.Equal(25, All<FindDiffGrid>().Length);
+		Assert.Contains("0/2", main.leftTopText.text);
+	}
+
+	[Fact]
+	public void ActManLanesTakeTurnsTheMenMoveAndABladeLoses() {
+		var main = Play("StageActMan");
+		var men = All<ActMan>();
+		Setup.Tap(main.inputCtrl.GetButton(true, 0).transform.position);
+		Assert.All(men, m => Assert.True(m.transform.localScale.y < 0.5f));
+		Setup.Run(1);
+		Setup.Tap(main.inputCtrl.GetButton(true, 1).transform.position);
+		Assert.All(men, m => Assert.True(m.transform.localScale.y == 1 && m.transform.localPosition.y > 10));
+
+		var cages = All<ActCage>();
+		var bladed = new bool[cages.Length];
+		for (float t = 0; t < 11; t += 0.25f) {
+			Setup.Run(0.25f);
+			for (int i = 0; i < cages.Length; i++) bladed[i] |= cages[i].transform.Find("Knife") != null;
+		}
+		Assert.All(bladed, Assert.True);
+
+		var knife = cages.Select(c => c.transform.Find("Knife")).First(k => k != null);
+		Hit(men[0].gameObject, knife.gameObject);
+		Assert.True(men[0].die);
+		LoseAndRevive(main);
+		Setup.Run(0.1f);
+		Assert.All(cages, c => Assert.Null(c.transform.Find("Knife")));
+		Assert.False(men[0].die);
+
+		var stage = All<StageActMan>()[0];
+		while (stage.GetTimer().GetStar() < 1) StandIn.Step(0.25f);
+		Assert.Equal(1, stage.starCount);
+	}
+
+	[Fact]
+	public void PingPongBatsReturnTheBallAndTheGoalLoses() {
+		var main = Play("StagePingPong1");
+		var bat = GameObject.Find("Bat");
+		var ball = All<Ball>().Single().GetComponent<Rigidbody2D>();
+		Assert.True(ball.velocity.y < 0);
+		Assert.Equal(60, ball.velocity.magnitude, 1);
+
+		StandIn.Touch(new Vector2(400, 500), TouchPhase.Began);
+		StandIn.Step(Setup.Frame);
+		StandIn.Touch(new Vector2(500, 500), TouchPhase.Moved);
+		StandIn.Step(Setup.Frame);
+		StandIn.Touch(new Vector2(500, 500), TouchPhase.Ended);
+		StandIn.Step(Setup.Frame);
+		Assert.True(bat.transform.position.x > 0);
+
+		System.Action<GameObject> bounce = other => {
+			Hit(ball.gameObject, other);
+			ball.velocity = new Vector2(ball.velocity.x, -ball.velocity.y);
+			ball.SendMessage("OnCollisionExit2D", new Collision2D { gameObject = other });
+			StandIn.Step(Setup.Frame);
+		};
+		bounce(bat);
+		Assert.Equal(120, ball.velocity.magnitude, 1);
+		bounce(GameObject.Find("UncleBat"));
+		Assert.True(ball.velocity.y < 0);
+
+		Hit(GameObject.Find("Bottom"), ball.gameObject);
+		LoseAndRevive(main);
+		Setup.Run(0.1f);
+		ball = All<Ball>().Single().GetComponent<Rigidbody2D>();
+
+		var stage = All<StagePingPong>()[0];
+		while (stage.GetTimer().GetStar() < 1) StandIn.Step(0.25f);
+		Assert.Equal(152 + 80, ball.velocity.magnitude, 1);
+
+		// A star-mode return from Bat is either a faster shot or, once the ball falls below 60% of
+		// the table, a zigzag at base speed that starts sideways.
+		for (int i = 0; i < 20 && ball.velocity.magnitude > 200; i++) {
+			ball.velocity = new Vector2(0, -100);
+			bounce(bat);
+		}
+		ball.transform.position = Vector3.zero;
+		ball.velocity = new Vector2(10, -150);
+		StandIn.Step(Setup.Frame);
+		Assert.Equal(152, ball.velocity.magnitude, 1);
+		Assert.True(Mathf.Abs(ball.velocity.x) > Mathf.Abs(ball.velocity.y));
+	}
+}
