@@ -420,7 +420,7 @@ namespace UnityEngine
 			Assembly stubs = typeof(StandIn).Assembly;
 			for (Type t = type; t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType) {
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					if (f.IsInitOnly || f.IsNotSerialized) continue;
+					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
 					if (t.Assembly == stubs || (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && Serializable(f.FieldType))
 						list.Add(f);
 				}
@@ -434,7 +434,8 @@ namespace UnityEngine
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
 			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
 			if (typeof(Delegate).IsAssignableFrom(t) || t.IsInterface || t.IsAbstract) return false;
-			return t.IsValueType ? t.Namespace == "UnityEngine" || t.IsSerializable : t.IsSerializable;
+			bool marked = t.IsDefined(typeof(SerializableAttribute), false);
+			return t.IsValueType ? t.Namespace == "UnityEngine" || marked : marked;
 		}
 
 		static void CopyFields(Component src, Component dst, Dictionary<Object, Object> map) {
