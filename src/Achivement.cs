@@ -71,9 +71,6 @@ public class Achivement {
 			target = failTarget;
 		}
 		else if (name == AchivementType.SameFail.ToString()) {
-			// GetTotal loads Stat, which GetLevelMostFail expects to be loaded already.
-			int playCount, winCount, failCount;
-			Stat.GetTotal(out playCount, out winCount, out failCount);
 			count = Stat.GetLevelMostFail();
 			target = sameFailTarget;
 		}
@@ -88,7 +85,6 @@ public class Achivement {
 	/// </summary>
 	public static void GetAchivementFromStat() {
 		int playCount, winCount, failCount;
-		// Also loads Stat before GetLevelMostFail reads it.
 		Stat.GetTotal(out playCount, out winCount, out failCount);
 		if (failCount >= failTarget) {
 			Unlock(AchivementType.Fail);

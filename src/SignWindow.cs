@@ -74,7 +74,7 @@ public class SignWindow : MonoBehaviour
         startPos = transform.localPosition;
         GetComponent<RectTransform>().anchoredPosition -= new Vector2(0f, 1000f);
         iTween.Stop(gameObject);
-        iTween.MoveTo(gameObject, iTween.Hash("position", startPos, "time", 0.5f, "isLocal", true, "easetype", easeType, "delay", 0.0f, "oncomplete", "tweenComplete"));
+        iTween.MoveTo(gameObject, iTween.Hash("position", startPos, "time", 0.5f, "isLocal", true, "easetype", easeType, "delay", 0.0f));
 
         imageSigned.SetActive(isSigned);
         if (isSigned)

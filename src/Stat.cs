@@ -65,6 +65,9 @@ public class Stat
 
     public static int GetLevelMostFail()
     {
+        if (doc == null)
+            Load();
+
         int retFail = 0;
         string path = "/Root";
         XmlElement root = (XmlElement)doc.SelectSingleNode(path);
