@@ -32,6 +32,7 @@ public class GameMain : MonoBehaviour {
 	public GameObject howToTips;
 	public GameObject loseWindow;
 	public GameObject resultWindow;
+	public InGameGiftWindow giftWindow;
 
 	public Color[] styleColors = {
 		new Color(0.25f, 0.6f, 1f), new Color(1f, 0.8f, 0.2f), new Color(1f, 0.3f, 0.3f),
@@ -265,6 +266,29 @@ public class GameMain : MonoBehaviour {
 		if (roundOver && !resultWindow.activeSelf) {
 			FinishGame();
 		}
+	}
+
+	/// <summary>
+	/// 失败窗口中购买礼包；结果回到本场景，与商店的礼包一样各加 7 次复活和减速
+	/// </summary>
+	public void OnClickGiftPack() {
+		SoundCtrl.instance.PlayButtonClick();
+		giftWindow.InPruchase();
+		AlralioAppTool.IAPInit(Config.items, Config.consumeItems, null, OnGiftFail, OnGiftSucc, OnGiftFail);
+		AlralioAppTool.IAPPurchase("com.ixsarel.brainsplit.giftpack");
+	}
+
+	void OnGiftSucc(string productId) {
+		if (productId != "com.ixsarel.brainsplit.giftpack") {
+			return;
+		}
+		PlayerPrefs.SetInt("Respawn", PlayerPrefs.GetInt("Respawn", 0) + 7);
+		PlayerPrefs.SetInt("SlowDown", PlayerPrefs.GetInt("SlowDown", 0) + 7);
+		giftWindow.FinishPruchase();
+	}
+
+	void OnGiftFail(string productId) {
+		giftWindow.FailPruchase();
 	}
 
 	void FinishGame() {

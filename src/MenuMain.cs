@@ -16,6 +16,9 @@ public class MenuMain : MonoBehaviour {
 	public Button levelSelectButton;
 	public Button hardModeButton;
 	public Button freeLevelButton;
+	public AchivementFrame achivementFrame;
+	public SignWindow signWindow;
+	public FirstWindow firstWindow;
 
 	public Color colorActive = Color.white;
 	public Color colorDisable = new Color(0.5f, 0.5f, 0.5f);
@@ -47,6 +50,9 @@ public class MenuMain : MonoBehaviour {
 		SetHardModeState();
 		SetFreeLevelModeState();
 		SoundCtrl.instance.PlayBGM_Menu();
+		// 购买结果回到当前场景的回调：游戏场景换成自己的，回到菜单时交还商店
+		shopMenu.GetComponent<ShopMenu>().InitIAP();
+		firstWindow.Show();
 	}
 
 	public void LoadGame() {
@@ -123,6 +129,32 @@ public class MenuMain : MonoBehaviour {
 	public void OnClickShopMenu() {
 		SoundCtrl.instance.PlayButtonClick();
 		shopMenu.SetActive(!shopMenu.activeInHierarchy);
+	}
+
+	public void OnClickAchivement() {
+		SoundCtrl.instance.PlayButtonClick();
+		achivementFrame.gameObject.SetActive(!achivementFrame.gameObject.activeInHierarchy);
+		if (achivementFrame.gameObject.activeInHierarchy) {
+			achivementFrame.SetState();
+		}
+	}
+
+	/// <summary>
+	/// 成就列表的一行，行名即成就名
+	/// </summary>
+	public void OnClickAchivementRow(Transform row) {
+		SoundCtrl.instance.PlayButtonClick();
+		achivementFrame.SetCurAchivement(row.name, row);
+		row.GetComponent<UIEffect>().Reappear();
+	}
+
+	/// <summary>
+	/// 签到窗口盖住去广告提示，关闭时再显示
+	/// </summary>
+	public void OnClickSignWindow() {
+		SoundCtrl.instance.PlayButtonClick();
+		signWindow.uiBuyNoAdText.gameObject.SetActive(false);
+		signWindow.gameObject.SetActive(true);
 	}
 
 	/// <summary>

@@ -245,6 +245,64 @@ public static class Scenes
 		shop.respawnDescText = UI<Text>("RespawnDesc", shop.transform, -200, -300);
 		shop.slowDownDescText = UI<Text>("SlowDownDesc", shop.transform, 200, -300);
 		shop.proVerImage = UI<Image>("ProVer", shop.transform, 0, 300);
+		BuildMenuWindows(menu, canvas);
+	}
+
+	/// The menu's windows and effects, each with the objects its fields and child lookups name.
+	static void BuildMenuWindows(MenuMain menu, Transform canvas) {
+		var adText = UI<Text>("BuyNoAdText", canvas, 960, 160, 600, 60);
+		UI<Image>("Back", adText.transform, 0, 0, 600, 60);
+		var buyNoAdText = adText.gameObject.AddComponent<BuyNoAdText>();
+
+		var test = UI<BuyNoAdTest>("BuyNoAdTest", canvas, 1500, 300, 500, 300);
+		test.button = UIButton("Button", test.transform, 0, -100).gameObject;
+		test.buttonText = test.button.transform.GetChild(0).GetComponent<Text>();
+		test.desc = UI<Text>("Desc", test.transform, 0, 100);
+		test.level = UI<RectTransform>("Level", test.transform, 0, 0);
+		UI<Image>("Icon", test.level, -200, 0, 50, 50);
+		var stars = UI<RectTransform>("Stars", test.level, 0, 0);
+		for (int i = 0; i < 3; i++) UI<Image>("Star" + i, stars, i * 60, 0, 50, 50);
+		UI<Text>("Record", test.level, 200, 0).fontSize = 40;
+		test.starSprite = Resources.Load<Sprite>("Icon/Star");
+		test.starSpriteEmpty = Resources.Load<Sprite>("Icon/StarEmpty");
+
+		var sign = UI<SignWindow>("SignWindow", canvas, 960, 540, 800, 600);
+		sign.uiBuyNoAdText = buyNoAdText;
+		sign.imageSigned = UI<Image>("ImageSigned", sign.transform, 200, 0).gameObject;
+		UI<Text>("LangText_DailySign", sign.transform, 0, -200);
+		sign.gameObject.SetActive(false);
+		menu.signWindow = sign;
+
+		var ach = UI<AchivementFrame>("AchivementFrame", canvas, 960, 540, 1200, 900);
+		for (int i = 0; i < (int)AchivementType.None; i++) {
+			var row = UI<Image>(((AchivementType)i).ToString(), ach.transform, -300, 400 - 70 * i, 500, 60);
+			row.gameObject.AddComponent<UIEffect>();
+			var icon = UI<Image>("Icon", row.transform, -200, 0, 50, 50);
+			UI<Image>("Done", icon.transform, 0, 0, 50, 50);
+			UI<Image>("Lock", icon.transform, 0, 0, 50, 50);
+			UI<RectTransform>("Light", row.transform, 0, 0);
+			UI<Text>("Caption", row.transform, 50, 0, 400, 60);
+		}
+		var detail = UI<RectTransform>("NoneDetail", ach.transform, 300, 0, 500, 800);
+		ach.dateText = UI<Text>("Date", detail, 0, 300);
+		ach.descText = UI<Text>("Desc", detail, 0, 150);
+		ach.unlockText = UI<Text>("UnlockText", detail, 0, 0);
+		ach.unlockImage = UI<Image>("UnlockImage", detail, 0, -100);
+		ach.gameObject.SetActive(false);
+		menu.achivementFrame = ach;
+
+		menu.firstWindow = UI<FirstWindow>("FirstWindow", canvas, 960, 540, 1920, 1080);
+		UI<Image>("Logo", menu.firstWindow.transform, 0, 100, 400, 400);
+		UI<Text>("Title", menu.firstWindow.transform, 0, -200);
+		menu.firstWindow.scanline = UI<Image>("Scanline", canvas, 960, 540, 1920, 1080).gameObject;
+		menu.firstWindow.gameObject.SetActive(false);
+
+		Add<ParticleSystem>("FramePs", menu.levelSelectButton.transform).gameObject.AddComponent<FramePs>();
+
+		var magma = new GameObject("MagmaSplash");
+		var splash = magma.AddComponent<MagmaSplash>();
+		splash.spriteRenderer = Add<SpriteRenderer>("Blob", magma.transform);
+		splash.ps = Add<ParticleSystem>("Burst", magma.transform);
 	}
 
 	static void BuildGame() {
@@ -271,11 +329,14 @@ public static class Scenes
 		main.levelPassTips = UI<LevelPassTips>("LevelPassTips", canvas, 960, 700);
 		main.levelPassTips.tips = UI<Image>("Tips", main.levelPassTips.transform, 0, 0).transform;
 		for (int i = 0; i < 4; i++) UI<Text>("Tip" + i, main.levelPassTips.tips, 0, 0);
+		Add<LevelPassTips_SpeedUpPointer>("Pointer", main.levelPassTips.tips.GetChild(3));
 		main.levelPassTips.gameObject.SetActive(false);
 
 		main.howToTips = Add<HandPoint>("HowToTips", canvas).gameObject;
 		main.howToTips.SetActive(false);
 		main.loseWindow = UI<Image>("LoseWindow", canvas, 960, 540, 600, 400).gameObject;
+		main.giftWindow = UI<InGameGiftWindow>("GiftWindow", main.loseWindow.transform, 0, -150);
+		main.giftWindow.text = UI<Text>("Text", main.giftWindow.transform, 0, 0);
 		main.loseWindow.SetActive(false);
 		main.resultWindow = UI<Image>("ResultWindow", canvas, 960, 540, 600, 400).gameObject;
 		main.resultText = UI<Text>("Result", main.resultWindow.transform, 0, 0);

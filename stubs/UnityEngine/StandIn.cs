@@ -165,14 +165,16 @@ namespace UnityEngine
 
 		/// Awake and OnEnable of what the action creates wait until it has finished, as when the
 		/// engine loads a scene or instantiates a hierarchy.
+		/// One made while an outer batch is being woken (Instantiate in an Awake) wakes only its own.
 		internal static void Batch(Action action) {
+			int mark = pending.Count;
 			building++;
 			try { action(); }
 			finally { building--; }
 			if (building == 0) {
-				while (pending.Count > 0) {
-					Component c = pending[0];
-					pending.RemoveAt(0);
+				while (pending.Count > mark) {
+					Component c = pending[mark];
+					pending.RemoveAt(mark);
 					RunActivate(c);
 				}
 			}
