@@ -50,8 +50,6 @@ public class MenuMain : MonoBehaviour {
 		SetHardModeState();
 		SetFreeLevelModeState();
 		SoundCtrl.instance.PlayBGM_Menu();
-		// 购买结果回到当前场景的回调：游戏场景换成自己的，回到菜单时交还商店
-		shopMenu.GetComponent<ShopMenu>().InitIAP();
 		firstWindow.Show();
 	}
 

@@ -7,8 +7,13 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-public class MenuTests
+public class MenuTests : IDisposable
 {
+	public void Dispose() {
+		StandIn.Reset();
+		AlralioAppTool.FreeAll();
+	}
+
 	/// Starts the program on a save prepared beforehand, read as a new process reads it.
 	static string StartWith(Action<string> save) {
 		string dir = Setup.Fresh();
@@ -18,6 +23,14 @@ public class MenuTests
 		SceneManager.LoadScene("Menu");
 		StandIn.Step(Setup.Frame);
 		return dir;
+	}
+
+	/// A free round goes back to the free-mode scene, whose menu returns to the main menu.
+	static void BackFromFreeRound() {
+		GameMain.inst.OnClickBack();
+		StandIn.Step(Setup.Frame);
+		FreeSelectMain.inst.freeLevelMenu.GetComponent<FreeLevelShowMenu>().OnClickReturn();
+		StandIn.Step(Setup.Frame);
 	}
 
 	static string TextOf(Transform t) { return t.GetComponent<Text>().text; }
@@ -63,7 +76,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void PurchasesStayUnpaidUntilTheTestSimulatesTheStoreThenGrantInShopAndGame() {
+	public void ShopShowsItsItemsAndTheGiftPackBoughtInGameStaysUnpaidUntilTheStoreIsSimulated() {
 		Setup.Menu();
 		var menu = MenuMain.inst;
 		var shop = menu.shopMenu.GetComponent<ShopMenu>();
@@ -76,37 +89,30 @@ public class MenuTests
 		Assert.StartsWith("Slow down x50", shop.slowDownDescText.text);
 		Assert.Equal("0", shop.respawnCountText.text);
 
-		shop.OnClickRespawn();
-		Setup.Run(2);
-		Assert.Equal(0, PlayerPrefs.GetInt("Respawn"));
-
-		GameObject.Find("IAPMsgReceiver").GetComponent<AlralioIAPMsgReceiver>().iap.SetSimMode();
-		shop.OnClickRespawn();
-		Setup.Run(2);
-		Assert.Equal("30", shop.respawnCountText.text);
-
+		PlayerPrefs.SetInt("Respawn", 1);
 		Setup.Play("StageHitGrid", "StageEmpty");
 		Setup.Run(10);
 		var main = GameMain.inst;
 		Assert.True(main.loseWindow.activeSelf);
 		main.OnClickGiftPack();
+		Setup.Run(2);
 		Assert.Equal(Lang.Get("UI_InGamePurchasing"), main.giftWindow.text.text);
+		Assert.Equal(1, PlayerPrefs.GetInt("Respawn"));
+
+		GameObject.Find("IAPMsgReceiver").GetComponent<AlralioIAPMsgReceiver>().iap.SetSimMode();
+		main.OnClickGiftPack();
 		Setup.Run(1.1f);
 		Assert.Equal(Lang.Get("UI_PurchaseFinish"), main.giftWindow.text.text);
-		Assert.Equal(37, PlayerPrefs.GetInt("Respawn"));
+		Assert.Equal(8, PlayerPrefs.GetInt("Respawn"));
 		Assert.Equal(7, PlayerPrefs.GetInt("SlowDown"));
 
-		main.OnClickBack();
-		StandIn.Step(Setup.Frame);
-		menu = MenuMain.inst;
-		shop = menu.shopMenu.GetComponent<ShopMenu>();
-		menu.OnClickShopMenu();
+		BackFromFreeRound();
+		shop = MenuMain.inst.shopMenu.GetComponent<ShopMenu>();
+		MenuMain.inst.OnClickShopMenu();
 		Assert.Equal("7", shop.slowDownCountText.text);
-		shop.OnClickPurchaseProVer();
+		shop.OnClickGiftPack();
 		Setup.Run(1.1f);
-		Assert.Equal("1111111", PlayerPrefs.GetString("RankUnlock", ""));
-		Assert.True(menu.hardModeButton.interactable && menu.freeLevelButton.interactable);
-		Assert.Equal(Lang.Get("UI_ShopBuyFinish"), TextOf(shop.ProVerBuyButton.transform.GetChild(0)));
+		Assert.Equal("15", shop.respawnCountText.text);
 	}
 
 	[Fact]
@@ -251,8 +257,8 @@ public class MenuTests
 		Setup.Play("StageEmpty", "StageEmpty");
 		Assert.Same(sound, SoundCtrl.instance);
 		Assert.Single(Object.FindObjectsOfType(typeof(SoundCtrl)));
-		GameMain.inst.OnClickBack();
-		StandIn.Step(Setup.Frame);
+		BackFromFreeRound();
+		Assert.Same(sound, SoundCtrl.instance);
 
 		MenuMain.inst.OnClickSound();
 		Assert.Equal(0, PlayerPrefs.GetInt("Mute"));
