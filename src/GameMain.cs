@@ -257,6 +257,8 @@ public class GameMain : MonoBehaviour {
 		lose[0] = lose[1] = false;
 		leftTimer.OnRespawn();
 		rightTimer.OnRespawn();
+		leftStage.StartGame();
+		rightStage.StartGame();
 		roundOver = false;
 		SoundCtrl.instance.PlayRespawn();
 	}

@@ -26,6 +26,7 @@ public static class Scenes
 		RegisterFindDiff();
 		RegisterActMan();
 		RegisterPingPong();
+		RegisterBalls();
 		StandIn.RegisterScene("Menu", BuildMenu);
 		StandIn.RegisterScene("Game", BuildGame);
 		StandIn.RegisterScene("FreeLevel", BuildFreeLevel);
@@ -216,6 +217,68 @@ public static class Scenes
 			var s = go.AddComponent<StagePingPong>();
 			s.batType = s.uncleBatType = bat;
 			s.ballType = ball;
+		});
+	}
+
+	static void RegisterBalls() {
+		GameObject bat = Prefab("Prefab/DodgeBallBat", go => {
+			var q = go.AddComponent<Quad>();
+			q.width = q.height = 30;
+			go.AddComponent<BoxCollider2D>().size = new Vector2(30, 30);
+			go.AddComponent<DodgeBallBat>();
+		});
+		Func<string, float, GameObject> ball = (name, radius) => Prefab("Prefab/" + name, go => {
+			go.AddComponent<Rigidbody2D>().gravityScale = 0;
+			go.AddComponent<CircleCollider2D>().radius = radius;
+			go.AddComponent<DodgeBall>();
+		});
+		Prefab("Stage/StageDodgeBall", go => {
+			var s = go.AddComponent<StageDodgeBall>();
+			s.batType = bat;
+			s.ballType = ball("DodgeBall", 8);
+			s.ballTinyType = ball("DodgeBallTiny", 5);
+			s.ballBigType = ball("DodgeBallBig", 14);
+		});
+
+		GameObject[] birds = new GameObject[3];
+		for (int i = 0; i < birds.Length; i++) {
+			int hp = i + 1;
+			birds[i] = Prefab("Prefab/Bird" + hp, go => {
+				go.AddComponent<SpriteRenderer>();
+				go.AddComponent<CircleCollider2D>().radius = 12;
+				go.AddComponent<Bird>().hp = hp;
+			});
+		}
+		GameObject bullet = Prefab("Prefab/BirdShooterBullet", go => {
+			go.AddComponent<SpriteRenderer>();
+			go.AddComponent<Rigidbody2D>().gravityScale = 0;
+			go.AddComponent<CircleCollider2D>().radius = 4;
+			go.AddComponent<BirdShooterBullet>();
+		});
+		Prefab("Stage/StageBirdShooter", go => {
+			var s = go.AddComponent<StageBirdShooter>();
+			s.birdType = birds;
+			s.bulletType = bullet;
+			s.bulletsNode = new GameObject("Bullets").transform;
+			s.bulletsNode.parent = go.transform;
+			s.tower = Add<SpriteRenderer>("Tower", go.transform).gameObject;
+			s.tower.transform.localPosition = new Vector3(0, -170, 0);
+			s.shooter = Add<SpriteRenderer>("Shooter", s.tower.transform).gameObject;
+			var muzzle = new GameObject("Muzzle").transform;
+			muzzle.parent = s.shooter.transform;
+			muzzle.localPosition = new Vector3(0, 25, 0);
+		});
+
+		GameObject hand = Prefab("Prefab/FingerGuess", go => {
+			go.AddComponent<SpriteRenderer>();
+			go.AddComponent<FingerGuess>().fingerSprites = new Sprite[] { Resources.Load<Sprite>("Finger/0"), Resources.Load<Sprite>("Finger/1"), Resources.Load<Sprite>("Finger/2") };
+		});
+		Prefab("Stage/StageFingerGuess", go => {
+			var s = go.AddComponent<StageFingerGuess>();
+			s.count = 3;
+			s.fingerGuessType = hand;
+			s.timerText = Add<TextMesh>("Timer", go.transform);
+			s.timerText.transform.localPosition = new Vector3(0, 190, 0);
 		});
 	}
 

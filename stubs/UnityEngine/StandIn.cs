@@ -212,8 +212,7 @@ namespace UnityEngine
 
 		internal static void DestroyLater(Object o) {
 			if (ReferenceEquals(o, null) || o.destroyed) return;
-			if (inFrame) { if (!destroyQueue.Contains(o)) destroyQueue.Add(o); }
-			else DestroyNow(o);
+			if (!destroyQueue.Contains(o)) destroyQueue.Add(o);
 		}
 
 		internal static void DestroyNow(Object o) {

@@ -1,0 +1,139 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// DodgeBall, BirdShooter and FingerGuess played on the left through GameMain; collisions are
+/// sent as the engine would.
+/// </summary>
+public class BallStageTests
+{
+	static T[] All<T>() where T : Component {
+		return Object.FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
+	}
+
+	static void Hit(Component a, Component b) {
+		a.SendMessage("OnCollisionEnter2D", new Collision2D { gameObject = b.gameObject });
+		b.SendMessage("OnCollisionEnter2D", new Collision2D { gameObject = a.gameObject });
+	}
+
+	static void Drag(Vector2 from, Vector2 by) {
+		StandIn.Touch(from, TouchPhase.Began);
+		StandIn.Step(Setup.Frame);
+		StandIn.Touch(from + by, TouchPhase.Moved);
+		StandIn.Step(Setup.Frame);
+		StandIn.Touch(from + by, TouchPhase.Ended);
+		StandIn.Step(Setup.Frame);
+	}
+
+	static GameMain Lose() {
+		var main = GameMain.inst;
+		Assert.Equal(main.loseColor, main.leftCamera.backgroundColor);
+		Setup.Run(1.3f);
+		Assert.True(main.loseWindow.activeSelf);
+		main.OnClickRespawn();
+		Assert.False(main.loseWindow.activeSelf);
+		return main;
+	}
+
+	[Fact]
+	public void DodgeBallBatIsDraggedBallsBounceAndATouchLoses() {
+		Setup.Menu();
+		PlayerPrefs.SetInt("Respawn", 1);
+		Setup.Play("StageDodgeBall", "StageEmpty");
+		var bat = All<DodgeBallBat>()[0];
+		Drag(Setup.ScreenOf(bat), new Vector2(40, 30));
+		Assert.True(bat.transform.position.x > 0 && bat.transform.position.y > 0);
+
+		Setup.Run(12);
+		var balls = All<DodgeBall>();
+		Assert.Equal(8, balls.Length);
+		Assert.All(balls, b => Assert.True(Mathf.Abs(b.transform.position.x) < 180 && Mathf.Abs(b.transform.position.y) < 200));
+		Vector3 p = balls[0].transform.position;
+		Setup.Run(0.1f);
+		Assert.NotEqual(p, balls[0].transform.position);
+
+		Hit(balls[0], bat);
+		var main = Lose();
+		StandIn.Step(Setup.Frame);
+		Assert.DoesNotContain(balls, b => b);
+		Assert.Equal(Vector3.zero, bat.transform.position);
+		Setup.Run(1.5f);
+		Hit(All<DodgeBall>()[0], bat);
+		Assert.Equal(main.loseColor, main.leftCamera.backgroundColor);
+	}
+
+	[Fact]
+	public void BirdShooterTurretIsAimedBirdsAreShotAndOneGettingThroughLoses() {
+		Setup.Menu();
+		PlayerPrefs.SetInt("Respawn", 1);
+		Setup.Play("StageBirdShooter", "StageEmpty");
+		var stage = All<StageBirdShooter>()[0];
+		Drag(new Vector2(400, 500), new Vector2(-100, 0));
+		Assert.True(stage.shooter.transform.up.x < -0.1f);
+
+		Setup.Run(6);
+		var bullet = stage.bulletsNode.GetChild(stage.bulletsNode.childCount - 1);
+		Vector3 p = bullet.position;
+		StandIn.Step(Setup.Frame);
+		Assert.True(bullet.position.x < p.x && bullet.position.y > p.y);
+		var birds = All<Bird>();
+		Assert.All(birds, b => Assert.Equal("Bird", b.name));
+		p = birds[0].transform.position;
+		StandIn.Step(Setup.Frame);
+		Assert.True(birds[0].transform.position.x < p.x);
+
+		Hit(birds[0], bullet);
+		StandIn.Step(Setup.Frame);
+		Assert.False(birds[0]);
+		Assert.False(bullet);
+
+		birds[1].transform.position = new Vector3(stage.left + 0.1f, 0, 0);
+		StandIn.Step(Setup.Frame);
+		birds = All<Bird>();
+		Lose();
+		StandIn.Step(Setup.Frame);
+		Assert.DoesNotContain(birds, b => b);
+		Setup.Run(5);
+		Assert.NotEmpty(All<Bird>());
+		Assert.NotEqual(0, stage.bulletsNode.childCount);
+	}
+
+	static int Shape(FingerGuess f) {
+		return int.Parse(f.GetComponent<SpriteRenderer>().sprite.name.Substring("Finger/".Length));
+	}
+
+	/// Taps the button whose picture shows the hand that beats this one.
+	static void Beat(FingerGuess opp, int add = 2) {
+		string icon = "Button/" + (11 + (Shape(opp) + add) % 3);
+		Setup.Tap(All<InputCtrlButton>().First(b => b.transform.Find("image").GetComponent<Image>().sprite.name == icon).transform.position);
+	}
+
+	[Fact]
+	public void FingerGuessHandsAreBeatenInTurnAndAWrongHandLoses() {
+		Setup.Menu();
+		PlayerPrefs.SetInt("Respawn", 1);
+		Setup.Play("StageFingerGuess", "StageEmpty");
+		var stage = All<StageFingerGuess>()[0];
+		Setup.Run(1);
+		var opp = All<FingerGuess>().Where(f => f.transform.position.y > 0).OrderBy(f => f.transform.position.x).ToArray();
+		for (int i = 0; i < 3; i++) {
+			Assert.Equal(i + 1, All<FingerGuess>().Count(f => f.transform.position.y < 0));
+			Beat(opp[i]);
+		}
+		float left = float.Parse(stage.timerText.text);
+		Setup.Run(1);
+		Assert.Equal(1, All<FingerGuess>().Count(f => f.transform.position.y < 0));
+		Assert.True(float.Parse(stage.timerText.text) > left);
+
+		opp = All<FingerGuess>().Where(f => f.transform.position.y > 0).OrderBy(f => f.transform.position.x).ToArray();
+		Beat(opp[0], 0);
+		Lose();
+		Setup.Run(1);
+		opp = All<FingerGuess>().Where(f => f.transform.position.y > 0).OrderBy(f => f.transform.position.x).ToArray();
+		Beat(opp[0]);
+		Assert.Equal(2, All<FingerGuess>().Count(f => f.transform.position.y < 0));
+		Assert.NotEqual(GameMain.inst.loseColor, GameMain.inst.leftCamera.backgroundColor);
+	}
+}
