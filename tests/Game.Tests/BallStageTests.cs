@@ -100,6 +100,11 @@ public class BallStageTests
 		Assert.NotEqual(0, stage.bulletsNode.childCount);
 	}
 
+	/// The opponent's hands (top row, left to right) or the player's shown ones.
+	static FingerGuess[] Hands(bool opp) {
+		return All<FingerGuess>().Where(f => f.transform.position.y > 0 == opp).OrderBy(f => f.transform.position.x).ToArray();
+	}
+
 	static int Shape(FingerGuess f) {
 		return int.Parse(f.GetComponent<SpriteRenderer>().sprite.name.Substring("Finger/".Length));
 	}
@@ -117,23 +122,20 @@ public class BallStageTests
 		Setup.Play("StageFingerGuess", "StageEmpty");
 		var stage = All<StageFingerGuess>()[0];
 		Setup.Run(1);
-		var opp = All<FingerGuess>().Where(f => f.transform.position.y > 0).OrderBy(f => f.transform.position.x).ToArray();
 		for (int i = 0; i < 3; i++) {
-			Assert.Equal(i + 1, All<FingerGuess>().Count(f => f.transform.position.y < 0));
-			Beat(opp[i]);
+			Assert.Equal(i + 1, Hands(false).Length);
+			Beat(Hands(true)[i]);
 		}
 		float left = float.Parse(stage.timerText.text);
 		Setup.Run(1);
-		Assert.Equal(1, All<FingerGuess>().Count(f => f.transform.position.y < 0));
+		Assert.Single(Hands(false));
 		Assert.True(float.Parse(stage.timerText.text) > left);
 
-		opp = All<FingerGuess>().Where(f => f.transform.position.y > 0).OrderBy(f => f.transform.position.x).ToArray();
-		Beat(opp[0], 0);
+		Beat(Hands(true)[0], 0);
 		Lose();
 		Setup.Run(1);
-		opp = All<FingerGuess>().Where(f => f.transform.position.y > 0).OrderBy(f => f.transform.position.x).ToArray();
-		Beat(opp[0]);
-		Assert.Equal(2, All<FingerGuess>().Count(f => f.transform.position.y < 0));
+		Beat(Hands(true)[0]);
+		Assert.Equal(2, Hands(false).Length);
 		Assert.NotEqual(GameMain.inst.loseColor, GameMain.inst.leftCamera.backgroundColor);
 	}
 }
