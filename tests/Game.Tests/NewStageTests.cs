@@ -24,6 +24,7 @@ public class NewStageTests
 		Setup.Run(1.3f);
 		Assert.True(main.loseWindow.activeSelf);
 		main.OnClickRespawn();
+		StandIn.Step(Setup.Frame);
 	}
 
 	static void Hit(GameObject go, GameObject other) {
