@@ -416,10 +416,8 @@ public class StageFindColor : MonoBehaviour, IStage
 	{
 		isOver = false;
 		gameTimer.Resume();
-		// Respawn refills the time and deals a fresh board, as the lost one shows its answer and
-		// its mistakes.
+		// Respawn keeps the current board and its mistake count, and only refills the time.
 		curTimer = questionTime;
 		CancelInvoke();
-		_Next();
 	}
 }

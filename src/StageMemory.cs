@@ -509,9 +509,7 @@ public class StageMemory : MonoBehaviour, IStage{
 	public void Respawn(){
 		isOver = false;
 		gameTimer.Resume();
-		// Cancels any pending _Next call and deals a fresh board, as the lost one shows its
-		// answers and its mistakes.
+		// Cancels any pending _Next call.
 		CancelInvoke();
-		_Next();
 	}
 }
