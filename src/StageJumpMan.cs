@@ -678,9 +678,6 @@ public class StageJumpMan : MonoBehaviour, IStage, ISetLose
     CancelInvoke();
     gameTimer.Resume();
 
-    genDis = toRightOrLeft ? left - 100 : right + 100;
-    _CreateTrap(genDis);
-
     for (int i = 0; i < transform.childCount; i++)
     {
       if (transform.GetChild(i).name == "T" || transform.GetChild(i).name == "W")
@@ -688,6 +685,9 @@ public class StageJumpMan : MonoBehaviour, IStage, ISetLose
         Destroy(transform.GetChild(i).gameObject);
       }
     }
+
+    genDis = toRightOrLeft ? left - 100 : right + 100;
+    _CreateTrap(genDis);
   }
 
 }
