@@ -210,10 +210,11 @@ namespace UnityEngine
 			else if (mb.awoken) Call(mb, "OnDisable");
 		}
 
+		/// As in the engine, never at once: a call the host makes between frames (a button's
+		/// handler) takes effect at the end of the next frame.
 		internal static void DestroyLater(Object o) {
 			if (ReferenceEquals(o, null) || o.destroyed) return;
-			if (inFrame) { if (!destroyQueue.Contains(o)) destroyQueue.Add(o); }
-			else DestroyNow(o);
+			if (!destroyQueue.Contains(o)) destroyQueue.Add(o);
 		}
 
 		internal static void DestroyNow(Object o) {
