@@ -3,8 +3,9 @@ using UnityEngine;
 
 /// <summary>
 /// One floor of StageGoDown, tagged Floor. It rises by transform while the stage runs and removes
-/// itself once it passes the top. GoDownMan reads its type for the conveyor push and the jump; a
-/// crash floor breaks soon after the runner lands on it.
+/// itself once it passes the top. GoDownMan reads its type for the conveyor push and the jump. A
+/// crash floor breaks 0.3 s after the runner lands on it: it loses its collider and sprite but
+/// keeps rising, because the stage spawns rows from, and respawns the runner on, its newest floor.
 /// </summary>
 public class GoDownFloor : MonoBehaviour
 {
@@ -69,6 +70,7 @@ public class GoDownFloor : MonoBehaviour
 	private void _Crash()
 	{
 		SoundCtrl.instance.PlayCrash();
-		UnityEngine.Object.Destroy(base.gameObject);
+		base.GetComponent<BoxCollider2D>().enabled = false;
+		base.GetComponent<SpriteRenderer>().enabled = false;
 	}
 }
