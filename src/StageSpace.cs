@@ -446,6 +446,7 @@ public class StageSpace : MonoBehaviour, IStage {
 		CancelInvoke ();
 		gameTimer.Resume ();
 		_CreatePlayer ();
+		playerShip.GetComponent<PlayerShip> ().GameStart ();
 		// Comes after _CreatePlayer because CreateItem returns early without a ship. The new ship
 		// always gets a power-up.
 		CreateItem (new Vector2(0, top + 20), true);
