@@ -26,6 +26,11 @@ public static class Scenes
 		RegisterFindDiff();
 		RegisterActMan();
 		RegisterPingPong();
+		RegisterGravityMan();
+		RegisterJumpMan();
+		RegisterSpace();
+		RegisterDodgeMan();
+		RegisterGoDown();
 		StandIn.RegisterScene("Menu", BuildMenu);
 		StandIn.RegisterScene("Game", BuildGame);
 		StandIn.RegisterScene("FreeLevel", BuildFreeLevel);
@@ -216,6 +221,203 @@ public static class Scenes
 			var s = go.AddComponent<StagePingPong>();
 			s.batType = s.uncleBatType = bat;
 			s.ballType = ball;
+		});
+	}
+
+	/// Two blank frames of an animation the repo has no art for.
+	static Sprite[] RunnerFrames(string name) {
+		return new[] { Resources.Load<Sprite>("Anim/" + name + "0"), Resources.Load<Sprite>("Anim/" + name + "1") };
+	}
+
+	/// A sprite with a tag and a box collider (its pivot at the bottom when feet is set); a body
+	/// when gravity is given.
+	static void RunnerPiece(GameObject go, string tag, float w, float h, bool feet = false, float gravity = -1) {
+		go.tag = tag;
+		go.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Sprite/" + go.name);
+		var box = go.AddComponent<BoxCollider2D>();
+		box.size = new Vector2(w, h);
+		if (feet) box.offset = new Vector2(0, h / 2);
+		if (gravity >= 0) go.AddComponent<Rigidbody2D>().gravityScale = gravity;
+	}
+
+	static GameObject RunnerBlood() {
+		return Resources.Load<GameObject>("Prefab/Blood") ?? Prefab("Prefab/Blood", go => go.AddComponent<ParticleSystem>());
+	}
+
+	static void RegisterGravityMan() {
+		GameObject man = Prefab("Prefab/GravityMan", go => {
+			RunnerPiece(go, "Untagged", 12, 20, true, 40);
+			var m = go.AddComponent<GravityMan>();
+			m.runAnim = RunnerFrames("GravityRun");
+			m.jumpAnim = RunnerFrames("GravityJump");
+			m.dieAnim = RunnerFrames("GravityDie");
+			m.runAnimDuration = m.jumpAnimDuration = m.dieAnimDuration = 0.4f;
+			m.bloodEffect = RunnerBlood();
+		});
+		// The floor-side block carries a spike that thrusts out and back; the other side is open.
+		GameObject down = Prefab("Prefab/GravityBlockDown", go => {
+			go.AddComponent<GravityBlock>().length = 100;
+			var spike = new GameObject("Spike");
+			spike.transform.parent = go.transform;
+			spike.transform.localPosition = new Vector3(50, -25, 0);
+			RunnerPiece(spike, "Trap", 10, 30, true);
+			spike.AddComponent<GravityTrap>().dis = 25;
+		});
+		GameObject up = Prefab("Prefab/GravityBlockUp", go => go.AddComponent<GravityBlock>().length = 100);
+		GameObject shuriken = Prefab("Prefab/Shuriken", go => {
+			RunnerPiece(go, "Trap", 12, 12);
+			go.AddComponent<GravityWeapon>();
+		});
+		Prefab("Stage/StageGravityMan", go => {
+			var s = go.AddComponent<StageGravityMan>();
+			s.manType = man;
+			s.blocksSetDown = new[] { down };
+			s.blocksSetUp = new[] { up };
+			s.weaponType = new[] { shuriken };
+		});
+	}
+
+	static void RegisterJumpMan() {
+		GameObject man = Prefab("Prefab/JumpMan", go => {
+			go.AddComponent<Rigidbody2D>().gravityScale = 40;
+			var m = go.AddComponent<JumpMan>();
+			m.boxCollider = go.AddComponent<BoxCollider2D>();
+			m.boxCollider.size = new Vector2(14, 24);
+			m.boxCollider.offset = new Vector2(0, 12);
+			m.manSpriteRenderer = Add<SpriteRenderer>("Sprite", go.transform);
+			m.runAnim = RunnerFrames("JumpRun");
+			m.jumpAnim = RunnerFrames("JumpJump");
+			m.jump2Anim = RunnerFrames("JumpJump2");
+			m.jump3Anim = RunnerFrames("JumpJump3");
+			m.dieAnim = RunnerFrames("JumpDie");
+			m.runAnimDuration = m.jumpAnimDuration = m.jump2AnimDuration = m.jump3AnimDuration = m.dieAnimDuration = 0.4f;
+			m.bloodEffect = RunnerBlood();
+		});
+		Func<JumpManTrap.Type, GameObject> trap = type => Prefab("Prefab/JumpTrap" + type, go => {
+			RunnerPiece(go, "Trap", 12, 20, true);
+			go.AddComponent<JumpManTrap>().type = type;
+		});
+		GameObject still = trap(JumpManTrap.Type.Static), random = trap(JumpManTrap.Type.StaticRandom), move = trap(JumpManTrap.Type.Move);
+		GameObject knife = Prefab("Prefab/Knife", go => {
+			RunnerPiece(go, "Trap", 16, 4);
+			go.AddComponent<JumpWeapon>();
+		});
+		Prefab("Stage/StageJumpMan", go => {
+			var s = go.AddComponent<StageJumpMan>();
+			s.manType = man;
+			s.trapStar0Type = new[] { still };
+			s.trapStar1Type = new[] { still, random };
+			s.trapStar2Type = new[] { random, move };
+			s.weaponType = new[] { knife };
+		});
+	}
+
+	static void RegisterSpace() {
+		Func<string, float, GameObject> bullet = (name, speed) => Prefab("Prefab/" + name, go => {
+			RunnerPiece(go, "Untagged", 2, 6, false, 0);
+			go.AddComponent<Bullet>().speed = speed;
+		});
+		GameObject shot = bullet("Bullet", 400), enemyShot = bullet("EnemyBullet", 150);
+		GameObject ship = Prefab("Prefab/PlayerShip", go => {
+			RunnerPiece(go, "Untagged", 16, 16);
+			var p = go.AddComponent<PlayerShip>();
+			p.bulletType = p.bullet1Type = p.bullet2Type = p.bullet3Type = shot;
+		});
+		// Fire points are children named "F", aimed down along their up axis.
+		Func<string, int, int, bool, GameObject> enemy = (name, hp, guns, big) => Prefab("Prefab/" + name, go => {
+			RunnerPiece(go, "Untagged", big ? 32 : 16, 16);
+			var e = go.AddComponent<EnemyShip>();
+			e.hp = hp;
+			e.isBig = big;
+			e.fireCount = big ? 3 : 1;
+			if (guns > 0) e.bulletType = enemyShot;
+			for (int i = 0; i < guns; i++) {
+				var f = new GameObject("F");
+				f.transform.parent = go.transform;
+				f.transform.localPosition = new Vector3(guns == 1 ? 0 : i * 16 - 8, -8, 0);
+				f.transform.localEulerAngles = new Vector3(0, 0, 180);
+			}
+		});
+		GameObject e0 = enemy("Enemy0", 1, 0, false), e1 = enemy("Enemy1", 2, 1, false), e2 = enemy("Enemy2", 3, 1, false), boss = enemy("EnemyBoss", 12, 2, true);
+		GameObject rock = Prefab("Prefab/Stone", go => {
+			go.AddComponent<SpriteRenderer>();
+			go.AddComponent<CircleCollider2D>().radius = 8;
+			go.AddComponent<Stone>();
+		});
+		GameObject block = Prefab("Prefab/StoneBlock", go => {
+			var q = go.AddComponent<Quad>();
+			q.width = q.height = 16;
+			go.AddComponent<BoxCollider2D>().size = new Vector2(16, 16);
+			go.AddComponent<Wall>();
+			go.AddComponent<Stone>();
+		});
+		Func<int, GameObject> item = type => Prefab("Prefab/SpaceItem" + type, go => {
+			RunnerPiece(go, "Untagged", 12, 12, false, 0);
+			go.AddComponent<SpaceItem>().type = type;
+		});
+		Prefab("Stage/StageSpace", go => {
+			var s = go.AddComponent<StageSpace>();
+			s.playerType = ship;
+			s.stoneType = new[] { rock, block };
+			s.enemy0Type = new[] { e0 };
+			s.enemy1Type = new[] { e0, e1 };
+			s.enemy2Type = new[] { e1, e2 };
+			s.enemyBossType = new[] { boss };
+			s.itemType = new[] { item(1), item(2), item(3) };
+			s.explodeEffect = Prefab("Prefab/Explode", e => e.AddComponent<ParticleSystem>());
+			s.hitEffect = Prefab("Prefab/Hit", e => e.AddComponent<ParticleSystem>());
+		});
+	}
+
+	static void RegisterDodgeMan() {
+		GameObject man = Prefab("Prefab/DodgeMan", go => {
+			RunnerPiece(go, "Untagged", 12, 20, true, 1);
+			var m = go.AddComponent<DodgeMan>();
+			m.runAnim = RunnerFrames("DodgeRun");
+			m.standAnim = RunnerFrames("DodgeStand");
+			m.dieAnim = RunnerFrames("DodgeDie");
+			m.runAnimDuration = m.standAnimDuration = m.dieAnimDuration = 0.4f;
+			m.bloodEffect = RunnerBlood();
+		});
+		GameObject trap = Prefab("Prefab/DodgeTrap", go => {
+			RunnerPiece(go, "Trap", 14, 14, false, 0);
+			go.AddComponent<DodgeTrap>();
+		});
+		Prefab("Stage/StageDodgeMan", go => {
+			var s = go.AddComponent<StageDodgeMan>();
+			s.manType = man;
+			s.trapType = trap;
+		});
+	}
+
+	static void RegisterGoDown() {
+		GameObject man = Prefab("Prefab/GoDownMan", go => {
+			RunnerPiece(go, "Untagged", 12, 20, true, 40);
+			var m = go.AddComponent<GoDownMan>();
+			m.runAnim = RunnerFrames("GoDownRun");
+			m.standAnim = RunnerFrames("GoDownStand");
+			m.jumpAnim = RunnerFrames("GoDownJump");
+			m.dieAnim = RunnerFrames("GoDownDie");
+			m.runAnimDuration = m.standAnimDuration = m.jumpAnimDuration = m.dieAnimDuration = 0.4f;
+			m.bloodEffect = RunnerBlood();
+		});
+		Func<string, GoDownFloor.Type, float, GameObject> floor = (name, type, width) => Prefab("Prefab/" + name, go => {
+			RunnerPiece(go, "Floor", width, 6);
+			go.AddComponent<GoDownFloor>().type = type;
+		});
+		Prefab("Stage/StageGoDown", go => {
+			var s = go.AddComponent<StageGoDown>();
+			s.hasSpecialFloor = true;
+			s.manType = man;
+			s.floorType = floor("Floor", GoDownFloor.Type.Normal, 70);
+			s.moveLeftType = floor("FloorMoveLeft", GoDownFloor.Type.MoveLeft, 70);
+			s.moveRightType = floor("FloorMoveRight", GoDownFloor.Type.MoveRight, 70);
+			s.moveLeftTypeFast = floor("FloorMoveLeftFast", GoDownFloor.Type.MoveLeftFast, 70);
+			s.moveRightTypeFast = floor("FloorMoveRightFast", GoDownFloor.Type.MoveRightFast, 70);
+			s.JumpUpType = floor("FloorJumpUp", GoDownFloor.Type.JumpUp, 70);
+			s.crashType = floor("FloorCrash", GoDownFloor.Type.Crash, 70);
+			s.scaleType = floor("FloorScale", GoDownFloor.Type.Normal, 40);
+			s.phyMat = new PhysicsMaterial2D { friction = 0 };
 		});
 	}
 

@@ -1,0 +1,189 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The runner stages played on the left through GameMain. Contacts are sent as the engine's
+/// physics would report them.
+/// </summary>
+public class RunnerStageTests
+{
+	static T[] All<T>() { return Object.FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
+
+	static T One<T>() { return All<T>()[0]; }
+
+	/// The stage on the left beside an idle half, with one revive in stock.
+	static T Play<T>(string stage) {
+		Setup.Menu();
+		PlayerPrefs.SetInt("Respawn", 1);
+		Setup.Play(stage, "StageEmpty");
+		return One<T>();
+	}
+
+	static void Hold(int button, float seconds) {
+		Vector2 p = GameMain.inst.inputCtrl.GetButton(Config.Left, button).transform.position;
+		StandIn.Touch(p, TouchPhase.Began);
+		Setup.Run(seconds);
+		StandIn.Touch(p, TouchPhase.Ended);
+		StandIn.Step(Setup.Frame);
+	}
+
+	static void Tap() { Setup.Tap(new Vector2(480, 540)); }
+
+	/// The contact ends the side's play and the round offers the revive; the revive resumes it.
+	static void HitThenRevive(Component actor, GameObject other, IStage stage) {
+		actor.SendMessage("OnCollisionEnter2D", new Collision2D { gameObject = other });
+		Setup.Run(1.5f);
+		Assert.True(stage.IsOver());
+		Assert.True(GameMain.inst.loseWindow.activeSelf);
+		GameMain.inst.OnClickRespawn();
+		StandIn.Step(Setup.Frame);
+		Assert.False(stage.IsOver());
+		Assert.False(GameMain.inst.loseWindow.activeSelf);
+	}
+
+	[Fact]
+	public void GravityManFlipsPastScrollingBlocks() {
+		var man = Play<GravityMan>("StageGravityMan");
+		var stage = One<StageGravityMan>();
+		var body = man.GetComponent<Rigidbody2D>();
+		Tap();
+		Assert.True(body.gravityScale < 0 && body.velocity.y > 0);
+		Assert.Equal(-1, man.transform.localScale.y);
+
+		var block = One<GravityBlock>();
+		float speed = block.speed, x = block.transform.position.x;
+		stage.GetTimer().onUpgrade(2);
+		Assert.Equal(speed + 8, block.speed);
+		Setup.Run(0.5f);
+		Assert.True(block.transform.position.x < x);
+
+		stage.GetTimer().onStarAdd(1);
+		Setup.Run(4.1f);
+		Assert.NotEmpty(All<GravityWeapon>());
+
+		HitThenRevive(man, block.transform.Find("Spike").gameObject, stage);
+		Assert.False(man.die);
+		Assert.True(body.gravityScale > 0 && man.GetComponent<Renderer>().enabled);
+		Assert.Empty(All<GravityWeapon>());
+		Assert.All(All<GravityBlock>(), b => Assert.True(b.transform.position.x > stage.right - 5));
+	}
+
+	[Fact]
+	public void JumpManJumpsSlamsAndMeetsKnivesAtTheSecondStar() {
+		var man = Play<JumpMan>("StageJumpMan");
+		var stage = One<StageJumpMan>();
+		Transform holder = stage.transform.Find("T");
+		float x = holder.position.x;
+		Setup.Run(1);
+		float step = x - holder.position.x;
+		stage.GetTimer().onUpgrade(2);
+		x = holder.position.x;
+		Setup.Run(1);
+		Assert.InRange(x - holder.position.x - step, 8, 10);
+
+		Tap();
+		float y = man.transform.position.y;
+		Setup.Run(0.1f);
+		Assert.True(man.transform.position.y > y);
+		Tap();
+		Tap();
+		Assert.True(man.GetComponent<Rigidbody2D>().velocity.y <= -140);
+
+		stage.GetTimer().onStarAdd(2);
+		Setup.Run(8.1f);
+		var knife = One<JumpWeapon>();
+
+		HitThenRevive(man, knife.gameObject, stage);
+		Assert.False(man.die);
+		Assert.Empty(All<JumpWeapon>());
+		Assert.Single(stage.transform.Cast<Transform>(), t => t.name == "T");
+	}
+
+	[Fact]
+	public void SpaceShipMovesFiresAndTakesItems() {
+		var ship = Play<PlayerShip>("StageSpace");
+		var stage = One<StageSpace>();
+		float x = ship.transform.position.x;
+		Hold(1, 0.5f);
+		Assert.InRange(ship.transform.position.x - x, 70, 90);
+		Setup.Run(2.5f);
+		Assert.Contains(All<Bullet>(), b => b.isPlayer && b.GetComponent<Rigidbody2D>().velocity.y > 0);
+
+		stage.useButton = false;
+		GameMain.inst.RebuildCtrl(Config.Left);
+		Camera cam = GameMain.inst.leftCamera;
+		x = ship.transform.position.x + cam.ScreenToWorldPoint(new Vector2(400, 500)).x - cam.ScreenToWorldPoint(new Vector2(600, 500)).x;
+		StandIn.Touch(new Vector2(600, 500), TouchPhase.Began);
+		StandIn.Step(Setup.Frame);
+		StandIn.Touch(new Vector2(400, 500), TouchPhase.Moved);
+		StandIn.Step(Setup.Frame);
+		Assert.Equal(x, ship.transform.position.x, 3);
+
+		stage.GetTimer().onUpgrade(10);
+		stage.GetTimer().onStarAdd(2);
+		for (float t = 0; !All<EnemyShip>().Any(e => e.hp > 1); t += 0.25f) {
+			Assert.True(t < 10, "no enemy of the star sets");
+			Setup.Run(0.25f);
+		}
+		Assert.All(All<EnemyShip>(), e => Assert.Equal(35.5f, e.speed));
+
+		HitThenRevive(ship, One<EnemyShip>().gameObject, stage);
+		ship = One<PlayerShip>();
+		Setup.Run(0.3f);
+		var item = One<SpaceItem>();
+		ship.SendMessage("OnCollisionEnter2D", new Collision2D { gameObject = item.gameObject });
+		Assert.Equal(item.type, ship.curType);
+		Setup.Run(3);
+		Assert.Contains(All<Bullet>(), b => b.isPlayer);
+	}
+
+	[Fact]
+	public void DodgeManRunsUnderFallingTrapRows() {
+		var man = Play<DodgeMan>("StageDodgeMan");
+		var stage = One<StageDodgeMan>();
+		float x = man.transform.position.x;
+		Hold(1, 0.5f);
+		Assert.InRange(man.transform.position.x - x, 50, 70);
+		Hold(0, 1);
+		Assert.True(man.transform.position.x < x && man.GetComponent<SpriteRenderer>().flipX);
+
+		Setup.Run(6);
+		float g = One<DodgeTrap>().GetComponent<Rigidbody2D>().gravityScale;
+		stage.GetTimer().onUpgrade(4);
+		Assert.All(All<DodgeTrap>(), t => Assert.Equal(g + 1, t.GetComponent<Rigidbody2D>().gravityScale));
+
+		HitThenRevive(man, One<DodgeTrap>().gameObject, stage);
+		Assert.False(man.die);
+		Assert.Equal(15, All<DodgeTrap>().Length);
+		Assert.All(All<DodgeTrap>(), t => Assert.Equal(stage.top, t.transform.position.y));
+	}
+
+	[Fact]
+	public void GoDownManRidesRisingFloorsUntilTheSpikes() {
+		var man = Play<GoDownMan>("StageGoDown");
+		var stage = One<StageGoDown>();
+		var floor = One<GoDownFloor>();
+		man.SendMessage("OnCollisionStay2D", new Collision2D { gameObject = floor.gameObject, collider = floor.GetComponent<BoxCollider2D>() });
+		float x = man.transform.position.x, y = floor.transform.position.y;
+		Hold(1, 0.5f);
+		Assert.InRange(man.transform.position.x - x, 45, 65);
+		Assert.InRange(floor.transform.position.y - y, stage.speed * 0.4f, stage.speed * 0.6f);
+
+		stage.GetTimer().onUpgrade(10);
+		Assert.Equal(stage.speed, floor.speed);
+		stage.GetTimer().onStarAdd(2);
+		GoDownFloor crash;
+		for (float t = 0; (crash = All<GoDownFloor>().FirstOrDefault(f => f.type == GoDownFloor.Type.Crash)) == null; t += 0.25f) {
+			Assert.True(t < 90, "no crash floor at the second star");
+			Setup.Run(0.25f);
+		}
+		crash.SendMessage("OnCollisionEnter2D", new Collision2D { gameObject = man.gameObject });
+		Setup.Run(0.4f);
+		Assert.False(crash.GetComponent<BoxCollider2D>().enabled);
+
+		HitThenRevive(man, stage.transform.Find("Top").gameObject, stage);
+		Assert.False(man.die);
+		Assert.Equal(20, man.GetComponent<BoxCollider2D>().size.y);
+	}
+}
