@@ -114,7 +114,7 @@ public class NewStageTests
 			Hit(ball.gameObject, other);
 			ball.velocity = new Vector2(ball.velocity.x, -ball.velocity.y);
 			ball.SendMessage("OnCollisionExit2D", new Collision2D { gameObject = other });
-			StandIn.Step(Setup.Frame);
+			StandIn.Step(Time.fixedDeltaTime);
 		};
 		bounce(bat);
 		Assert.Equal(120, ball.velocity.magnitude, 1);
@@ -138,7 +138,7 @@ public class NewStageTests
 		}
 		ball.transform.position = Vector3.zero;
 		ball.velocity = new Vector2(10, -150);
-		StandIn.Step(Setup.Frame);
+		StandIn.Step(Time.fixedDeltaTime);
 		Assert.Equal(152, ball.velocity.magnitude, 1);
 		Assert.True(Mathf.Abs(ball.velocity.x) > Mathf.Abs(ball.velocity.y));
 	}
