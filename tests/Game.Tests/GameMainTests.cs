@@ -82,4 +82,29 @@ public class GameMainTests
 		Assert.Equal(1f, Time.timeScale);
 		Assert.False(main.resultWindow.activeSelf);
 	}
+
+	[Fact]
+	public void ChallengesDrawBothStagesAndHardModeWaitsForThePurchase() {
+		Setup.Menu();
+		MenuMain.inst.OnClickChallenge();
+		Setup.Run(0.1f);
+		var challenge = new[] { "StageHitGrid", "StageFindColor", "StageDodgeBall", "StageJumpMan", "StageGravityMan", "StagePingPong" };
+		var stages = Object.FindObjectsOfType(typeof(MonoBehaviour)).OfType<IStage>().ToList();
+		Assert.Equal(2, stages.Count);
+		Assert.All(stages, s => Assert.Contains(s.GetType().Name, challenge));
+
+		GameMain.inst.OnClickBack();
+		StandIn.Step(Setup.Frame);
+		Assert.False(MenuMain.inst.hardModeButton.interactable);
+		MenuMain.inst.OnClickHardChallenge();
+		StandIn.Step(Setup.Frame);
+		Assert.True(MenuMain.inst);
+
+		ShopMenu.SetPurchaseVerPro();
+		MenuMain.inst.SetHardModeState();
+		MenuMain.inst.OnClickHardChallenge();
+		Setup.Run(0.1f);
+		var hard = new[] { "StageSpace", "StageGoDown", "StageMemory", "StageActMan" };
+		Assert.All(Object.FindObjectsOfType(typeof(MonoBehaviour)).OfType<IStage>(), s => Assert.Contains(s.GetType().Name, hard));
+	}
 }
