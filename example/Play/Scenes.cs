@@ -479,7 +479,7 @@ public static class Scenes
 			s.JumpUpType = floor("FloorJumpUp", GoDownFloor.Type.JumpUp, 70);
 			s.crashType = floor("FloorCrash", GoDownFloor.Type.Crash, 70);
 			s.scaleType = floor("FloorScale", GoDownFloor.Type.Normal, 40);
-			s.phyMat = new PhysicsMaterial2D { friction = 0 };
+			s.phyMat = new PhysicsMaterial2D();
 		});
 	}
 

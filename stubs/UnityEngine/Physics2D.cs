@@ -38,11 +38,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class PhysicsMaterial2D : Object
-	{
-		public float bounciness;
-		public float friction = 0.4f;
-	}
+	public class PhysicsMaterial2D : Object { }
 
 	public abstract class Collider2D : Behaviour
 	{

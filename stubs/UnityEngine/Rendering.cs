@@ -9,7 +9,6 @@ namespace UnityEngine
 		public Color backgroundColor;
 		public float orthographicSize = 5;
 		public Rect rect = new Rect(0, 0, 1, 1);
-		public int cullingMask = -1;
 
 		internal Rect pixelRect {
 			get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); }

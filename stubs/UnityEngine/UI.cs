@@ -107,11 +107,7 @@ namespace UnityEngine.EventSystems
 	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
 	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
 
-	public class PointerEventData
-	{
-		public int pointerId;
-		public Vector2 position;
-	}
+	public class PointerEventData { }
 
 	public class Physics2DRaycaster : Behaviour
 	{
@@ -129,7 +125,7 @@ namespace UnityEngine.EventSystems
 
 		internal void Process() {
 			foreach (Touch t in Input.touches) {
-				var data = new PointerEventData { pointerId = t.fingerId, position = t.position };
+				var data = new PointerEventData();
 				if (t.phase == TouchPhase.Began) {
 					GameObject hit = RaycastUI(t.position) ?? RaycastWorld(t.position);
 					GameObject target = Handler<IPointerDownHandler>(hit);
