@@ -9,32 +9,9 @@ using Xunit;
 /// </summary>
 public class BallStageTests
 {
-	static T[] All<T>() where T : Component {
-		return Object.FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
-	}
-
 	static void Hit(Component a, Component b) {
 		a.SendMessage("OnCollisionEnter2D", new Collision2D { gameObject = b.gameObject });
 		b.SendMessage("OnCollisionEnter2D", new Collision2D { gameObject = a.gameObject });
-	}
-
-	static void Drag(Vector2 from, Vector2 by) {
-		StandIn.Touch(from, TouchPhase.Began);
-		StandIn.Step(Setup.Frame);
-		StandIn.Touch(from + by, TouchPhase.Moved);
-		StandIn.Step(Setup.Frame);
-		StandIn.Touch(from + by, TouchPhase.Ended);
-		StandIn.Step(Setup.Frame);
-	}
-
-	static GameMain Lose() {
-		var main = GameMain.inst;
-		Assert.Equal(main.loseColor, main.leftCamera.backgroundColor);
-		Setup.Run(1.3f);
-		Assert.True(main.loseWindow.activeSelf);
-		main.OnClickRespawn();
-		Assert.False(main.loseWindow.activeSelf);
-		return main;
 	}
 
 	[Fact]
@@ -42,12 +19,12 @@ public class BallStageTests
 		Setup.Menu();
 		PlayerPrefs.SetInt("Respawn", 1);
 		Setup.Play("StageDodgeBall", "StageEmpty");
-		var bat = All<DodgeBallBat>()[0];
-		Drag(Setup.ScreenOf(bat), new Vector2(40, 30));
+		var bat = Setup.All<DodgeBallBat>()[0];
+		Setup.Drag(Setup.ScreenOf(bat), new Vector2(40, 30));
 		Assert.True(bat.transform.position.x > 0 && bat.transform.position.y > 0);
 
 		Setup.Run(12);
-		var balls = All<DodgeBall>();
+		var balls = Setup.All<DodgeBall>();
 		Assert.Equal(8, balls.Length);
 		Assert.All(balls, b => Assert.True(Mathf.Abs(b.transform.position.x) < 180 && Mathf.Abs(b.transform.position.y) < 200));
 		Vector3 p = balls[0].transform.position;
@@ -55,12 +32,12 @@ public class BallStageTests
 		Assert.NotEqual(p, balls[0].transform.position);
 
 		Hit(balls[0], bat);
-		var main = Lose();
+		var main = Setup.Revive();
 		StandIn.Step(Setup.Frame);
 		Assert.DoesNotContain(balls, b => b);
 		Assert.Equal(Vector3.zero, bat.transform.position);
 		Setup.Run(1.5f);
-		Hit(All<DodgeBall>()[0], bat);
+		Hit(Setup.All<DodgeBall>()[0], bat);
 		Assert.Equal(main.loseColor, main.leftCamera.backgroundColor);
 	}
 
@@ -69,8 +46,8 @@ public class BallStageTests
 		Setup.Menu();
 		PlayerPrefs.SetInt("Respawn", 1);
 		Setup.Play("StageBirdShooter", "StageEmpty");
-		var stage = All<StageBirdShooter>()[0];
-		Drag(new Vector2(400, 500), new Vector2(-100, 0));
+		var stage = Setup.All<StageBirdShooter>()[0];
+		Setup.Drag(new Vector2(400, 500), new Vector2(-100, 0));
 		Assert.True(stage.shooter.transform.up.x < -0.1f);
 
 		Setup.Run(6);
@@ -78,7 +55,7 @@ public class BallStageTests
 		Vector3 p = bullet.position;
 		StandIn.Step(Setup.Frame);
 		Assert.True(bullet.position.x < p.x && bullet.position.y > p.y);
-		var birds = All<Bird>();
+		var birds = Setup.All<Bird>();
 		Assert.All(birds, b => Assert.Equal("Bird", b.name));
 		p = birds[0].transform.position;
 		StandIn.Step(Setup.Frame);
@@ -91,18 +68,18 @@ public class BallStageTests
 
 		birds[1].transform.position = new Vector3(stage.left + 0.1f, 0, 0);
 		StandIn.Step(Setup.Frame);
-		birds = All<Bird>();
-		Lose();
+		birds = Setup.All<Bird>();
+		Setup.Revive();
 		StandIn.Step(Setup.Frame);
 		Assert.DoesNotContain(birds, b => b);
 		Setup.Run(5);
-		Assert.NotEmpty(All<Bird>());
+		Assert.NotEmpty(Setup.All<Bird>());
 		Assert.NotEqual(0, stage.bulletsNode.childCount);
 	}
 
 	/// The opponent's hands (top row, left to right) or the player's shown ones.
 	static FingerGuess[] Hands(bool opp) {
-		return All<FingerGuess>().Where(f => f.transform.position.y > 0 == opp).OrderBy(f => f.transform.position.x).ToArray();
+		return Setup.All<FingerGuess>().Where(f => f.transform.position.y > 0 == opp).OrderBy(f => f.transform.position.x).ToArray();
 	}
 
 	static int Shape(FingerGuess f) {
@@ -112,7 +89,7 @@ public class BallStageTests
 	/// Taps the button whose picture shows the hand that beats this one.
 	static void Beat(FingerGuess opp, int add = 2) {
 		string icon = "Button/" + (11 + (Shape(opp) + add) % 3);
-		Setup.Tap(All<InputCtrlButton>().First(b => b.transform.Find("image").GetComponent<Image>().sprite.name == icon).transform.position);
+		Setup.Tap(Setup.All<InputCtrlButton>().First(b => b.transform.Find("image").GetComponent<Image>().sprite.name == icon).transform.position);
 	}
 
 	[Fact]
@@ -120,7 +97,7 @@ public class BallStageTests
 		Setup.Menu();
 		PlayerPrefs.SetInt("Respawn", 1);
 		Setup.Play("StageFingerGuess", "StageEmpty");
-		var stage = All<StageFingerGuess>()[0];
+		var stage = Setup.All<StageFingerGuess>()[0];
 		Setup.Run(1);
 		for (int i = 0; i < 3; i++) {
 			Assert.Equal(i + 1, Hands(false).Length);
@@ -132,7 +109,7 @@ public class BallStageTests
 		Assert.True(float.Parse(stage.timerText.text) > left);
 
 		Beat(Hands(true)[0], 0);
-		Lose();
+		Setup.Revive();
 		Setup.Run(1);
 		Beat(Hands(true)[0]);
 		Assert.Equal(2, Hands(false).Length);

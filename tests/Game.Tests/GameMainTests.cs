@@ -19,8 +19,7 @@ public class GameMainTests
 			Assert.True(t < 65, "no star after 65 s");
 			foreach (HitGrid g in Object.FindObjectsOfType(typeof(HitGrid)))
 				if (g.IsAppear()) Setup.Tap(Setup.ScreenOf(g));
-			var grids = Object.FindObjectsOfType(typeof(FindColorGrid)).Cast<FindColorGrid>().ToList();
-			var odd = grids.FirstOrDefault(g => grids.Count(o => o.GetComponent<Quad>().material.color == g.GetComponent<Quad>().material.color) == 1);
+			var odd = Setup.OddColorTile();
 			if (odd != null) Setup.Tap(Setup.ScreenOf(odd, false));
 			Setup.Run(0.25f);
 		}

@@ -48,15 +48,6 @@ public class InputTests
 		return Object.FindObjectsOfType(typeof(ProbeStage)).Cast<ProbeStage>().OrderBy(p => !p.left).ToArray();
 	}
 
-	static void Drag(float x) {
-		StandIn.Touch(new Vector2(x, 500), TouchPhase.Began);
-		StandIn.Step(Setup.Frame);
-		StandIn.Touch(new Vector2(x + 50, 500), TouchPhase.Moved);
-		StandIn.Step(Setup.Frame);
-		StandIn.Touch(new Vector2(x + 50, 500), TouchPhase.Ended);
-		StandIn.Step(Setup.Frame);
-	}
-
 	[Theory]
 	[InlineData("Normal", false, 400, 1440, "move+")]
 	[InlineData("Normal", true, 400, 1440, "move-")]
@@ -66,7 +57,7 @@ public class InputTests
 	public void DragsAndTapsReachTheirStage(string layout, bool leftInner, float dragX, float tapX, string move) {
 		Probes();
 		var s = Play(InputCtrlType.TouchMove, InputCtrlType.Tap, layout, leftInner, false);
-		Drag(dragX);
+		Setup.Drag(new Vector2(dragX, 500), new Vector2(50, 0));
 		Setup.Tap(new Vector2(tapX, 500));
 		Assert.Equal(new[] { move }, s[0].log.Distinct());
 		Assert.Equal(new[] { "tap" }, s[1].log);

@@ -126,8 +126,7 @@ public class MenuTests : IDisposable
 		Assert.Equal(3, PlayerPrefs.GetInt("LevelMode"));
 		for (float t = 0; GameMain.inst.starText.text != "1"; t += 0.25f) {
 			Assert.True(t < 65, "no star after 65 s");
-			var grids = Object.FindObjectsOfType(typeof(FindColorGrid)).Cast<FindColorGrid>().ToList();
-			var odd = grids.FirstOrDefault(g => grids.Count(o => o.GetComponent<Quad>().material.color == g.GetComponent<Quad>().material.color) == 1);
+			var odd = Setup.OddColorTile();
 			if (odd != null) Setup.Tap(Setup.ScreenOf(odd, false));
 			Setup.Run(0.25f);
 		}

@@ -8,10 +8,6 @@ using Xunit;
 /// </summary>
 public class NewStageTests
 {
-	static T[] All<T>() where T : Object {
-		return Object.FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
-	}
-
 	static GameMain Play(string stage) {
 		Setup.Menu();
 		PlayerPrefs.SetInt("Respawn", 1);
@@ -19,36 +15,28 @@ public class NewStageTests
 		return GameMain.inst;
 	}
 
-	static void LoseAndRevive(GameMain main) {
-		Assert.Equal(main.loseColor, main.leftCamera.backgroundColor);
-		Setup.Run(1.3f);
-		Assert.True(main.loseWindow.activeSelf);
-		main.OnClickRespawn();
-		StandIn.Step(Setup.Frame);
-	}
-
 	static void Hit(GameObject go, GameObject other) {
 		go.SendMessage("OnCollisionEnter2D", new Collision2D { gameObject = other });
 	}
 
 	static FindDiffGrid Odd() {
-		var grids = All<FindDiffGrid>();
+		var grids = Setup.All<FindDiffGrid>();
 		return grids.Single(g => grids.Count(o => o.transform.Find("Shape").GetComponent<SpriteRenderer>().sprite == g.transform.Find("Shape").GetComponent<SpriteRenderer>().sprite) == 1);
 	}
 
 	[Fact]
 	public void FindDiffScoresTheOddTileAndAllowsFewerMistakesWithStars() {
 		var main = Play("StageFindDiff");
-		var timer = All<StageFindDiff>()[0].GetTimer();
-		Assert.Equal(16, All<FindDiffGrid>().Length);
+		var timer = Setup.All<StageFindDiff>()[0].GetTimer();
+		Assert.Equal(16, Setup.All<FindDiffGrid>().Length);
 		Setup.Tap(Setup.ScreenOf(Odd()));
 		Setup.Tap(Setup.ScreenOf(Odd()));
 		Assert.Equal(1, timer.GetScore());
 
 		Setup.Run(0.5f);
-		var wrong = All<FindDiffGrid>().First(g => g != Odd());
+		var wrong = Setup.All<FindDiffGrid>().First(g => g != Odd());
 		for (int i = 0; i < 3; i++) Setup.Tap(Setup.ScreenOf(wrong));
-		LoseAndRevive(main);
+		Setup.Revive();
 		Setup.Tap(Setup.ScreenOf(Odd()));
 		Assert.Equal(2, timer.GetScore());
 
@@ -59,21 +47,21 @@ public class NewStageTests
 		}
 		Setup.Tap(Setup.ScreenOf(Odd()));
 		Setup.Run(0.5f);
-		Assert.Equal(25, All<FindDiffGrid>().Length);
+		Assert.Equal(25, Setup.All<FindDiffGrid>().Length);
 		Assert.Contains("0/2", main.leftTopText.text);
 	}
 
 	[Fact]
 	public void ActManLanesTakeTurnsTheMenMoveAndABladeLoses() {
 		var main = Play("StageActMan");
-		var men = All<ActMan>();
+		var men = Setup.All<ActMan>();
 		Setup.Tap(main.inputCtrl.GetButton(true, 0).transform.position);
 		Assert.All(men, m => Assert.True(m.transform.localScale.y < 0.5f));
 		Setup.Run(1);
 		Setup.Tap(main.inputCtrl.GetButton(true, 1).transform.position);
 		Assert.All(men, m => Assert.True(m.transform.localScale.y == 1 && m.transform.localPosition.y > 10));
 
-		var cages = All<ActCage>();
+		var cages = Setup.All<ActCage>();
 		var bladed = new bool[cages.Length];
 		for (float t = 0; t < 11; t += 0.25f) {
 			Setup.Run(0.25f);
@@ -84,12 +72,12 @@ public class NewStageTests
 		var knife = cages.Select(c => c.transform.Find("Knife")).First(k => k != null);
 		Hit(men[0].gameObject, knife.gameObject);
 		Assert.True(men[0].die);
-		LoseAndRevive(main);
+		Setup.Revive();
 		Setup.Run(0.1f);
 		Assert.All(cages, c => Assert.Null(c.transform.Find("Knife")));
 		Assert.False(men[0].die);
 
-		var stage = All<StageActMan>()[0];
+		var stage = Setup.All<StageActMan>()[0];
 		while (stage.GetTimer().GetStar() < 1) StandIn.Step(0.25f);
 		Assert.Equal(1, stage.starCount);
 	}
@@ -98,7 +86,7 @@ public class NewStageTests
 	public void PingPongBatsReturnTheBallAndTheGoalLoses() {
 		var main = Play("StagePingPong1");
 		var bat = GameObject.Find("Bat");
-		var ball = All<Ball>().Single().GetComponent<Rigidbody2D>();
+		var ball = Setup.All<Ball>().Single().GetComponent<Rigidbody2D>();
 		Assert.True(ball.velocity.y < 0);
 		Assert.Equal(60, ball.velocity.magnitude, 1);
 
@@ -122,11 +110,11 @@ public class NewStageTests
 		Assert.True(ball.velocity.y < 0);
 
 		Hit(GameObject.Find("Bottom"), ball.gameObject);
-		LoseAndRevive(main);
+		Setup.Revive();
 		Setup.Run(0.1f);
-		ball = All<Ball>().Single().GetComponent<Rigidbody2D>();
+		ball = Setup.All<Ball>().Single().GetComponent<Rigidbody2D>();
 
-		var stage = All<StagePingPong>()[0];
+		var stage = Setup.All<StagePingPong>()[0];
 		while (stage.GetTimer().GetStar() < 1) StandIn.Step(0.25f);
 		Assert.Equal(152 + 80, ball.velocity.magnitude, 1);
 

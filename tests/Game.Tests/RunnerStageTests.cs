@@ -8,9 +8,7 @@ using Xunit;
 /// </summary>
 public class RunnerStageTests
 {
-	static T[] All<T>() { return Object.FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
-
-	static T One<T>() { return All<T>()[0]; }
+	static T One<T>() { return Setup.All<T>()[0]; }
 
 	/// The stage on the left beside an idle half, with one revive in stock.
 	static T Play<T>(string stage) {
@@ -60,13 +58,13 @@ public class RunnerStageTests
 
 		stage.GetTimer().onStarAdd(1);
 		Setup.Run(4.1f);
-		Assert.NotEmpty(All<GravityWeapon>());
+		Assert.NotEmpty(Setup.All<GravityWeapon>());
 
 		HitThenRevive(man, block.transform.Find("Spike").gameObject, stage);
 		Assert.False(man.die);
 		Assert.True(body.gravityScale > 0 && man.GetComponent<Renderer>().enabled);
-		Assert.Empty(All<GravityWeapon>());
-		Assert.All(All<GravityBlock>(), b => Assert.True(b.transform.position.x > stage.right - 5));
+		Assert.Empty(Setup.All<GravityWeapon>());
+		Assert.All(Setup.All<GravityBlock>(), b => Assert.True(b.transform.position.x > stage.right - 5));
 	}
 
 	[Fact]
@@ -96,7 +94,7 @@ public class RunnerStageTests
 
 		HitThenRevive(man, knife.gameObject, stage);
 		Assert.False(man.die);
-		Assert.Empty(All<JumpWeapon>());
+		Assert.Empty(Setup.All<JumpWeapon>());
 		Assert.Single(stage.transform.Cast<Transform>(), t => t.name == "T");
 	}
 
@@ -108,7 +106,7 @@ public class RunnerStageTests
 		Hold(1, 0.5f);
 		Assert.InRange(ship.transform.position.x - x, 70, 90);
 		Setup.Run(2.5f);
-		Assert.Contains(All<Bullet>(), b => b.isPlayer && b.GetComponent<Rigidbody2D>().velocity.y > 0);
+		Assert.Contains(Setup.All<Bullet>(), b => b.isPlayer && b.GetComponent<Rigidbody2D>().velocity.y > 0);
 
 		stage.useButton = false;
 		GameMain.inst.RebuildCtrl(Config.Left);
@@ -122,11 +120,11 @@ public class RunnerStageTests
 
 		stage.GetTimer().onUpgrade(10);
 		stage.GetTimer().onStarAdd(2);
-		for (float t = 0; !All<EnemyShip>().Any(e => e.hp > 1); t += 0.25f) {
+		for (float t = 0; !Setup.All<EnemyShip>().Any(e => e.hp > 1); t += 0.25f) {
 			Assert.True(t < 10, "no enemy of the star sets");
 			Setup.Run(0.25f);
 		}
-		Assert.All(All<EnemyShip>(), e => Assert.Equal(35.5f, e.speed));
+		Assert.All(Setup.All<EnemyShip>(), e => Assert.Equal(35.5f, e.speed));
 
 		HitThenRevive(ship, One<EnemyShip>().gameObject, stage);
 		ship = One<PlayerShip>();
@@ -135,7 +133,7 @@ public class RunnerStageTests
 		ship.SendMessage("OnCollisionEnter2D", new Collision2D { gameObject = item.gameObject });
 		Assert.Equal(item.type, ship.curType);
 		Setup.Run(3);
-		Assert.Contains(All<Bullet>(), b => b.isPlayer);
+		Assert.Contains(Setup.All<Bullet>(), b => b.isPlayer);
 	}
 
 	[Fact]
@@ -151,12 +149,12 @@ public class RunnerStageTests
 		Setup.Run(6);
 		float g = One<DodgeTrap>().GetComponent<Rigidbody2D>().gravityScale;
 		stage.GetTimer().onUpgrade(4);
-		Assert.All(All<DodgeTrap>(), t => Assert.Equal(g + 1, t.GetComponent<Rigidbody2D>().gravityScale));
+		Assert.All(Setup.All<DodgeTrap>(), t => Assert.Equal(g + 1, t.GetComponent<Rigidbody2D>().gravityScale));
 
 		HitThenRevive(man, One<DodgeTrap>().gameObject, stage);
 		Assert.False(man.die);
-		Assert.Equal(15, All<DodgeTrap>().Length);
-		Assert.All(All<DodgeTrap>(), t => Assert.Equal(stage.top, t.transform.position.y));
+		Assert.Equal(15, Setup.All<DodgeTrap>().Length);
+		Assert.All(Setup.All<DodgeTrap>(), t => Assert.Equal(stage.top, t.transform.position.y));
 	}
 
 	[Fact]
@@ -174,7 +172,7 @@ public class RunnerStageTests
 		Assert.Equal(stage.speed, floor.speed);
 		stage.GetTimer().onStarAdd(2);
 		GoDownFloor crash;
-		for (float t = 0; (crash = All<GoDownFloor>().FirstOrDefault(f => f.type == GoDownFloor.Type.Crash)) == null; t += 0.25f) {
+		for (float t = 0; (crash = Setup.All<GoDownFloor>().FirstOrDefault(f => f.type == GoDownFloor.Type.Crash)) == null; t += 0.25f) {
 			Assert.True(t < 90, "no crash floor at the second star");
 			Setup.Run(0.25f);
 		}

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -46,6 +47,39 @@ static class Setup
 		PlayerPrefs.SetInt("LevelMode", 1);
 		MenuMain.inst.LoadGame();
 		Run(2 * Frame);
+	}
+
+	/// Every active object of a type in the scene.
+	public static T[] All<T>() {
+		return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
+	}
+
+	/// The colour tile that differs from the others, as the player spots it; null between boards.
+	public static FindColorGrid OddColorTile() {
+		var tiles = All<FindColorGrid>();
+		return tiles.FirstOrDefault(g => tiles.Count(o => o.GetComponent<Quad>().material.color == g.GetComponent<Quad>().material.color) == 1);
+	}
+
+	/// A touch that goes down, moves by the given offset and lifts.
+	public static void Drag(Vector2 from, Vector2 by) {
+		StandIn.Touch(from, TouchPhase.Began);
+		StandIn.Step(Frame);
+		StandIn.Touch(from + by, TouchPhase.Moved);
+		StandIn.Step(Frame);
+		StandIn.Touch(from + by, TouchPhase.Ended);
+		StandIn.Step(Frame);
+	}
+
+	/// After the left side lost: the lose window offers the revive, and the player takes it.
+	public static GameMain Revive() {
+		var main = GameMain.inst;
+		Assert.Equal(main.loseColor, main.leftCamera.backgroundColor);
+		Run(1.3f);
+		Assert.True(main.loseWindow.activeSelf);
+		main.OnClickRespawn();
+		Assert.False(main.loseWindow.activeSelf);
+		StandIn.Step(Frame);
+		return main;
 	}
 
 	public static void Tap(Vector2 p) {

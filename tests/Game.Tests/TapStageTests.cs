@@ -6,19 +6,10 @@ using Xunit;
 
 public class TapStageTests
 {
-	static List<T> All<T>() where T : Component {
-		return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().ToList();
-	}
-
 	/// Awards the next star as the timer would when it runs out.
 	static void Star(IStage stage) {
 		stage.GetTimer().SetManualMode();
 		stage.GetTimer().Upgrade();
-	}
-
-	static FindColorGrid Odd() {
-		var tiles = All<FindColorGrid>();
-		return tiles.First(g => tiles.Count(o => o.GetComponent<Quad>().material.color == g.GetComponent<Quad>().material.color) == 1);
 	}
 
 	[Fact]
@@ -26,10 +17,10 @@ public class TapStageTests
 		Setup.Menu();
 		PlayerPrefs.SetInt("Respawn", 1);
 		Setup.Play("StageFindColor", "StageEmpty");
-		var stage = All<StageFindColor>()[0];
-		Assert.Equal(9, All<FindColorGrid>().Count);
+		var stage = Setup.All<StageFindColor>()[0];
+		Assert.Equal(9, Setup.All<FindColorGrid>().Length);
 
-		var odd = Odd();
+		var odd = Setup.OddColorTile();
 		Setup.Tap(Setup.ScreenOf(odd));
 		Setup.Tap(Setup.ScreenOf(odd));
 		Assert.Equal(1, stage.GetTimer().GetScore());
@@ -37,10 +28,10 @@ public class TapStageTests
 		Star(stage);
 		Setup.Run(0.4f);
 		Assert.False(odd);
-		Assert.Equal(16, All<FindColorGrid>().Count);
+		Assert.Equal(16, Setup.All<FindColorGrid>().Length);
 
-		odd = Odd();
-		var other = All<FindColorGrid>().First(g => g != odd);
+		odd = Setup.OddColorTile();
+		var other = Setup.All<FindColorGrid>().First(g => g != odd);
 		Setup.Tap(Setup.ScreenOf(other));
 		Assert.False(stage.IsOver());
 		Setup.Tap(Setup.ScreenOf(other));
@@ -50,7 +41,7 @@ public class TapStageTests
 		GameMain.inst.OnClickRespawn();
 		Setup.Run(0.5f);
 		Assert.False(stage.IsOver());
-		Setup.Tap(Setup.ScreenOf(Odd()));
+		Setup.Tap(Setup.ScreenOf(Setup.OddColorTile()));
 		Assert.Equal(2, stage.GetTimer().GetScore());
 	}
 
@@ -62,14 +53,14 @@ public class TapStageTests
 	}
 
 	static List<HitGrid> Up() {
-		return All<HitGrid>().Where(g => g.ps.gameObject.activeSelf).ToList();
+		return Setup.All<HitGrid>().Where(g => g.ps.gameObject.activeSelf).ToList();
 	}
 
 	[Fact]
 	public void HitGridTilesGoWhenTappedAndComeInBiggerBatchesAfterAStar() {
 		Setup.Menu();
 		Setup.Play("StageHitGrid", "StageEmpty");
-		var stage = All<StageHitGrid>()[0];
+		var stage = Setup.All<StageHitGrid>()[0];
 		for (float t = 0; t < 12; t += 0.25f) {
 			TapAll(Up());
 			Setup.Run(0.25f);
@@ -89,7 +80,7 @@ public class TapStageTests
 	}
 
 	static void Solve(StageMemory stage) {
-		var numbers = All<MemoryGrid>().Where(g => g.number >= 0).ToList();
+		var numbers = Setup.All<MemoryGrid>().Where(g => g.number >= 0).ToList();
 		for (int i = 0; i < numbers.Count; i++) Setup.Tap(Setup.ScreenOf(numbers.First(g => g.number == stage.GetReqNumber())));
 	}
 
@@ -98,7 +89,7 @@ public class TapStageTests
 		Setup.Menu();
 		PlayerPrefs.SetInt("Respawn", 1);
 		Setup.Play("StageMemory", "StageEmpty");
-		var stage = All<StageMemory>()[0];
+		var stage = Setup.All<StageMemory>()[0];
 		Setup.Run(15.1f);
 		Assert.False(stage.inMemoryTime);
 		Solve(stage);
@@ -108,13 +99,13 @@ public class TapStageTests
 		Setup.Run(0.4f);
 		Assert.True(stage.inMemoryTime);
 		Setup.Run(14.1f);
-		var wrong = All<MemoryGrid>().First(g => g.number != stage.GetReqNumber());
+		var wrong = Setup.All<MemoryGrid>().First(g => g.number != stage.GetReqNumber());
 		for (int i = 0; i < 3; i++) Setup.Tap(Setup.ScreenOf(wrong));
 		Assert.True(stage.IsOver());
 
 		GameMain.inst.OnClickRespawn();
 		StandIn.Step(Setup.Frame);
-		var grids = All<MemoryGrid>();
+		var grids = Setup.All<MemoryGrid>();
 		Assert.Equal(new[] { -1, -1, 0, 1, 2, 3, 4 }, grids.Select(g => g.number).OrderBy(n => n));
 		Assert.Equal(60, grids[0].GetComponent<Quad>().width);
 		Setup.Run(14.1f);
@@ -144,7 +135,7 @@ public class TapStageTests
 		Setup.Menu();
 		PlayerPrefs.SetInt("Respawn", 1);
 		Setup.Play("StageNumber", "StageEmpty");
-		var stage = All<StageNumber>()[0];
+		var stage = Setup.All<StageNumber>()[0];
 		char op;
 		int answer = Question(stage, out op);
 
