@@ -78,7 +78,7 @@ public class GameMain : MonoBehaviour {
 
 	void Start() {
 		levelMode = PlayerPrefs.GetInt("LevelMode", 0);
-		levelIdx = PlayerPrefs.GetInt("CurrentLevel", 1);
+		levelIdx = PlayerPrefs.GetInt("CurrentLevel", 0);
 		info = LoadLevelInfo();
 
 		// 难度<=0 表示采用另一侧的难度

@@ -43,7 +43,7 @@ public static class Program
 		switch (a[0]) {
 		case "level":
 			PlayerPrefs.SetInt("LevelMode", 0);
-			PlayerPrefs.SetInt("CurrentLevel", int.Parse(a[1]));
+			PlayerPrefs.SetInt("CurrentLevel", int.Parse(a[1]) - 1);
 			MenuMain.inst.LoadGame();
 			Wait(Frame * 2);
 			break;

@@ -10,7 +10,7 @@ public class GameMainTests
 	public void LevelPlayedFromMenuToItsResult() {
 		Setup.Menu();
 		PlayerPrefs.SetInt("LevelMode", 0);
-		PlayerPrefs.SetInt("CurrentLevel", 1);
+		PlayerPrefs.SetInt("CurrentLevel", 0);
 		MenuMain.inst.LoadGame();
 		Setup.Run(0.1f);
 		Setup.Tap(new Vector2(960, 540));
@@ -26,10 +26,10 @@ public class GameMainTests
 		Setup.Run(10);
 
 		Assert.True(GameMain.inst.resultWindow.activeSelf);
-		Assert.Equal('1', PlayerPrefs.GetString("LevelPass", "")[1]);
-		Assert.True(PlayerPrefs.GetInt("LevelRecord_1", 0) >= 60);
+		Assert.Equal('1', PlayerPrefs.GetString("LevelPass", "")[0]);
+		Assert.True(PlayerPrefs.GetInt("LevelRecord_0", 0) >= 60);
 		int play, win, fail;
-		Stat.GetOneRecord("L1", out play, out win, out fail);
+		Stat.GetOneRecord("L0", out play, out win, out fail);
 		Assert.Equal(1, win);
 
 		GameMain.inst.OnClickBack();

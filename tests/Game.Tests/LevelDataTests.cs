@@ -41,8 +41,8 @@ public class LevelDataTests
 			Assert.Equal(e.HasAttribute("layout") ? e.GetAttribute("layout") : "Normal", info.inputLayout.ToString());
 			Assert.Equal(e.GetAttribute("leftDiffcult") == "" ? 0 : int.Parse(e.GetAttribute("leftDiffcult")), info.leftDiffcult);
 		};
-		Assert.Equal("StageHitGrid", LevelDefine.LoadLevelInfo_LevelMode(1).leftType.name);
-		Assert.Equal("StageFindColor", LevelDefine.LoadLevelInfo_LevelMode(1).rightType.name);
+		Assert.Equal("StageHitGrid", LevelDefine.LoadLevelInfo_LevelMode(0).leftType.name);
+		Assert.Equal("StageFindColor", LevelDefine.LoadLevelInfo_LevelMode(0).rightType.name);
 		foreach (XmlElement e in Children(file, "/Root/LevelMode"))
 			same(e, LevelDefine.LoadLevelInfo_LevelMode(int.Parse(e.Name.Substring(1))));
 		foreach (XmlElement e in Children(file, "/Root/Achivement"))

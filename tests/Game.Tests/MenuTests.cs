@@ -220,7 +220,7 @@ public class MenuTests : IDisposable
 	[Fact]
 	public void RoundShowsTheHowToHandAndTheSpeedUpAndStarBanners() {
 		Setup.Menu();
-		MenuMain.inst.OnClickLevel(1);
+		MenuMain.inst.OnClickLevel(0);
 		Setup.Run(0.2f);
 		Transform hand = GameMain.inst.howToTips.transform;
 		float y = hand.position.y;
