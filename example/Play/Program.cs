@@ -4,6 +4,7 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using Vectrosity;
 
 /// <summary>
 /// The start: does the engine's part (screen, save folder, scenes and prefabs, frames at 60 per
@@ -71,6 +72,10 @@ public static class Program
 			target.SendMessage(a[1]);
 			Wait(Frame * 2);
 			break;
+		case "scene":
+			SceneManager.LoadScene(a[1]);
+			Wait(Frame * 2);
+			break;
 		case "show":
 			Show();
 			break;
@@ -100,32 +105,110 @@ public static class Program
 		}
 	}
 
-	/// Every active object of each stage, with its position on the screen.
+	/// What is on the screen: in a round each stage's visible objects; then the open windows of
+	/// each canvas and any line drawn.
 	static void Show() {
-		if (!GameMain.inst) {
-			Console.WriteLine("(menu)");
-			return;
-		}
 		foreach (MonoBehaviour mb in UnityEngine.Object.FindObjectsOfType(typeof(MonoBehaviour))) {
 			if (!(mb is IStage)) continue;
 			Console.WriteLine(mb.GetType().Name + (((IStage)mb).IsOver() ? " (over)" : ""));
-			ShowTree(mb.transform, FindCamera(mb), "  ");
+			Camera cam = SideLayer(mb.transform) % 2 == 1 ? GameMain.inst.rightCamera : GameMain.inst.leftCamera;
+			foreach (Transform c in mb.transform) ShowObject(c, cam, "  ");
+		}
+		var lines = new List<string>();
+		foreach (Transform root in UnityEngine.Object.FindObjectsOfType(typeof(Transform)))
+			if (root.parent == null) ShowUI(root, 0, lines);
+		foreach (string l in lines) Console.WriteLine(l);
+		foreach (VectorObject2D v in UnityEngine.Object.FindObjectsOfType(typeof(VectorObject2D))) {
+			Vector2[] p = v.vectorLine.points2;
+			string points = "";
+			for (int i = 0; i < p.Length && i < 8; i++) points += string.Format(" ({0:F0}, {1:F0})", p[i].x, p[i].y);
+			Console.WriteLine(string.Format("{0}: line of {1} points{2}{3} color {4}", v.name, p.Length, points, p.Length > 8 ? " ..." : "", Rgb(v.vectorLine.color)));
 		}
 	}
 
-	static Camera FindCamera(MonoBehaviour stage) {
-		foreach (Transform t in stage.transform) {
-			if (t.gameObject.layer == 8 || t.gameObject.layer == 16) return GameMain.inst.leftCamera;
-			if (t.gameObject.layer == 9 || t.gameObject.layer == 17) return GameMain.inst.rightCamera;
-		}
-		return GameMain.inst.leftCamera;
-	}
-
-	static void ShowTree(Transform t, Camera cam, string indent) {
+	/// The first game layer (8 and up) in a stage: even on the left side, odd on the right.
+	static int SideLayer(Transform t) {
+		if (t.gameObject.layer >= 8) return t.gameObject.layer;
 		foreach (Transform c in t) {
-			if (!c.gameObject.activeInHierarchy) continue;
-			Vector2 p = Scenes.ScreenPoint(cam, c.position);
-			Console.WriteLine(string.Format("{0}{1} ({2:F0}, {3:F0})", indent, c.name, p.x, p.y));
+			int layer = SideLayer(c);
+			if (layer >= 8) return layer;
 		}
+		return 0;
+	}
+
+	/// How an object is drawn (colour, sprite or texture, text, turned away), or null if it draws nothing.
+	static string Looks(GameObject go) {
+		string s = null;
+		var sr = go.GetComponent<SpriteRenderer>();
+		if (sr != null && sr.enabled) s = " color " + Rgb(sr.color) + (sr.sprite != null ? " sprite " + sr.sprite.name : "");
+		var q = go.GetComponent<Quad>();
+		if (q != null && go.GetComponent<Renderer>().enabled) s = " color " + Rgb(q.material.color) + (q.material.mainTexture != null ? " texture " + q.material.mainTexture.name : "");
+		var tm = go.GetComponent<TextMesh>();
+		if (tm != null) s += " text \"" + tm.text + "\"";
+		if (s != null && (go.transform.rotation * new Vector3(0, 0, 1)).z < 0.01f) s += " turned away";
+		return s;
+	}
+
+	static bool Visible(Transform t) {
+		if (!t.gameObject.activeInHierarchy) return false;
+		if (Looks(t.gameObject) != null) return true;
+		foreach (Transform c in t) if (Visible(c)) return true;
+		return false;
+	}
+
+	/// One line per visible object with its screen position, its visible children indented below.
+	static void ShowObject(Transform t, Camera cam, string indent) {
+		if (!Visible(t)) return;
+		Vector2 p = Scenes.ScreenPoint(cam, t.position);
+		Console.WriteLine(string.Format("{0}{1} ({2:F0}, {3:F0}){4}", indent, t.name, p.x, p.y, Looks(t.gameObject)));
+		foreach (Transform c in t) ShowObject(c, cam, indent + "  ");
+	}
+
+	static string Rgb(Color c) {
+		return string.Format("{0:F2},{1:F2},{2:F2}", c.r, c.g, c.b) + (c.a < 1 ? string.Format(",{0:F2}", c.a) : "");
+	}
+
+	/// The active texts ("parent/name: text") and controls of the UI under t; each panel straight
+	/// on a canvas (a window) as its name with its own lines indented below.
+	static void ShowUI(Transform t, int depth, List<string> lines) {
+		foreach (Transform c in t) {
+			if (!c.gameObject.activeSelf || depth == 0 && !(c is RectTransform)) continue;
+			string control = Control(c);
+			var text = c.GetComponent<Text>();
+			if (control != null) lines.Add(control);
+			else if (text != null && text.text != "") lines.Add((depth > 1 ? t.name + "/" : "") + c.name + ": " + text.text.Replace("\n", " | "));
+			else if (depth == 0 && text == null) {
+				var inner = new List<string>();
+				ShowUI(c, 1, inner);
+				if (inner.Count > 0 || c.GetComponent<Graphic>() != null) lines.Add(c.name);
+				foreach (string l in inner) lines.Add("  " + l);
+			}
+			else ShowUI(c, depth + 1, lines);
+		}
+	}
+
+	/// A button, toggle, slider or other tap target: its screen position, sprite and label,
+	/// toggle state or slider value, "[locked]" when not interactable; null for anything else.
+	static string Control(Transform c) {
+		var sel = c.GetComponent<Selectable>();
+		if (sel == null && c.GetComponent<UnityEngine.EventSystems.IPointerDownHandler>() == null) return null;
+		string s = string.Format("{0} {1} ({2:F0}, {3:F0})", sel != null ? sel.GetType().Name.ToLower() : "tap", c.name, c.position.x, c.position.y) + Label(c);
+		if (sel is Toggle) s += ((Toggle)sel).isOn ? " on" : " off";
+		if (sel is Slider) s += " value " + ((Slider)sel).value;
+		if (sel != null && !sel.interactable) s += " [locked]";
+		return s;
+	}
+
+	/// The sprite and texts an element and its children show.
+	static string Label(Transform t) {
+		var image = t.GetComponent<Image>();
+		string s = image != null && image.sprite != null ? " sprite " + image.sprite.name : "";
+		foreach (Transform c in t) {
+			if (!c.gameObject.activeSelf) continue;
+			var text = c.GetComponent<Text>();
+			if (text != null && text.text != "") s += " \"" + text.text.Replace("\n", " | ") + "\"";
+			s += Label(c);
+		}
+		return s;
 	}
 }

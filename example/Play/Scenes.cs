@@ -35,6 +35,8 @@ public static class Scenes
 		StandIn.RegisterScene("Menu", BuildMenu);
 		StandIn.RegisterScene("Game", BuildGame);
 		StandIn.RegisterScene("FreeLevel", BuildFreeLevel);
+		StandIn.RegisterScene("ShapeEditor", BuildShapeEditor);
+		StandIn.RegisterScene("Test", () => new GameObject("Test").AddComponent<Test>());
 	}
 
 	/// Builds an object as a prefab asset: inactive while its fields are wired, then registered.
@@ -713,5 +715,13 @@ public static class Scenes
 		var cam = new GameObject(name).AddComponent<Camera>();
 		cam.gameObject.AddComponent<Physics2DRaycaster>();
 		return cam;
+	}
+
+	/// The shape editor: its main object, and a save button wired to OnSave.
+	static void BuildShapeEditor() {
+		var editor = new GameObject("ShapeEditorMain").AddComponent<ShapeEditorMain>();
+		Button save = UIButton("Save", new GameObject("Canvas").transform, 1760, 80);
+		save.transform.GetChild(0).GetComponent<Text>().text = "Save";
+		save.onClick.AddListener(editor.OnSave);
 	}
 }

@@ -30,7 +30,10 @@ namespace UnityEngine.UI
 		public bool interactable = true;
 	}
 
-	public class Button : Selectable { }
+	public class Button : Selectable
+	{
+		public Events.UnityEvent onClick = new Events.UnityEvent();
+	}
 
 	/// A change of isOn calls the handlers the scene wired to onValueChanged, after the other
 	/// toggles of its group have gone off.
@@ -92,6 +95,14 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.Events
 {
+	/// The handlers a scene wires to a button's click, called in order.
+	public class UnityEvent
+	{
+		List<System.Action> calls = new List<System.Action>();
+		public void AddListener(System.Action call) { calls.Add(call); }
+		public void Invoke() { foreach (System.Action c in calls.ToArray()) c(); }
+	}
+
 	/// The handlers a scene wires to a UI element's event, called in order.
 	public class UnityEvent<T0>
 	{

@@ -93,4 +93,13 @@ static class Setup
 	public static Vector2 ScreenOf(Component c, bool left = true) {
 		return Scenes.ScreenPoint(left ? GameMain.inst.leftCamera : GameMain.inst.rightCamera, c.transform.position);
 	}
+
+	/// Opens a scene the start registers, from a fresh save folder, and runs its first frame.
+	public static string Scene(string name) {
+		string dir = Fresh();
+		Scenes.Register();
+		SceneManager.LoadScene(name);
+		StandIn.Step(Frame);
+		return dir;
+	}
 }

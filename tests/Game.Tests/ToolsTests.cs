@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Xml;
 using UnityEngine;
+using UnityEngine.UI;
 using Vectrosity;
 using Xunit;
 
@@ -8,9 +9,7 @@ public class ToolsTests
 {
 	[Fact]
 	public void EditorShowsACircleAndSavesItsPoints() {
-		string dir = Setup.Fresh();
-		var editor = new GameObject("Editor").AddComponent<ShapeEditorMain>();
-		StandIn.Step(1 / 60f);
+		string dir = Setup.Scene("ShapeEditor");
 
 		Vector2[] line = GameObject.Find("Shape").GetComponent<VectorObject2D>().vectorLine.points2;
 		var center = new Vector2(960, 540);
@@ -18,7 +17,7 @@ public class ToolsTests
 		Assert.Equal(line[0], line[line.Length - 1]);
 		Assert.All(line, p => Assert.Equal(300, (p - center).magnitude, 2));
 
-		editor.OnSave();
+		GameObject.Find("Save").GetComponent<Button>().onClick.Invoke();
 		var doc = new XmlDocument();
 		doc.Load(dir + "/Circle.xd");
 		var saved = doc.SelectNodes("/Root/P").Cast<XmlElement>()
@@ -28,9 +27,7 @@ public class ToolsTests
 
 	[Fact]
 	public void LineTestDrawsOneLine() {
-		Setup.Fresh();
-		new GameObject("Test").AddComponent<Test>();
-		StandIn.Step(1 / 60f);
+		Setup.Scene("Test");
 
 		VectorLine line = GameObject.Find("Shape").GetComponent<VectorObject2D>().vectorLine;
 		Assert.Equal(new[] { new Vector2(0, 0), new Vector2(500, 500) }, line.points2);
