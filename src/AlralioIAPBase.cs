@@ -65,6 +65,11 @@ public class AlralioIAPBase : IAlralioIAP
             }
             msgReceiver.SimPurchase(id);
         }
+        else
+        {
+            // No store behind the default channel: every purchase is answered unpaid.
+            msgReceiver.PurchaseFail(MapGameToChannel(id));
+        }
     }
 
     public virtual void Restore()

@@ -314,6 +314,7 @@ public class GameMain : MonoBehaviour {
 
 		resultText.text = star.ToString() + "\n" + score.ToString();
 		resultWindow.SetActive(true);
+		AlralioAppTool.AutoAdsShowInterstitial();
 	}
 
 	void SaveResult(int star, int score) {
@@ -342,6 +343,9 @@ public class GameMain : MonoBehaviour {
 			}
 			if (score > PlayerPrefs.GetInt("BuyNoAdTestRecord", 0)) {
 				PlayerPrefs.SetInt("BuyNoAdTestRecord", score);
+			}
+			if (star >= 3) {
+				Achivement.Unlock(AchivementType.Test);
 			}
 		}
 

@@ -276,8 +276,9 @@ public class InputCtrl
     }
 
     /// <summary>
-    /// Rebuilds the left screen side only. With reverse, the stage shown there is the right stage.
-    /// Its buttons then go into rightStageButton and take the right stage's colour.
+    /// Rebuilds the left screen side only. With reverse, the stage controlled there is the right stage.
+    /// Its buttons then go into rightStageButton and take the right stage's colour, and its tap mask
+    /// goes to the right camera, which shows it.
     /// </summary>
     public void _RebuildLeftCtrl(IStage stage, bool innerDisorder, bool reverse)
     {
@@ -318,7 +319,7 @@ public class InputCtrl
 
         this.innerDisorder[0] = innerDisorder;
 
-        _SetLeftEventMask(leftMode.type);
+        if (reverse) _SetRightEventMask(leftMode.type); else _SetLeftEventMask(leftMode.type);
 
         if (leftMode.type == InputCtrlType.TouchMoveLR)
         {
@@ -442,7 +443,7 @@ public class InputCtrl
         GameMain.inst.rightBottomText.text = string.Empty;
         GameMain.inst.rightBottomText.color = Color.white;
 
-        _SetRightEventMask(rightMode.type);
+        if (reverse) _SetLeftEventMask(rightMode.type); else _SetRightEventMask(rightMode.type);
 
         if (rightMode.type == InputCtrlType.TouchMoveLR)
         {
@@ -638,8 +639,8 @@ public class InputCtrl
 
     /// <summary>
     /// mode1 and innerDisorder1 drive the left screen side, mode2 and innerDisorder2 the right.
-    /// reverse only changes tip colours and which button array ends up holding which stage's
-    /// buttons.
+    /// reverse changes tip colours, which button array ends up holding which stage's buttons and
+    /// which camera's tap mask each mode sets.
     /// </summary>
     private void _ApplyInputCtrlMode_Normal(InputCtrlMode mode1, InputCtrlMode mode2, bool innerDisorder1, bool innerDisorder2, bool reverse)
     {
@@ -744,9 +745,9 @@ public class InputCtrl
             };
         }
 
-        // Each mask follows the mode shown on that screen side.
-        _SetLeftEventMask(mode1.type);
-        _SetRightEventMask(mode2.type);
+        // Each camera's mask follows the stage that camera shows; with reverse that is the other mode.
+        _SetLeftEventMask(reverse ? mode2.type : mode1.type);
+        _SetRightEventMask(reverse ? mode1.type : mode2.type);
 
         // mode1's buttons were built under the left parent into leftStageButton. The swap makes
         // each array hold its own stage's buttons, which the colouring below and GetButton rely

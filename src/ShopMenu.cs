@@ -23,6 +23,7 @@ public class ShopMenu : MonoBehaviour
         PlayerPrefs.SetInt("NoAd", 1);
         PlayerPrefs.SetInt("FreeLevelUnlock", 1);
         PlayerPrefs.SetString("RankUnlock", "1111111");
+        Achivement.Unlock(AchivementType.NoAd);
     }
 
     public void InitIAP()

@@ -39,6 +39,22 @@ public class GameMainTests
 	}
 
 	[Fact]
+	public void LastLevelIsWonAndSaved() {
+		Setup.Menu();
+		MenuMain.inst.OnClickLevel(7);
+		Setup.Run(0.1f);
+		Assert.Equal(2, Setup.All<MonoBehaviour>().Count(m => m is StageActMan || m is StageHitGrid));
+		Setup.ReviveUntil(1);
+
+		Assert.Equal("1", GameMain.inst.resultText.text.Split('\n')[0]);
+		Assert.Equal("00000001", PlayerPrefs.GetString("LevelPass", ""));
+		Assert.True(PlayerPrefs.GetInt("LevelRecord_7", 0) >= 90);
+		GameMain.inst.OnClickBack();
+		StandIn.Step(Setup.Frame);
+		Assert.Equal("1/8", MenuMain.inst.levelSelectButton.transform.GetChild(0).GetComponent<Text>().text);
+	}
+
+	[Fact]
 	public void LossThenReviveSpendsARespawn() {
 		Setup.Menu();
 		PlayerPrefs.SetInt("Respawn", 1);

@@ -80,4 +80,16 @@ public class InputTests
 					Assert.Equal(right == InputCtrlType.TwoButton ? "b0 b1" : "b0 b1 b2", string.Join(" ", s[1].log.OrderBy(x => x)));
 				}
 	}
+
+	[Fact]
+	public void ReverseLevelKeypadOnTheRightAnswersItsQuestion() {
+		Setup.Menu();
+		MenuMain.inst.OnClickLevel(3);
+		Setup.Run(0.1f);
+		var stage = Setup.All<StageNumber>()[0];
+		char op;
+		Setup.Press(stage, Setup.Question(stage, out op) + "E", false);
+		Assert.True(stage.right.activeSelf);
+		Assert.Equal(1, stage.GetTimer().GetScore());
+	}
 }

@@ -96,7 +96,7 @@ public class MenuTests : IDisposable
 		Assert.True(main.loseWindow.activeSelf);
 		main.OnClickGiftPack();
 		Setup.Run(2);
-		Assert.Equal(Lang.Get("UI_InGamePurchasing"), main.giftWindow.text.text);
+		Assert.Equal(Lang.Get("UI_PurchaseFail"), main.giftWindow.text.text);
 		Assert.Equal(1, PlayerPrefs.GetInt("Respawn"));
 
 		GameObject.Find("IAPMsgReceiver").GetComponent<AlralioIAPMsgReceiver>().iap.SetSimMode();
@@ -148,6 +148,27 @@ public class MenuTests : IDisposable
 		MenuMain.inst.OnClickShopMenu();
 		Assert.Same(shop.starSprite, shop.level.GetChild(1).GetChild(0).GetComponent<Image>().sprite);
 		Assert.Equal(best.ToString(), TextOf(shop.level.GetChild(2)));
+	}
+
+	[Fact]
+	public void ThreeStarsInTheNoAdsTestAndTheProPurchaseEarnTheirAchievements() {
+		Setup.Menu();
+		var shop = MenuMain.inst.shopMenu.GetComponent<ShopMenu>();
+		MenuMain.inst.OnClickShopMenu();
+		shop.OnClickProVerTest();
+		Setup.Run(2 * Setup.Frame);
+		Setup.ReviveUntil(3);
+		Assert.Equal(3, PlayerPrefs.GetInt("BuyNoAdTestStar"));
+		Assert.True(Achivement.IsUnlock("Test"));
+
+		GameMain.inst.OnClickBack();
+		StandIn.Step(Setup.Frame);
+		Assert.False(Achivement.IsUnlock("NoAd"));
+		GameObject.Find("IAPMsgReceiver").GetComponent<AlralioIAPMsgReceiver>().iap.SetSimMode();
+		shop = MenuMain.inst.shopMenu.GetComponent<ShopMenu>();
+		shop.OnClickPurchaseProVer();
+		Setup.Run(1.1f);
+		Assert.True(Achivement.IsUnlock("NoAd"));
 	}
 
 	[Fact]

@@ -119,6 +119,25 @@ public class PlatformTests : IDisposable
 	}
 
 	[Fact]
+	public void AnInterstitialEndsEachRoundUntilTheProPurchase() {
+		Channel(Ad);
+		Setup.Play("StageHitGrid", "StageEmpty");
+		Setup.Run(10);
+		Assert.True(GameMain.inst.resultWindow.activeSelf);
+		Assert.Equal(new[] { "I0" }, FakeAds.shown);
+
+		GameMain.inst.OnClickBack();
+		StandIn.Step(Setup.Frame);
+		GameObject.Find("IAPMsgReceiver").GetComponent<AlralioIAPMsgReceiver>().iap.SetSimMode();
+		MenuMain.inst.shopMenu.GetComponent<ShopMenu>().OnClickPurchaseProVer();
+		Setup.Run(1.1f);
+		Setup.Play("StageHitGrid", "StageEmpty");
+		Setup.Run(10);
+		Assert.True(GameMain.inst.resultWindow.activeSelf);
+		Assert.Single(FakeAds.shown);
+	}
+
+	[Fact]
 	public void GameAndAdEventsAreReportedWithTheirTypeAndValues() {
 		Channel(Ad + Analytics);
 		PlayerPrefs.SetInt("Respawn", 1);

@@ -93,4 +93,35 @@ static class Setup
 	public static Vector2 ScreenOf(Component c, bool left = true) {
 		return Scenes.ScreenPoint(left ? GameMain.inst.leftCamera : GameMain.inst.rightCamera, c.transform.position);
 	}
+
+	/// Taps the keypad keys of a number stage, as shown on its side.
+	public static void Press(StageNumber stage, string keys, bool left = true) {
+		foreach (char k in keys) Tap(ScreenOf(stage.transform.Find(k.ToString()), left));
+	}
+
+	/// The question as shown, e.g. "12+5", and its answer.
+	public static int Question(StageNumber stage, out char op) {
+		string q = "";
+		foreach (Transform c in stage.numberQuestion.transform)
+			q += "0123456789+-*/="[Array.IndexOf(stage.numberQuestion.numberSprite, c.GetComponent<SpriteRenderer>().sprite)];
+		int at = q.IndexOfAny("+-*/".ToCharArray());
+		op = q[at];
+		int a = int.Parse(q.Substring(0, at)), b = int.Parse(q.Substring(at + 1, q.Length - at - 2));
+		return op == '+' ? a + b : op == '-' ? a - b : op == '*' ? a * b : a / b;
+	}
+
+	/// Plays on, taking a revive at every loss, until both sides have the given stars; gives up at
+	/// the next loss, which shows the result.
+	public static void ReviveUntil(int stars) {
+		var main = GameMain.inst;
+		PlayerPrefs.SetInt("Respawn", 99);
+		var timers = All<MonoBehaviour>().OfType<IStage>().Select(s => s.GetTimer()).ToList();
+		for (float t = 0; !main.resultWindow.activeSelf; t += Frame) {
+			Assert.True(t < 300, "no result after 300 s");
+			StandIn.Step(Frame);
+			if (!main.loseWindow.activeSelf) continue;
+			if (timers.All(g => g.GetStar() >= stars)) main.OnClickGiveUp();
+			else main.OnClickRespawn();
+		}
+	}
 }

@@ -115,21 +115,6 @@ public class TapStageTests
 		Assert.False(stage.IsOver());
 	}
 
-	static void Press(StageNumber stage, string keys) {
-		foreach (char k in keys) Setup.Tap(Setup.ScreenOf(stage.transform.Find(k.ToString())));
-	}
-
-	/// The question as shown, e.g. "12+5", and its answer.
-	static int Question(StageNumber stage, out char op) {
-		string q = "";
-		foreach (Transform c in stage.numberQuestion.transform)
-			q += "0123456789+-*/="[Array.IndexOf(stage.numberQuestion.numberSprite, c.GetComponent<SpriteRenderer>().sprite)];
-		int at = q.IndexOfAny("+-*/".ToCharArray());
-		op = q[at];
-		int a = int.Parse(q.Substring(0, at)), b = int.Parse(q.Substring(at + 1, q.Length - at - 2));
-		return op == '+' ? a + b : op == '-' ? a - b : op == '*' ? a * b : a / b;
-	}
-
 	[Fact]
 	public void NumberScoresRightAnswersOnceAndMultipliesAfterAStar() {
 		Setup.Menu();
@@ -137,13 +122,13 @@ public class TapStageTests
 		Setup.Play("StageNumber", "StageEmpty");
 		var stage = Setup.All<StageNumber>()[0];
 		char op;
-		int answer = Question(stage, out op);
+		int answer = Setup.Question(stage, out op);
 
-		Press(stage, (answer + 1) + "E");
+		Setup.Press(stage, (answer + 1) + "E");
 		Assert.True(stage.wrong.activeSelf);
 		Assert.Equal(0, stage.GetTimer().GetScore());
 		Setup.Run(0.9f);
-		Press(stage, answer + "EE");
+		Setup.Press(stage, answer + "EE");
 		Assert.True(stage.right.activeSelf);
 		Assert.Equal(1, stage.GetTimer().GetScore());
 		Setup.Run(0.35f);
@@ -152,7 +137,7 @@ public class TapStageTests
 		var ops = new List<char>();
 		Star(stage);
 		for (int i = 0; i < 30 && !ops.Contains('*'); i++) {
-			Press(stage, Question(stage, out op) + "E");
+			Setup.Press(stage, Setup.Question(stage, out op) + "E");
 			ops.Add(op);
 			Setup.Run(0.35f);
 		}
