@@ -25,14 +25,6 @@ public class MenuTests : IDisposable
 		return dir;
 	}
 
-	/// A free round goes back to the free-mode scene, whose menu returns to the main menu.
-	static void BackFromFreeRound() {
-		GameMain.inst.OnClickBack();
-		StandIn.Step(Setup.Frame);
-		FreeSelectMain.inst.freeLevelMenu.GetComponent<FreeLevelShowMenu>().OnClickReturn();
-		StandIn.Step(Setup.Frame);
-	}
-
 	static string TextOf(Transform t) { return t.GetComponent<Text>().text; }
 
 	[Fact]
@@ -106,7 +98,7 @@ public class MenuTests : IDisposable
 		Assert.Equal(8, PlayerPrefs.GetInt("Respawn"));
 		Assert.Equal(7, PlayerPrefs.GetInt("SlowDown"));
 
-		BackFromFreeRound();
+		Setup.BackFromFreeRound();
 		shop = MenuMain.inst.shopMenu.GetComponent<ShopMenu>();
 		MenuMain.inst.OnClickShopMenu();
 		Assert.Equal("7", shop.slowDownCountText.text);
@@ -277,7 +269,7 @@ public class MenuTests : IDisposable
 		Setup.Play("StageEmpty", "StageEmpty");
 		Assert.Same(sound, SoundCtrl.instance);
 		Assert.Single(Object.FindObjectsOfType(typeof(SoundCtrl)));
-		BackFromFreeRound();
+		Setup.BackFromFreeRound();
 		Assert.Same(sound, SoundCtrl.instance);
 
 		MenuMain.inst.OnClickSound();

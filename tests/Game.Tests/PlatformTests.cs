@@ -126,8 +126,7 @@ public class PlatformTests : IDisposable
 		Assert.True(GameMain.inst.resultWindow.activeSelf);
 		Assert.Equal(new[] { "I0" }, FakeAds.shown);
 
-		GameMain.inst.OnClickBack();
-		StandIn.Step(Setup.Frame);
+		Setup.BackFromFreeRound();
 		GameObject.Find("IAPMsgReceiver").GetComponent<AlralioIAPMsgReceiver>().iap.SetSimMode();
 		MenuMain.inst.shopMenu.GetComponent<ShopMenu>().OnClickPurchaseProVer();
 		Setup.Run(1.1f);

@@ -49,6 +49,14 @@ static class Setup
 		Run(2 * Frame);
 	}
 
+	/// A free round goes back to the free-mode scene, whose menu returns to the main menu.
+	public static void BackFromFreeRound() {
+		GameMain.inst.OnClickBack();
+		StandIn.Step(Frame);
+		FreeSelectMain.inst.freeLevelMenu.GetComponent<FreeLevelShowMenu>().OnClickReturn();
+		StandIn.Step(Frame);
+	}
+
 	/// Every active object of a type in the scene.
 	public static T[] All<T>() {
 		return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
