@@ -276,9 +276,9 @@ public class InputCtrl
     }
 
     /// <summary>
-    /// Rebuilds the left screen side only. With reverse, the stage controlled there is the right stage.
-    /// Its buttons then go into rightStageButton and take the right stage's colour, and its tap mask
-    /// goes to the right camera, which shows it.
+    /// Rebuilds the left screen side only. With reverse, the stage controlled there is the right
+    /// stage. Its buttons then go into rightStageButton and take the right stage's colour, and its
+    /// tap mask goes to the right camera, which shows it.
     /// </summary>
     public void _RebuildLeftCtrl(IStage stage, bool innerDisorder, bool reverse)
     {
@@ -745,7 +745,7 @@ public class InputCtrl
             };
         }
 
-        // Each camera's mask follows the stage that camera shows; with reverse that is the other mode.
+        // Each camera's mask follows the stage that camera shows: with reverse, the other mode.
         _SetLeftEventMask(reverse ? mode2.type : mode1.type);
         _SetRightEventMask(reverse ? mode1.type : mode2.type);
 
