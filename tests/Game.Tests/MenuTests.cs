@@ -25,14 +25,6 @@ public class MenuTests : IDisposable
 		return dir;
 	}
 
-	/// A free round goes back to the free-mode scene, whose menu returns to the main menu.
-	static void BackFromFreeRound() {
-		GameMain.inst.OnClickBack();
-		StandIn.Step(Setup.Frame);
-		FreeSelectMain.inst.freeLevelMenu.GetComponent<FreeLevelShowMenu>().OnClickReturn();
-		StandIn.Step(Setup.Frame);
-	}
-
 	static string TextOf(Transform t) { return t.GetComponent<Text>().text; }
 
 	[Fact]
@@ -96,7 +88,7 @@ public class MenuTests : IDisposable
 		Assert.True(main.loseWindow.activeSelf);
 		main.OnClickGiftPack();
 		Setup.Run(2);
-		Assert.Equal(Lang.Get("UI_InGamePurchasing"), main.giftWindow.text.text);
+		Assert.Equal(Lang.Get("UI_PurchaseFail"), main.giftWindow.text.text);
 		Assert.Equal(1, PlayerPrefs.GetInt("Respawn"));
 
 		GameObject.Find("IAPMsgReceiver").GetComponent<AlralioIAPMsgReceiver>().iap.SetSimMode();
@@ -106,7 +98,7 @@ public class MenuTests : IDisposable
 		Assert.Equal(8, PlayerPrefs.GetInt("Respawn"));
 		Assert.Equal(7, PlayerPrefs.GetInt("SlowDown"));
 
-		BackFromFreeRound();
+		Setup.BackFromFreeRound();
 		shop = MenuMain.inst.shopMenu.GetComponent<ShopMenu>();
 		MenuMain.inst.OnClickShopMenu();
 		Assert.Equal("7", shop.slowDownCountText.text);
@@ -148,6 +140,27 @@ public class MenuTests : IDisposable
 		MenuMain.inst.OnClickShopMenu();
 		Assert.Same(shop.starSprite, shop.level.GetChild(1).GetChild(0).GetComponent<Image>().sprite);
 		Assert.Equal(best.ToString(), TextOf(shop.level.GetChild(2)));
+	}
+
+	[Fact]
+	public void ThreeStarsInTheNoAdsTestAndTheProPurchaseEarnTheirAchievements() {
+		Setup.Menu();
+		var shop = MenuMain.inst.shopMenu.GetComponent<ShopMenu>();
+		MenuMain.inst.OnClickShopMenu();
+		shop.OnClickProVerTest();
+		Setup.Run(2 * Setup.Frame);
+		Setup.ReviveUntil(3);
+		Assert.Equal(3, PlayerPrefs.GetInt("BuyNoAdTestStar"));
+		Assert.True(Achivement.IsUnlock("Test"));
+
+		GameMain.inst.OnClickBack();
+		StandIn.Step(Setup.Frame);
+		Assert.False(Achivement.IsUnlock("NoAd"));
+		GameObject.Find("IAPMsgReceiver").GetComponent<AlralioIAPMsgReceiver>().iap.SetSimMode();
+		shop = MenuMain.inst.shopMenu.GetComponent<ShopMenu>();
+		shop.OnClickPurchaseProVer();
+		Setup.Run(1.1f);
+		Assert.True(Achivement.IsUnlock("NoAd"));
 	}
 
 	[Fact]
@@ -256,7 +269,7 @@ public class MenuTests : IDisposable
 		Setup.Play("StageEmpty", "StageEmpty");
 		Assert.Same(sound, SoundCtrl.instance);
 		Assert.Single(Object.FindObjectsOfType(typeof(SoundCtrl)));
-		BackFromFreeRound();
+		Setup.BackFromFreeRound();
 		Assert.Same(sound, SoundCtrl.instance);
 
 		MenuMain.inst.OnClickSound();

@@ -119,6 +119,24 @@ public class PlatformTests : IDisposable
 	}
 
 	[Fact]
+	public void AnInterstitialEndsEachRoundUntilTheProPurchase() {
+		Channel(Ad);
+		Setup.Play("StageHitGrid", "StageEmpty");
+		Setup.Run(10);
+		Assert.True(GameMain.inst.resultWindow.activeSelf);
+		Assert.Equal(new[] { "I0" }, FakeAds.shown);
+
+		Setup.BackFromFreeRound();
+		GameObject.Find("IAPMsgReceiver").GetComponent<AlralioIAPMsgReceiver>().iap.SetSimMode();
+		MenuMain.inst.shopMenu.GetComponent<ShopMenu>().OnClickPurchaseProVer();
+		Setup.Run(1.1f);
+		Setup.Play("StageHitGrid", "StageEmpty");
+		Setup.Run(10);
+		Assert.True(GameMain.inst.resultWindow.activeSelf);
+		Assert.Single(FakeAds.shown);
+	}
+
+	[Fact]
 	public void GameAndAdEventsAreReportedWithTheirTypeAndValues() {
 		Channel(Ad + Analytics);
 		PlayerPrefs.SetInt("Respawn", 1);
@@ -138,7 +156,7 @@ public class PlatformTests : IDisposable
 
 		Assert.Equal(new[] {
 			"Event_LevelStart 0 M1 0", "Event_Item_Use 1 SlowDown 0", "Event_Item_Use 1 Respawn 0", "Event_LevelFail 0 M1 0",
-			"Event_Ads_Interstitial_Click 0 Fake0 0", "Event_Ads_RewardedVideo_LoadFail 0 Fake0 0",
+			"Event_Ads_Interstitial_Request 0  0", "Event_Ads_Interstitial_Click 0 Fake0 0", "Event_Ads_RewardedVideo_LoadFail 0 Fake0 0",
 			"Event_Item_Use 3 SlowDown 0", "Event_LevelFail 2 L2 0 star=0" }, FakeAnalytics.events);
 	}
 
