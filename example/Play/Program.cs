@@ -21,7 +21,7 @@ public static class Program
 		Scenes.Register();
 		SceneManager.LoadScene("Menu");
 		StandIn.Step(Frame);
-		Console.WriteLine("Commands: level N, wait S, tap X Y, drag X1 Y1 X2 Y2, press X Y, release X Y, click METHOD, show, quit");
+		Console.WriteLine("Commands: level N, click NAME, set NAME VALUE, wait S, tap X Y, drag X1 Y1 X2 Y2, press X Y, release X Y, show, quit");
 		PrintChanges();
 
 		string line;
@@ -42,10 +42,13 @@ public static class Program
 	static void Run(string[] a) {
 		switch (a[0]) {
 		case "level":
-			PlayerPrefs.SetInt("LevelMode", 0);
-			PlayerPrefs.SetInt("CurrentLevel", int.Parse(a[1]) - 1);
-			MenuMain.inst.LoadGame();
-			Wait(Frame * 2);
+			Click("Level" + a[1]);
+			break;
+		case "click":
+			Click(a[1]);
+			break;
+		case "set":
+			Set(a[1], a[2]);
 			break;
 		case "wait":
 			Wait(float.Parse(a[1]));
@@ -66,11 +69,6 @@ public static class Program
 			for (int i = 1; i <= 10; i++) Touch(from + (to - from) * (i / 10f), TouchPhase.Moved);
 			Touch(to, TouchPhase.Ended);
 			break;
-		case "click":
-			MonoBehaviour target = GameMain.inst ? (MonoBehaviour)GameMain.inst : MenuMain.inst;
-			target.SendMessage(a[1]);
-			Wait(Frame * 2);
-			break;
 		case "show":
 			Show();
 			break;
@@ -81,6 +79,34 @@ public static class Program
 	}
 
 	static Vector2 P(string[] a, int i) { return new Vector2(float.Parse(a[i]), float.Parse(a[i + 1])); }
+
+	/// The active control of that name on the screen (the last one built, on top), or why there is
+	/// none to use.
+	static T Find<T>(string name) where T : Selectable {
+		T found = null;
+		foreach (T s in UnityEngine.Object.FindObjectsOfType(typeof(T)))
+			if (s.name == name) found = s;
+		if (found == null) Console.WriteLine("! no " + (typeof(T) == typeof(Button) ? "button " : "slider or toggle ") + name + " on the screen");
+		else if (!found.interactable) Console.WriteLine("! " + name + " is locked");
+		else return found;
+		return null;
+	}
+
+	/// Taps the button where it shows, so that what covers it takes the tap as it would a finger's.
+	static void Click(string name) {
+		Button b = Find<Button>(name);
+		if (b == null) return;
+		Touch(b.transform.position, TouchPhase.Began);
+		Touch(b.transform.position, TouchPhase.Ended);
+		Wait(Frame * 2);
+	}
+
+	static void Set(string name, string value) {
+		Selectable s = Find<Selectable>(name);
+		if (s is Slider) ((Slider)s).value = float.Parse(value);
+		else if (s is Toggle) ((Toggle)s).isOn = value == "1" || value == "on";
+		else if (s != null) Console.WriteLine("! " + name + " is no slider or toggle");
+	}
 
 	static void Touch(Vector2 p, TouchPhase phase) {
 		StandIn.Touch(p, phase);

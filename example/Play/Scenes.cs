@@ -62,10 +62,12 @@ public static class Scenes
 		return go.AddComponent<T>();
 	}
 
-	public static Button UIButton(string name, Transform parent, float x, float y) {
+	/// A button with a label, wired to what a tap on it calls.
+	public static Button UIButton(string name, Transform parent, float x, float y, Action click = null) {
 		var b = UI<Button>(name, parent, x, y, 200, 80);
 		b.gameObject.AddComponent<Image>();
 		UI<Text>("Text", b.transform, 0, 0);
+		if (click != null) b.onClick.AddListener(click);
 		return b;
 	}
 
@@ -487,15 +489,28 @@ public static class Scenes
 		var menu = new GameObject("MenuMain").AddComponent<MenuMain>();
 		var canvas = new GameObject("Canvas").transform;
 		menu.debugMsg = UI<Text>("DebugMsg", canvas, 960, 40);
+		for (int i = 1; i <= 8; i++) {
+			int id = i - 1;
+			UIButton("Level" + i, canvas, i * 220 - 30, 1020, () => menu.OnClickLevel(id)).transform.GetChild(0).GetComponent<Text>().text = i.ToString();
+		}
+		UIButton("Challenge", canvas, 960, 820, menu.OnClickChallenge);
 		menu.levelSelectButton = UIButton("LevelSelect", canvas, 960, 700);
-		menu.hardModeButton = UIButton("HardMode", canvas, 960, 580);
-		menu.freeLevelButton = UIButton("FreeLevel", canvas, 960, 460);
+		menu.hardModeButton = UIButton("HardMode", canvas, 960, 580, menu.OnClickHardChallenge);
+		menu.freeLevelButton = UIButton("FreeLevel", canvas, 960, 460, menu.OnClickFreeLevel);
+		UIButton("Shop", canvas, 150, 700, menu.OnClickShopMenu);
+		UIButton("Achievements", canvas, 150, 580, menu.OnClickAchivement);
+		UIButton("DailySign", canvas, 150, 460, menu.OnClickSignWindow);
+		UIButton("Rate", canvas, 150, 340, menu.OnClickRate);
+		UIButton("Sound", canvas, 150, 220, menu.OnClickSound);
 
 		var shop = UI<ShopMenu>("ShopMenu", canvas, 960, 540, 800, 800);
 		shop.gameObject.SetActive(false);
 		menu.shopMenu = shop.gameObject;
-		shop.BuyTestButton = UIButton("BuyTest", shop.transform, 0, 200).gameObject;
-		shop.ProVerBuyButton = UIButton("ProVerBuy", shop.transform, 0, 100).gameObject;
+		shop.BuyTestButton = UIButton("TakeTest", shop.transform, 0, 200, shop.OnClickProVerTest).gameObject;
+		shop.ProVerBuyButton = UIButton("BuyPro", shop.transform, 0, 100, shop.OnClickPurchaseProVer).gameObject;
+		UIButton("BuyGiftPack", shop.transform, 0, -180, shop.OnClickGiftPack);
+		UIButton("BuyRevive", shop.transform, -200, -350, shop.OnClickRespawn);
+		UIButton("BuySlowDown", shop.transform, 200, -350, shop.OnClickPurchaseSlowDown);
 		shop.ProVerBuyDesc = UI<Text>("ProVerBuyDesc", shop.transform, 0, 40);
 		shop.level = UI<RectTransform>("Level", shop.transform, 0, -100);
 		UI<Text>("Name", shop.level, -200, 0);
@@ -518,8 +533,13 @@ public static class Scenes
 		UI<Image>("Back", adText.transform, 0, 0, 600, 60);
 		var buyNoAdText = adText.gameObject.AddComponent<BuyNoAdText>();
 
+		// Its button reads "Start the test" until the test has three stars, then "Pro version".
 		var test = UI<BuyNoAdTest>("BuyNoAdTest", canvas, 1500, 300, 500, 300);
-		test.button = UIButton("Button", test.transform, 0, -100).gameObject;
+		ShopMenu shop = menu.shopMenu.GetComponent<ShopMenu>();
+		test.button = UIButton("NoAdsTest", test.transform, 0, -100, () => {
+			if (PlayerPrefs.GetInt("BuyNoAdTestStar", 0) >= 3) shop.OnClickPurchaseProVer();
+			else shop.OnClickProVerTest();
+		}).gameObject;
 		test.buttonText = test.button.transform.GetChild(0).GetComponent<Text>();
 		test.desc = UI<Text>("Desc", test.transform, 0, 100);
 		test.level = UI<RectTransform>("Level", test.transform, 0, 0);
@@ -534,6 +554,9 @@ public static class Scenes
 		sign.uiBuyNoAdText = buyNoAdText;
 		sign.imageSigned = UI<Image>("ImageSigned", sign.transform, 200, 0).gameObject;
 		UI<Text>("LangText_DailySign", sign.transform, 0, -200);
+		UIButton("Sign", sign.transform, 0, -100, sign.OnClickDailySign);
+		UIButton("GiftPack", sign.transform, 0, -250, sign.OnClickGiftPack);
+		UIButton("Close", sign.transform, 300, 250, sign.OnClickClose);
 		sign.gameObject.SetActive(false);
 		menu.signWindow = sign;
 
@@ -541,6 +564,7 @@ public static class Scenes
 		for (int i = 0; i < (int)AchivementType.None; i++) {
 			var row = UI<Image>(((AchivementType)i).ToString(), ach.transform, -300, 400 - 70 * i, 500, 60);
 			row.gameObject.AddComponent<UIEffect>();
+			row.gameObject.AddComponent<Button>().onClick.AddListener(() => menu.OnClickAchivementRow(row.transform));
 			var icon = UI<Image>("Icon", row.transform, -200, 0, 50, 50);
 			UI<Image>("Done", icon.transform, 0, 0, 50, 50);
 			UI<Image>("Lock", icon.transform, 0, 0, 50, 50);
@@ -552,13 +576,15 @@ public static class Scenes
 		ach.descText = UI<Text>("Desc", detail, 0, 150);
 		ach.unlockText = UI<Text>("UnlockText", detail, 0, 0);
 		ach.unlockImage = UI<Image>("UnlockImage", detail, 0, -100);
+		UIButton("Start", detail, 0, -250, ach.OnClickStart);
 		ach.gameObject.SetActive(false);
 		menu.achivementFrame = ach;
 
 		menu.firstWindow = UI<FirstWindow>("FirstWindow", canvas, 960, 540, 1920, 1080);
 		UI<Image>("Logo", menu.firstWindow.transform, 0, 100, 400, 400);
 		UI<Text>("Title", menu.firstWindow.transform, 0, -200);
-		menu.firstWindow.scanline = UI<Image>("Scanline", canvas, 960, 540, 1920, 1080).gameObject;
+		UIButton("Skip", menu.firstWindow.transform, 0, -400, menu.firstWindow.Hide);
+		menu.firstWindow.scanline = UI<RectTransform>("Scanline", canvas, 960, 540, 1920, 1080).gameObject;
 		menu.firstWindow.gameObject.SetActive(false);
 
 		Add<ParticleSystem>("FramePs", menu.levelSelectButton.transform).gameObject.AddComponent<FramePs>();
@@ -598,12 +624,18 @@ public static class Scenes
 
 		main.howToTips = Add<HandPoint>("HowToTips", canvas).gameObject;
 		main.howToTips.SetActive(false);
+		UIButton("Home", canvas, 100, 1040, main.OnClickBack);
+		UIButton("SlowDown", canvas, 1820, 1040, main.OnClickSlowDown);
 		main.loseWindow = UI<Image>("LoseWindow", canvas, 960, 540, 600, 400).gameObject;
+		UIButton("Revive", main.loseWindow.transform, -150, 50, main.OnClickRespawn);
+		UIButton("GiveUp", main.loseWindow.transform, 150, 50, main.OnClickGiveUp);
+		UIButton("GiftPack", main.loseWindow.transform, 0, -80, main.OnClickGiftPack);
 		main.giftWindow = UI<InGameGiftWindow>("GiftWindow", main.loseWindow.transform, 0, -150);
 		main.giftWindow.text = UI<Text>("Text", main.giftWindow.transform, 0, 0);
 		main.loseWindow.SetActive(false);
 		main.resultWindow = UI<Image>("ResultWindow", canvas, 960, 540, 600, 400).gameObject;
 		main.resultText = UI<Text>("Result", main.resultWindow.transform, 0, 0);
+		UIButton("Back", main.resultWindow.transform, 0, -130, main.OnClickBack);
 		main.resultWindow.SetActive(false);
 
 		main.buttonType = Prefab("Prefab/Button", go => {
@@ -629,13 +661,16 @@ public static class Scenes
 
 		var picker = UI<FreeStageSelectMenu>("StageSelectMenu", canvas, 960, 540, 1920, 1080);
 		picker.frame = UI<FreeStageSelectFrame>("Frame", picker.transform, 0, 0, 1600, 800);
+		picker.frame.gameObject.AddComponent<GridLayoutGroup>().cellSize = new Vector2(200, 200);
 		picker.frame.selectStageNameText = UI<Text>("StageName", picker.transform, 0, 450);
 		picker.frame.selectStageLevelText = UI<Text>("StageLevel", picker.transform, 0, 400);
-		picker.frame.okButton = UIButton("OK", picker.transform, 300, -450).gameObject;
+		picker.frame.okButton = UIButton("OK", picker.transform, 300, -450, picker.OnClickOK).gameObject;
+		UIButton("Cancel", picker.transform, -300, -450, picker.OnClickCancel);
 		picker.frame.buttonType = Prefab("Prefab/FreeStageButton", go => {
 			go.AddComponent<RectTransform>().sizeDelta = new Vector2(200, 200);
 			go.AddComponent<Image>();
 			var b = go.AddComponent<FreeStageButton>();
+			go.AddComponent<Button>().onClick.AddListener(b.OnClick);
 			b.stageIconImage = UI<Image>("Icon", go.transform, 0, 0, 160, 160);
 			b.levelText = UI<Text>("Level", go.transform, 0, -80);
 		});
@@ -651,8 +686,9 @@ public static class Scenes
 				UI<Image>("StarOn", quest, -550, 0, 80, 80);
 				UI<Text>("Text", quest, 50, 0, 1000, 150).text = "<color=#_S_>" + FreeSelectMain.StageLevelNumber(i) + "-" + (q + 1) + "</color>";
 			}
-			var b = UI<FreeLevelSelectButton>("LevelButton" + i, show.transform, -800, 400 - i * 200, 160, 160);
+			var b = UI<FreeLevelSelectButton>("Tier" + (i + 1), show.transform, -800, 400 - i * 200, 160, 160);
 			b.gameObject.AddComponent<Image>();
+			b.gameObject.AddComponent<Button>().onClick.AddListener(b.OnClick);
 			b.showMenu = show;
 			b.level = i;
 			b.levelText = UI<Text>("Text", b.transform, 0, 0);
@@ -660,7 +696,12 @@ public static class Scenes
 			show.levelSelectButtons[i] = b;
 		}
 
+		UIButton("Start", show.transform, 660, -470, show.OnClickStart);
+		UIButton("Return", show.transform, -660, -470, show.OnClickReturn);
+
 		var select = UI<FreeLevelSelectMenu>("FreeLevelSelectMenu", canvas, 960, 540, 1920, 1080);
+		UIButton("Play", select.transform, 660, -470, select.OnClickStart);
+		UIButton("Back", select.transform, -660, -470, select.OnClickBack);
 		select.freeLevelMenu = show.gameObject;
 		show.freeLevelSelectMenu = select.gameObject;
 		select.leftSetting = SideSetting(select, picker, true, -480);
@@ -695,7 +736,8 @@ public static class Scenes
 		s.stageName = UI<Text>("StageName", s.transform, 0, 100);
 		s.stageLevel = UI<Text>("StageLevel", s.transform, 0, 0);
 		s.diffcultText = UI<Text>("DiffcultText", s.transform, 350, -150);
-		s.diffcultSlider = UI<Slider>("Diffcult", s.transform, 0, -150, 600, 60);
+		s.diffcultSlider = UI<Slider>(left ? "LeftDifficulty" : "RightDifficulty", s.transform, 0, -150, 600, 60);
+		UIButton(left ? "LeftStage" : "RightStage", s.transform, 0, 200, s.OnClickSelect);
 		s.diffcultSlider.onValueChanged.AddListener(v => s.OnDiffcultChanged());
 		return s;
 	}

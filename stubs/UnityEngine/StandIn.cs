@@ -446,6 +446,9 @@ namespace UnityEngine
 				f.SetValue(dst, CopyValue(f.GetValue(src), map));
 		}
 
+		/// Objects inside the copy map to their copies; an event's handlers are copied too, those
+		/// that call a method of a copied component then calling it on the copy, as the engine
+		/// does with the handlers wired in a prefab.
 		static object CopyValue(object v, Dictionary<Object, Object> map) {
 			if (v == null) return null;
 			var o = v as Object;
@@ -460,6 +463,13 @@ namespace UnityEngine
 			if (list != null) {
 				var n = (IList)Activator.CreateInstance(v.GetType());
 				foreach (object e in list) n.Add(CopyValue(e, map));
+				return n;
+			}
+			var call = v as Delegate;
+			if (call != null) { Object m; return call.Target is Object && map.TryGetValue((Object)call.Target, out m) ? Delegate.CreateDelegate(call.GetType(), m, call.Method) : call; }
+			if (v.GetType().Namespace == "UnityEngine.Events") {
+				object n = Activator.CreateInstance(v.GetType());
+				foreach (FieldInfo f in v.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)) f.SetValue(n, CopyValue(f.GetValue(v), map));
 				return n;
 			}
 			return v;

@@ -1,7 +1,9 @@
 // Stand-in for the engine's UI components and event system. A UI element is a RectTransform
 // whose world position is in screen pixels and whose sizeDelta is its size; touches that begin
 // or end reach the pointer handlers of the element under them, or else of the world object whose
-// 2D collider is under them as seen by a camera with a Physics2DRaycaster.
+// 2D collider is under them as seen by a camera with a Physics2DRaycaster. A tap that begins and
+// ends on an active, interactable Button calls its onClick handlers; a grid layout places its
+// children in cells.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
@@ -30,7 +32,10 @@ namespace UnityEngine.UI
 		public bool interactable = true;
 	}
 
-	public class Button : Selectable { }
+	public class Button : Selectable
+	{
+		public Events.UnityEvent onClick = new Events.UnityEvent();
+	}
 
 	/// A change of isOn calls the handlers the scene wired to onValueChanged, after the other
 	/// toggles of its group have gone off.
@@ -87,11 +92,30 @@ namespace UnityEngine.UI
 		public Vector2 cellSize = new Vector2(100, 100);
 		public Vector2 spacing;
 		public RectOffset padding = new RectOffset();
+
+		/// Places its active children in rows of cells from the top left of its rect.
+		internal void Layout() {
+			Vector2 size = ((RectTransform)transform).sizeDelta, step = cellSize + spacing;
+			int columns = Mathf.Max(1, (int)((size.x + spacing.x) / step.x)), i = 0;
+			foreach (Transform c in transform)
+				if (c.gameObject.activeSelf) {
+					c.localPosition = new Vector3((cellSize.x - size.x) / 2 + i % columns * step.x, (size.y - cellSize.y) / 2 - padding.top - i / columns * step.y, 0);
+					i++;
+				}
+		}
 	}
 }
 
 namespace UnityEngine.Events
 {
+	/// The handlers a scene wires to a button's click, called in order.
+	public class UnityEvent
+	{
+		List<System.Action> calls = new List<System.Action>();
+		public void AddListener(System.Action call) { calls.Add(call); }
+		public void Invoke() { foreach (System.Action c in calls.ToArray()) c(); }
+	}
+
 	/// The handlers a scene wires to a UI element's event, called in order.
 	public class UnityEvent<T0>
 	{
@@ -117,27 +141,38 @@ namespace UnityEngine.EventSystems
 	public class EventSystem
 	{
 		public static EventSystem current { get; internal set; } = new EventSystem();
-		Dictionary<int, GameObject> pressed = new Dictionary<int, GameObject>();
+		Dictionary<int, GameObject> pressed = new Dictionary<int, GameObject>(), clicked = new Dictionary<int, GameObject>();
 
 		public bool IsPointerOverGameObject() {
 			return Input.touchCount > 0 && RaycastUI(Input.GetTouch(0).position) != null;
 		}
 
+		/// Lays out the grids first, as the engine's layout pass has done by then. A touch that
+		/// begins and ends on the same active button presses it when it is interactable.
 		internal void Process() {
+			foreach (GameObject go in StandIn.SceneObjects()) {
+				var grid = go.GetComponent<UI.GridLayoutGroup>();
+				if (grid != null && grid.isActiveAndEnabled) grid.Layout();
+			}
 			foreach (Touch t in Input.touches) {
 				var data = new PointerEventData();
 				if (t.phase == TouchPhase.Began) {
 					GameObject hit = RaycastUI(t.position) ?? RaycastWorld(t.position);
 					GameObject target = Handler<IPointerDownHandler>(hit);
 					pressed[t.fingerId] = target ?? Handler<IPointerUpHandler>(hit);
+					clicked[t.fingerId] = Handler<UI.Button>(hit);
 					if (target != null)
 						foreach (IPointerDownHandler h in Handlers<IPointerDownHandler>(target)) h.OnPointerDown(data);
 				}
 				else if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled) {
-					GameObject target;
+					GameObject target, button;
 					if (pressed.TryGetValue(t.fingerId, out target) && target != null)
 						foreach (IPointerUpHandler h in Handlers<IPointerUpHandler>(target)) h.OnPointerUp(data);
 					pressed.Remove(t.fingerId);
+					if (t.phase == TouchPhase.Ended && clicked.TryGetValue(t.fingerId, out button) && button != null
+						&& button == Handler<UI.Button>(RaycastUI(t.position) ?? RaycastWorld(t.position)) && button.GetComponent<UI.Button>().interactable)
+						button.GetComponent<UI.Button>().onClick.Invoke();
+					clicked.Remove(t.fingerId);
 				}
 			}
 		}

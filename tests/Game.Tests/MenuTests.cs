@@ -115,6 +115,25 @@ public class MenuTests : IDisposable
 		Assert.Equal("15", shop.respawnCountText.text);
 	}
 
+	/// With a store that pays, only the gift pack's tap buys: the shop's buttons are hidden until
+	/// it opens, and the Pro purchase is locked until the test has a star.
+	[Fact]
+	public void ATapPressesAShownButtonButNotAHiddenOrLockedOne() {
+		Setup.Menu();
+		Setup.Run(2);
+		GameObject.Find("IAPMsgReceiver").GetComponent<AlralioIAPMsgReceiver>().iap.SetSimMode();
+		Transform shop = MenuMain.inst.shopMenu.transform;
+		Vector2 gift = shop.Find("BuyGiftPack").position, pro = shop.Find("BuyPro").position;
+		Setup.Tap(gift);
+		Setup.Tap(GameObject.Find("Shop").transform.position);
+		Setup.Tap(pro);
+		Setup.Run(1.6f);
+		Assert.Equal(0, PlayerPrefs.GetInt("Respawn") + PlayerPrefs.GetInt("NoAd"));
+		Setup.Tap(gift);
+		Setup.Run(1.6f);
+		Assert.Equal(7, PlayerPrefs.GetInt("Respawn"));
+	}
+
 	[Fact]
 	public void NoAdsTestPlaysItsLevelAndItsStarsAndBestAreShown() {
 		Setup.Menu();
