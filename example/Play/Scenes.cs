@@ -493,7 +493,7 @@ public static class Scenes
 			int id = i - 1;
 			UIButton("Level" + i, canvas, i * 220 - 30, 1020, () => menu.OnClickLevel(id)).transform.GetChild(0).GetComponent<Text>().text = i.ToString();
 		}
-		UIButton("Challenge", canvas, 960, 820, menu.OnClickChallenge);
+		UIButton("ChallengeMode", canvas, 960, 820, menu.OnClickChallenge);
 		menu.levelSelectButton = UIButton("LevelSelect", canvas, 960, 700);
 		menu.hardModeButton = UIButton("HardMode", canvas, 960, 580, menu.OnClickHardChallenge);
 		menu.freeLevelButton = UIButton("FreeLevel", canvas, 960, 460, menu.OnClickFreeLevel);
