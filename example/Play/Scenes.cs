@@ -509,8 +509,8 @@ public static class Scenes
 		shop.BuyTestButton = UIButton("TakeTest", shop.transform, 0, 200, shop.OnClickProVerTest).gameObject;
 		shop.ProVerBuyButton = UIButton("BuyPro", shop.transform, 0, 100, shop.OnClickPurchaseProVer).gameObject;
 		UIButton("BuyGiftPack", shop.transform, 0, -180, shop.OnClickGiftPack);
-		UIButton("BuyRevive", shop.transform, -200, -350, shop.OnClickRespawn);
-		UIButton("BuySlowDown", shop.transform, 200, -350, shop.OnClickPurchaseSlowDown);
+		UIButton("BuyRevive", shop.transform, -250, -310, shop.OnClickRespawn);
+		UIButton("BuySlowDown", shop.transform, 250, -310, shop.OnClickPurchaseSlowDown);
 		shop.ProVerBuyDesc = UI<Text>("ProVerBuyDesc", shop.transform, 0, 40);
 		shop.level = UI<RectTransform>("Level", shop.transform, 0, -100);
 		UI<Text>("Name", shop.level, -200, 0);
