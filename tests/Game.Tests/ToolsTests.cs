@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Xml;
 using UnityEngine;
-using UnityEngine.UI;
 using Vectrosity;
 using Xunit;
 
@@ -17,7 +16,7 @@ public class ToolsTests
 		Assert.Equal(line[0], line[line.Length - 1]);
 		Assert.All(line, p => Assert.Equal(300, (p - center).magnitude, 2));
 
-		GameObject.Find("Save").GetComponent<Button>().onClick.Invoke();
+		Setup.Tap(GameObject.Find("Save").transform.position);
 		var doc = new XmlDocument();
 		doc.Load(dir + "/Circle.xd");
 		var saved = doc.SelectNodes("/Root/P").Cast<XmlElement>()
