@@ -122,12 +122,14 @@ public static class Program
 		for (float t = 0; t < seconds; t += Frame) StandIn.Step(Frame);
 	}
 
+	/// Each text that changed, named by its button where it is a button's label.
 	static void PrintChanges() {
 		foreach (Text t in UnityEngine.Object.FindObjectsOfType(typeof(Text))) {
 			string old;
 			if (shown.TryGetValue(t, out old) && old == t.text) continue;
 			shown[t] = t.text;
-			if (t.text != "") Console.WriteLine(t.name + ": " + t.text.Replace("\n", " | "));
+			string name = t.transform.parent != null && t.transform.parent.GetComponent<Button>() != null ? t.transform.parent.name : t.name;
+			if (t.text != "") Console.WriteLine(name + ": " + t.text.Replace("\n", " | "));
 		}
 	}
 
