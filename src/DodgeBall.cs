@@ -45,14 +45,14 @@ public class DodgeBall : MonoBehaviour
 			return;
 		}
 
-		//碰到边界反弹
+		//碰到边界反弹（边界的碰撞把球推回到正好贴着边界）
 		Vector3 p = transform.position;
 		float r = _Radius();
-		if((p.x < stage.left + r && dir.x < 0f) || (p.x > stage.right - r && dir.x > 0f))
+		if((p.x <= stage.left + r && dir.x < 0f) || (p.x >= stage.right - r && dir.x > 0f))
 		{
 			dir.x = -dir.x;
 		}
-		if((p.y < stage.bottom + r && dir.y < 0f) || (p.y > stage.top - r && dir.y > 0f))
+		if((p.y <= stage.bottom + r && dir.y < 0f) || (p.y >= stage.top - r && dir.y > 0f))
 		{
 			dir.y = -dir.y;
 		}

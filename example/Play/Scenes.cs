@@ -11,6 +11,14 @@ using UnityEngine.UI;
 public static class Scenes
 {
 	public static void Register() {
+		// The 2D collision matrix, on both halves: DodgeMan's traps (14) fall through its walls (12),
+		// the ship (12) and its bullets (14) never meet, player bullets (14) take no items (20), and
+		// enemy bullets (20) pass their ships (18).
+		for (int side = 0; side < 2; side++) {
+			Physics2D.IgnoreLayerCollision(12 + side, 14 + side);
+			Physics2D.IgnoreLayerCollision(14 + side, 20 + side);
+			Physics2D.IgnoreLayerCollision(18 + side, 20 + side);
+		}
 		Prefab("SoundCtrl", go => {
 			var s = go.AddComponent<SoundCtrl>();
 			s.effectAudioSource = go.AddComponent<AudioSource>();
@@ -163,7 +171,7 @@ public static class Scenes
 	static void RegisterActMan() {
 		GameObject knife = Prefab("Prefab/ActKnife", go => {
 			go.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("ActMan/Knife");
-			go.AddComponent<BoxCollider2D>().size = new Vector2(30, 4);
+			go.AddComponent<BoxCollider2D>().size = new Vector2(10, 1);
 			go.AddComponent<ActKnife>();
 		});
 		GameObject cage = Prefab("Prefab/ActCage", go => {
@@ -184,8 +192,8 @@ public static class Scenes
 		GameObject man = Prefab("Prefab/ActMan", go => {
 			go.AddComponent<SpriteRenderer>();
 			var box = go.AddComponent<BoxCollider2D>();
-			box.size = new Vector2(10, 24);
-			box.offset = new Vector2(0, 12);
+			box.size = new Vector2(6, 15);
+			box.offset = new Vector2(0, 7.5f);
 			go.AddComponent<Rigidbody2D>().gravityScale = 0;
 			var m = go.AddComponent<ActMan>();
 			m.standSprite = Resources.Load<Sprite>("ActMan/Stand");
@@ -269,6 +277,7 @@ public static class Scenes
 			s.tower = Add<SpriteRenderer>("Tower", go.transform).gameObject;
 			s.tower.transform.localPosition = new Vector3(0, -170, 0);
 			s.shooter = Add<SpriteRenderer>("Shooter", s.tower.transform).gameObject;
+			s.shooter.transform.localPosition = new Vector3(0, 20, 0);
 			var muzzle = new GameObject("Muzzle").transform;
 			muzzle.parent = s.shooter.transform;
 			muzzle.localPosition = new Vector3(0, 25, 0);
@@ -316,14 +325,15 @@ public static class Scenes
 			m.runAnimDuration = m.jumpAnimDuration = m.dieAnimDuration = 0.4f;
 			m.bloodEffect = RunnerBlood();
 		});
-		// The floor-side block carries a spike that thrusts out and back; the other side is open.
+		// The floor-side block carries a spike that thrusts 25 out of the floor and draws back under it;
+		// the other side is open.
 		GameObject down = Prefab("Prefab/GravityBlockDown", go => {
 			go.AddComponent<GravityBlock>().length = 100;
 			var spike = new GameObject("Spike");
 			spike.transform.parent = go.transform;
-			spike.transform.localPosition = new Vector3(50, -25, 0);
+			spike.transform.localPosition = new Vector3(50, -35, 0);
 			RunnerPiece(spike, "Trap", 10, 30, true);
-			spike.AddComponent<GravityTrap>().dis = 25;
+			spike.AddComponent<GravityTrap>().dis = 30;
 		});
 		GameObject up = Prefab("Prefab/GravityBlockUp", go => go.AddComponent<GravityBlock>().length = 100);
 		GameObject shuriken = Prefab("Prefab/Shuriken", go => {
@@ -381,7 +391,7 @@ public static class Scenes
 		});
 		GameObject shot = bullet("Bullet", 400), enemyShot = bullet("EnemyBullet", 150);
 		GameObject ship = Prefab("Prefab/PlayerShip", go => {
-			RunnerPiece(go, "Untagged", 16, 16);
+			RunnerPiece(go, "Untagged", 16, 16, false, 0);
 			var p = go.AddComponent<PlayerShip>();
 			p.bulletType = p.bullet1Type = p.bullet2Type = p.bullet3Type = shot;
 		});
