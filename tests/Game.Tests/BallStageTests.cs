@@ -4,14 +4,15 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// DodgeBall, BirdShooter and FingerGuess played on the left through GameMain; collisions are
-/// sent as the engine would.
+/// DodgeBall, BirdShooter and FingerGuess played on the left through GameMain; the stand-in's
+/// physics finds the contacts.
 /// </summary>
 public class BallStageTests
 {
+	/// Puts a on b and runs one fixed step, in which they meet.
 	static void Hit(Component a, Component b) {
-		a.SendMessage("OnCollisionEnter2D", new Collision2D { gameObject = b.gameObject });
-		b.SendMessage("OnCollisionEnter2D", new Collision2D { gameObject = a.gameObject });
+		a.transform.position = b.transform.position;
+		StandIn.Step(Time.fixedDeltaTime);
 	}
 
 	[Fact]
@@ -23,6 +24,9 @@ public class BallStageTests
 		Setup.Drag(Setup.ScreenOf(bat), new Vector2(40, 30));
 		Assert.True(bat.transform.position.x > 0 && bat.transform.position.y > 0);
 
+		// Out of the balls' way while they gather.
+		var box = bat.GetComponent<BoxCollider2D>();
+		box.enabled = false;
 		Setup.Run(12);
 		var balls = Setup.All<DodgeBall>();
 		Assert.Equal(8, balls.Length);
@@ -31,6 +35,7 @@ public class BallStageTests
 		Setup.Run(0.1f);
 		Assert.NotEqual(p, balls[0].transform.position);
 
+		box.enabled = true;
 		Hit(balls[0], bat);
 		var main = Setup.Revive();
 		StandIn.Step(Setup.Frame);
@@ -61,7 +66,7 @@ public class BallStageTests
 		StandIn.Step(Setup.Frame);
 		Assert.True(birds[0].transform.position.x < p.x);
 
-		Hit(birds[0], bullet);
+		Hit(bullet, birds[0]);
 		StandIn.Step(Setup.Frame);
 		Assert.False(birds[0]);
 		Assert.False(bullet);

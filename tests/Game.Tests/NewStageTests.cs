@@ -61,6 +61,8 @@ public class NewStageTests
 		Setup.Tap(main.inputCtrl.GetButton(true, 1).transform.position);
 		Assert.All(men, m => Assert.True(m.transform.localScale.y == 1 && m.transform.localPosition.y > 10));
 
+		// Out of the blades' way while both lanes get theirs.
+		foreach (var m in men) m.GetComponent<BoxCollider2D>().enabled = false;
 		var cages = Setup.All<ActCage>();
 		var bladed = new bool[cages.Length];
 		for (float t = 0; t < 11; t += 0.25f) {
@@ -69,8 +71,10 @@ public class NewStageTests
 		}
 		Assert.All(bladed, Assert.True);
 
+		foreach (var m in men) m.GetComponent<BoxCollider2D>().enabled = true;
 		var knife = cages.Select(c => c.transform.Find("Knife")).First(k => k != null);
-		Hit(men[0].gameObject, knife.gameObject);
+		knife.position = men[0].transform.position + new Vector3(0, 5, 0);
+		StandIn.Step(Time.fixedDeltaTime);
 		Assert.True(men[0].die);
 		Setup.Revive();
 		Setup.Run(0.1f);
@@ -109,13 +113,18 @@ public class NewStageTests
 		bounce(GameObject.Find("UncleBat"));
 		Assert.True(ball.velocity.y < 0);
 
-		Hit(GameObject.Find("Bottom"), ball.gameObject);
+		var stage = Setup.All<StagePingPong>()[0];
+		ball.transform.position = new Vector3(0, stage.bottom, 0);
+		StandIn.Step(Time.fixedDeltaTime);
 		Setup.Revive();
 		Setup.Run(0.1f);
 		ball = Setup.All<Ball>().Single().GetComponent<Rigidbody2D>();
 
-		var stage = Setup.All<StagePingPong>()[0];
-		while (stage.GetTimer().GetStar() < 1) StandIn.Step(0.25f);
+		// The player keeps the bat under the ball.
+		while (stage.GetTimer().GetStar() < 1) {
+			bat.transform.position = new Vector3(Mathf.Clamp(ball.transform.position.x, stage.left + 31, stage.right - 31), bat.transform.position.y, 0);
+			StandIn.Step(Setup.Frame);
+		}
 		Assert.Equal(152 + 80, ball.velocity.magnitude, 1);
 
 		// A star-mode return from Bat is either a faster shot or, once the ball falls below 60% of

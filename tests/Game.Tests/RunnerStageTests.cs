@@ -3,8 +3,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The runner stages played on the left through GameMain. Contacts are sent as the engine's
-/// physics would report them.
+/// The runner stages played on the left through GameMain; each loses through a contact the
+/// stand-in's physics finds.
 /// </summary>
 public class RunnerStageTests
 {
@@ -28,9 +28,11 @@ public class RunnerStageTests
 
 	static void Tap() { Setup.Tap(new Vector2(480, 540)); }
 
-	/// The contact ends the side's play and the round offers the revive; the revive resumes it.
-	static void HitThenRevive(Component actor, GameObject other, IStage stage) {
-		actor.SendMessage("OnCollisionEnter2D", new Collision2D { gameObject = other });
+	/// One fixed step, so that what was just put in contact meets.
+	static void Meet() { StandIn.Step(Time.fixedDeltaTime); }
+
+	/// The contact ended the side's play and the round offers the revive; the revive resumes it.
+	static void LoseThenRevive(IStage stage) {
 		Setup.Run(1.5f);
 		Assert.True(stage.IsOver());
 		Assert.True(GameMain.inst.loseWindow.activeSelf);
@@ -60,7 +62,15 @@ public class RunnerStageTests
 		Setup.Run(4.1f);
 		Assert.NotEmpty(Setup.All<GravityWeapon>());
 
-		HitThenRevive(man, block.transform.Find("Spike").gameObject, stage);
+		// The man is on the ceiling: a spike block held over him there thrusts its spike down.
+		block.speed = 0;
+		block.transform.position = new Vector3(man.transform.position.x - 50, stage.top, 0);
+		block.transform.localScale = new Vector3(1, -1, 1);
+		for (float t = 0; !man.die; t += 0.1f) {
+			Assert.True(t < 2, "the spike never reached the man");
+			Setup.Run(0.1f);
+		}
+		LoseThenRevive(stage);
 		Assert.False(man.die);
 		Assert.True(body.gravityScale > 0 && man.GetComponent<Renderer>().enabled);
 		Assert.Empty(Setup.All<GravityWeapon>());
@@ -88,11 +98,15 @@ public class RunnerStageTests
 		Tap();
 		Assert.True(man.GetComponent<Rigidbody2D>().velocity.y <= -140);
 
+		Object.Destroy(holder.gameObject);
 		stage.GetTimer().onStarAdd(2);
 		Setup.Run(8.1f);
 		var knife = One<JumpWeapon>();
+		knife.transform.position = man.transform.position + new Vector3(0, 12, 0);
+		Meet();
+		Assert.True(man.die);
 
-		HitThenRevive(man, knife.gameObject, stage);
+		LoseThenRevive(stage);
 		Assert.False(man.die);
 		Assert.Empty(Setup.All<JumpWeapon>());
 		Assert.Single(stage.transform.Cast<Transform>(), t => t.name == "T");
@@ -126,11 +140,14 @@ public class RunnerStageTests
 		}
 		Assert.All(Setup.All<EnemyShip>(), e => Assert.Equal(35.5f, e.speed));
 
-		HitThenRevive(ship, One<EnemyShip>().gameObject, stage);
+		One<EnemyShip>().transform.position = ship.transform.position;
+		Meet();
+		LoseThenRevive(stage);
 		ship = One<PlayerShip>();
 		Setup.Run(0.3f);
 		var item = One<SpaceItem>();
-		ship.SendMessage("OnCollisionEnter2D", new Collision2D { gameObject = item.gameObject });
+		item.transform.position = ship.transform.position;
+		Meet();
 		Assert.Equal(item.type, ship.curType);
 		Setup.Run(3);
 		Assert.Contains(Setup.All<Bullet>(), b => b.isPlayer);
@@ -151,7 +168,10 @@ public class RunnerStageTests
 		stage.GetTimer().onUpgrade(4);
 		Assert.All(Setup.All<DodgeTrap>(), t => Assert.Equal(g + 1, t.GetComponent<Rigidbody2D>().gravityScale));
 
-		HitThenRevive(man, One<DodgeTrap>().gameObject, stage);
+		One<DodgeTrap>().transform.position = man.transform.position + new Vector3(0, 10, 0);
+		Meet();
+		Assert.True(man.die);
+		LoseThenRevive(stage);
 		Assert.False(man.die);
 		Assert.Equal(15, Setup.All<DodgeTrap>().Length);
 		Assert.All(Setup.All<DodgeTrap>(), t => Assert.Equal(stage.top, t.transform.position.y));
@@ -162,11 +182,15 @@ public class RunnerStageTests
 		var man = Play<GoDownMan>("StageGoDown");
 		var stage = One<StageGoDown>();
 		var floor = One<GoDownFloor>();
-		man.SendMessage("OnCollisionStay2D", new Collision2D { gameObject = floor.gameObject, collider = floor.GetComponent<BoxCollider2D>() });
+		Setup.Run(0.5f);
 		float x = man.transform.position.x, y = floor.transform.position.y;
+		Assert.Equal(y + 3, man.transform.position.y, 1);
 		Hold(1, 0.5f);
 		Assert.InRange(man.transform.position.x - x, 45, 65);
 		Assert.InRange(floor.transform.position.y - y, stage.speed * 0.4f, stage.speed * 0.6f);
+		// Out of the way while the floors are searched.
+		var box = man.GetComponent<BoxCollider2D>();
+		box.enabled = false;
 
 		stage.GetTimer().onUpgrade(10);
 		Assert.Equal(stage.speed, floor.speed);
@@ -176,11 +200,18 @@ public class RunnerStageTests
 			Assert.True(t < 90, "no crash floor at the second star");
 			Setup.Run(0.25f);
 		}
-		crash.SendMessage("OnCollisionEnter2D", new Collision2D { gameObject = man.gameObject });
+		box.enabled = true;
+		man.transform.position = crash.transform.position + new Vector3(0, 3, 0);
+		man.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
 		Setup.Run(0.4f);
 		Assert.False(crash.GetComponent<BoxCollider2D>().enabled);
 
-		HitThenRevive(man, stage.transform.Find("Top").gameObject, stage);
+		// Through the broken floor onto one below or the bottom spikes, or up to the top ones.
+		for (float t = 0; !man.die; t += 0.25f) {
+			Assert.True(t < 30, "the man never met the spikes");
+			Setup.Run(0.25f);
+		}
+		LoseThenRevive(stage);
 		Assert.False(man.die);
 		Assert.Equal(20, man.GetComponent<BoxCollider2D>().size.y);
 	}
