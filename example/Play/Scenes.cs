@@ -366,7 +366,7 @@ public static class Scenes
 			m.bloodEffect = RunnerBlood();
 		});
 		Func<JumpManTrap.Type, GameObject> trap = type => Prefab("Prefab/JumpTrap" + type, go => {
-			RunnerPiece(go, "Trap", 12, 20, true);
+			RunnerPiece(go, "Trap", 8, 14, true);
 			go.AddComponent<JumpManTrap>().type = type;
 		});
 		GameObject still = trap(JumpManTrap.Type.Static), random = trap(JumpManTrap.Type.StaticRandom), move = trap(JumpManTrap.Type.Move);

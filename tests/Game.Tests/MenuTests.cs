@@ -126,13 +126,13 @@ public class MenuTests : IDisposable
 		Assert.Equal(3, PlayerPrefs.GetInt("LevelMode"));
 		// The right side's odd tiles are tapped, and the man on the left jumps each trap.
 		var man = Setup.All<JumpMan>().FirstOrDefault();
-		for (float t = 0; GameMain.inst.starText.text != "1"; t += 0.05f) {
+		for (float t = 0; GameMain.inst.starText.text != "1"; t += Setup.Frame) {
 			Assert.True(t < 65, "no star after 65 s");
 			var odd = Setup.OddColorTile();
 			if (odd != null) Setup.Tap(Setup.ScreenOf(odd, false));
-			if (man != null && man.GetComponent<Rigidbody2D>().velocity.y == 0 && man.transform.parent.Cast<Transform>().Any(c => c.name == "T" && c.position.x - man.transform.position.x > 25 && c.position.x - man.transform.position.x < 31))
+			if (man != null && man.GetComponent<Rigidbody2D>().velocity.y == 0 && man.transform.parent.Cast<Transform>().Any(c => c.name == "T" && c.position.x - man.transform.position.x > 24 && c.position.x - man.transform.position.x < 30))
 				Setup.Tap(new Vector2(480, 540));
-			Setup.Run(0.05f);
+			StandIn.Step(Setup.Frame);
 		}
 		for (float t = 0; !GameMain.inst.resultWindow.activeSelf; t += 1) {
 			Assert.True(t < 30, "no result 30 s after the last tap");

@@ -140,7 +140,7 @@ public class RunnerStageTests
 		}
 		Assert.All(Setup.All<EnemyShip>(), e => Assert.Equal(35.5f, e.speed));
 
-		One<EnemyShip>().transform.position = ship.transform.position;
+		ship.transform.position = One<EnemyShip>().transform.position;
 		Meet();
 		LoseThenRevive(stage);
 		ship = One<PlayerShip>();
