@@ -82,6 +82,7 @@ public class NewStageTests
 		Assert.False(men[0].die);
 
 		var stage = Setup.All<StageActMan>()[0];
+		foreach (var m in men) m.GetComponent<BoxCollider2D>().enabled = false;
 		while (stage.GetTimer().GetStar() < 1) StandIn.Step(0.25f);
 		Assert.Equal(1, stage.starCount);
 	}
@@ -121,11 +122,15 @@ public class NewStageTests
 		ball = Setup.All<Ball>().Single().GetComponent<Rigidbody2D>();
 
 		// The player keeps the bat under the ball.
-		while (stage.GetTimer().GetStar() < 1) {
+		for (float t = 0; stage.GetTimer().GetStar() < 1; t += Setup.Frame) {
+			Assert.True(t < 90, "the ball got past the bat");
 			bat.transform.position = new Vector3(Mathf.Clamp(ball.transform.position.x, stage.left + 31, stage.right - 31), bat.transform.position.y, 0);
 			StandIn.Step(Setup.Frame);
 		}
 		Assert.Equal(152 + 80, ball.velocity.magnitude, 1);
+		// Off the bats, so that no contact goes on under the bounces sent below.
+		ball.transform.position = Vector3.zero;
+		StandIn.Step(Time.fixedDeltaTime);
 
 		// A star-mode return from Bat is either a faster shot or, once the ball falls below 60% of
 		// the table, a zigzag at base speed that starts sideways.
