@@ -61,6 +61,8 @@ public class NewStageTests
 		Setup.Tap(main.inputCtrl.GetButton(true, 1).transform.position);
 		Assert.All(men, m => Assert.True(m.transform.localScale.y == 1 && m.transform.localPosition.y > 10));
 
+		// Out of the blades' way while both lanes get theirs.
+		foreach (var m in men) m.GetComponent<BoxCollider2D>().enabled = false;
 		var cages = Setup.All<ActCage>();
 		var bladed = new bool[cages.Length];
 		for (float t = 0; t < 11; t += 0.25f) {
@@ -69,8 +71,10 @@ public class NewStageTests
 		}
 		Assert.All(bladed, Assert.True);
 
+		foreach (var m in men) m.GetComponent<BoxCollider2D>().enabled = true;
 		var knife = cages.Select(c => c.transform.Find("Knife")).First(k => k != null);
-		Hit(men[0].gameObject, knife.gameObject);
+		knife.position = men[0].transform.position + new Vector3(0, 5, 0);
+		StandIn.Step(Time.fixedDeltaTime);
 		Assert.True(men[0].die);
 		Setup.Revive();
 		Setup.Run(0.1f);
@@ -78,6 +82,7 @@ public class NewStageTests
 		Assert.False(men[0].die);
 
 		var stage = Setup.All<StageActMan>()[0];
+		foreach (var m in men) m.GetComponent<BoxCollider2D>().enabled = false;
 		while (stage.GetTimer().GetStar() < 1) StandIn.Step(0.25f);
 		Assert.Equal(1, stage.starCount);
 	}
@@ -109,14 +114,23 @@ public class NewStageTests
 		bounce(GameObject.Find("UncleBat"));
 		Assert.True(ball.velocity.y < 0);
 
-		Hit(GameObject.Find("Bottom"), ball.gameObject);
+		var stage = Setup.All<StagePingPong>()[0];
+		ball.transform.position = new Vector3(0, stage.bottom, 0);
+		StandIn.Step(Time.fixedDeltaTime);
 		Setup.Revive();
 		Setup.Run(0.1f);
 		ball = Setup.All<Ball>().Single().GetComponent<Rigidbody2D>();
 
-		var stage = Setup.All<StagePingPong>()[0];
-		while (stage.GetTimer().GetStar() < 1) StandIn.Step(0.25f);
+		// The player keeps the bat under the ball.
+		for (float t = 0; stage.GetTimer().GetStar() < 1; t += Setup.Frame) {
+			Assert.True(t < 90, "the ball got past the bat");
+			bat.transform.position = new Vector3(Mathf.Clamp(ball.transform.position.x, stage.left + 31, stage.right - 31), bat.transform.position.y, 0);
+			StandIn.Step(Setup.Frame);
+		}
 		Assert.Equal(152 + 80, ball.velocity.magnitude, 1);
+		// Off the bats, so that no contact goes on under the bounces sent below.
+		ball.transform.position = Vector3.zero;
+		StandIn.Step(Time.fixedDeltaTime);
 
 		// A star-mode return from Bat is either a faster shot or, once the ball falls below 60% of
 		// the table, a zigzag at base speed that starts sideways.
