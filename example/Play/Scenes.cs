@@ -634,7 +634,8 @@ public static class Scenes
 		Add<LevelPassTips_SpeedUpPointer>("Pointer", main.levelPassTips.tips.GetChild(3));
 		main.levelPassTips.gameObject.SetActive(false);
 
-		main.howToTips = Add<HandPoint>("HowToTips", canvas).gameObject;
+		main.howToTips = UI<Image>("HowToTips", canvas, 960, 540, 200, 200).gameObject;
+		main.howToTips.AddComponent<HandPoint>();
 		main.howToTips.SetActive(false);
 		UIButton("Home", canvas, 100, 1040, main.OnClickBack);
 		UIButton("SlowDown", canvas, 1820, 1040, main.OnClickSlowDown);

@@ -261,7 +261,7 @@ public class MenuTests : IDisposable
 		Transform hand = GameMain.inst.howToTips.transform;
 		float y = hand.position.y;
 		Setup.Run(0.1f);
-		Assert.True(hand.position.y > y && hand.position.y <= 0.1f);
+		Assert.True(hand.position.y > y && hand.position.y <= 540.1f);
 		GameMain.inst.OnClickBack();
 		StandIn.Step(Setup.Frame);
 
