@@ -245,6 +245,7 @@ public static class Scenes
 			go.AddComponent<DodgeBallBat>();
 		});
 		Func<string, float, GameObject> ball = (name, radius) => Prefab("Prefab/" + name, go => {
+			go.AddComponent<SpriteRenderer>();
 			go.AddComponent<Rigidbody2D>().gravityScale = 0;
 			go.AddComponent<CircleCollider2D>().radius = radius;
 			go.AddComponent<DodgeBall>();
