@@ -32,12 +32,7 @@ static class Setup
 	}
 
 	/// Starts the program as the start does: scenes and prefabs registered, "Menu" loaded.
-	public static void Menu() {
-		Fresh();
-		Scenes.Register();
-		SceneManager.LoadScene("Menu");
-		StandIn.Step(Frame);
-	}
+	public static void Menu() { Scene("Menu"); }
 
 	/// Plays two stages from the menu through the free-mode hand-off file that GameMain reads.
 	public static void Play(string left, string right, string layout = "Normal", bool leftInner = false, bool rightInner = false) {
