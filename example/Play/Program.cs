@@ -71,6 +71,10 @@ public static class Program
 			Touch(to, TouchPhase.Ended);
 			break;
 		case "scene":
+			if (a[1] != "ShapeEditor" && a[1] != "Test") {
+				Console.WriteLine("! scene opens ShapeEditor or Test; the game's scenes are reached through its buttons");
+				break;
+			}
 			SceneManager.LoadScene(a[1]);
 			Wait(Frame * 2);
 			break;
@@ -196,7 +200,7 @@ public static class Program
 		return string.Format("{0:F2},{1:F2},{2:F2}", c.r, c.g, c.b) + (c.a < 1 ? string.Format(",{0:F2}", c.a) : "");
 	}
 
-	/// The active texts ("parent/name: text") and controls of the UI under t; each panel straight
+	/// The active texts ("parent/name: text"), images' sprites and controls of the UI under t; each panel straight
 	/// on a canvas (a window) as its name with its own lines indented below.
 	static void ShowUI(Transform t, int depth, List<string> lines) {
 		foreach (Transform c in t) {
@@ -211,7 +215,11 @@ public static class Program
 				if (inner.Count > 0 || c.GetComponent<Graphic>() != null) lines.Add(c.name);
 				foreach (string l in inner) lines.Add("  " + l);
 			}
-			else ShowUI(c, depth + 1, lines);
+			else {
+				var image = c.GetComponent<Image>();
+				if (image != null && image.sprite != null) lines.Add((depth > 1 ? t.name + "/" : "") + c.name + ": sprite " + image.sprite.name);
+				ShowUI(c, depth + 1, lines);
+			}
 		}
 	}
 

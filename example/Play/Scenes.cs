@@ -696,8 +696,8 @@ public static class Scenes
 			show.Levels[i] = UI<Image>("Level" + i, show.transform, 100, 0, 1400, 800).transform;
 			for (int q = 0; q < 3; q++) {
 				var quest = UI<FreeLevelQuest>("Quest" + q, show.Levels[i], 0, 200 - q * 200, 1200, 150).transform;
-				UI<Image>("StarOff", quest, -550, 0, 80, 80);
-				UI<Image>("StarOn", quest, -550, 0, 80, 80);
+				UI<Image>("StarOff", quest, -550, 0, 80, 80).sprite = Resources.Load<Sprite>("StarOff");
+				UI<Image>("StarOn", quest, -550, 0, 80, 80).sprite = Resources.Load<Sprite>("StarOn");
 				UI<Text>("Text", quest, 50, 0, 1000, 150).text = "<color=#_S_>" + FreeSelectMain.StageLevelNumber(i) + "-" + (q + 1) + "</color>";
 			}
 			var b = UI<FreeLevelSelectButton>("Tier" + (i + 1), show.transform, -800, 400 - i * 200, 160, 160);
@@ -751,6 +751,8 @@ public static class Scenes
 		s.stageLevel = UI<Text>("StageLevel", s.transform, 0, 0);
 		s.diffcultText = UI<Text>("DiffcultText", s.transform, 350, -150);
 		s.diffcultSlider = UI<Slider>(left ? "LeftDifficulty" : "RightDifficulty", s.transform, 0, -150, 600, 60);
+		s.diffcultSlider.maxValue = 10;
+		s.diffcultSlider.wholeNumbers = true;
 		UIButton(left ? "LeftStage" : "RightStage", s.transform, 0, 200, s.OnClickSelect);
 		s.diffcultSlider.onValueChanged.AddListener(v => s.OnDiffcultChanged());
 		return s;

@@ -68,13 +68,18 @@ namespace UnityEngine.UI
 		public IEnumerable<Toggle> ActiveToggles() { return Members().FindAll(t => t.isOn); }
 	}
 
+	/// A value set is clamped to minValue..maxValue, and rounded when wholeNumbers is set.
 	public class Slider : Selectable
 	{
 		public Events.UnityEvent<float> onValueChanged = new Events.UnityEvent<float>();
+		public float minValue, maxValue = 1;
+		public bool wholeNumbers;
 		float _value;
 		public float value {
 			get { return _value; }
 			set {
+				value = Mathf.Clamp(value, minValue, maxValue);
+				if (wholeNumbers) value = (float)System.Math.Round(value);
 				if (_value == value) return;
 				_value = value;
 				onValueChanged.Invoke(value);

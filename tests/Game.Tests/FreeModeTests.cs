@@ -77,4 +77,16 @@ public class FreeModeTests
 		Assert.True(Pick(select.leftSetting, "StageHitGrid"));
 		Assert.Equal("111000", string.Concat(select.layout.layoutToggles.Select(t => t.interactable ? 1 : 0)));
 	}
+
+	[Fact]
+	public void DifficultySlidersKeepWholeNumbersFrom0To10() {
+		Setup.Menu();
+		var select = OpenSetup();
+		select.leftSetting.diffcultSlider.value = 11;
+		select.rightSetting.diffcultSlider.value = 2.6f;
+		select.rightSetting.diffcultSlider.value = -3;
+		Assert.Equal("10 0", select.leftSetting.diffcultText.text + " " + select.rightSetting.diffcultText.text);
+		Assert.Equal(10, PlayerPrefs.GetInt("FreeLevelLeftDiffcult"));
+		Assert.Equal(0, PlayerPrefs.GetInt("FreeLevelRightDiffcult", -1));
+	}
 }

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using System.Xml;
 using UnityEngine;
@@ -31,5 +33,28 @@ public class ToolsTests
 		VectorLine line = GameObject.Find("Shape").GetComponent<VectorObject2D>().vectorLine;
 		Assert.Equal(new[] { new Vector2(0, 0), new Vector2(500, 500) }, line.points2);
 		Assert.Equal(Color.white, line.color);
+	}
+
+	/// Types the commands into the start on a fresh save, as a user would.
+	static void Start(string commands) {
+		TextReader stdin = Console.In;
+		TextWriter stdout = Console.Out;
+		Console.SetIn(new StringReader(commands + "\nquit\n"));
+		Console.SetOut(new StringWriter());
+		try { Program.Main(new[] { Setup.Fresh() }); }
+		finally {
+			Console.SetIn(stdin);
+			Console.SetOut(stdout);
+		}
+	}
+
+	[Fact]
+	public void TheStartsSceneCommandOpensTheToolsButNotTheLockedFreeMode() {
+		Start("scene FreeLevel");
+		Assert.True(MenuMain.inst);
+		Assert.Empty(Setup.All<FreeSelectMain>());
+
+		Start("scene Test");
+		Assert.NotNull(GameObject.Find("Shape"));
 	}
 }
