@@ -5,8 +5,9 @@ using System.Collections.Generic;
 /// <summary>
 /// The man of one lane, standing at the centre of his cage with his feet at its origin. Fall lays
 /// him flat under the blades at heights 10 and 15, Grab lifts him to the bar over those at 5 and 10,
-/// Dodge steps him aside from a blade falling from above. A pose lasts actTime; standing again, he
-/// can act after recoverTime.
+/// Dodge steps him aside from a blade falling from above. A pose lasts actTime, a dodge dodgeTime,
+/// as a falling blade is slower to pass him (0.74 s at difficulty 0); standing again, he can act
+/// after recoverTime.
 /// </summary>
 public class ActMan : MonoBehaviour
 {
@@ -27,6 +28,7 @@ public class ActMan : MonoBehaviour
 	Vector3 orignScale;
 
 	const float actTime = 0.6f;
+	const float dodgeTime = 1f;
 	const float recoverTime = 0.25f;
 	const float fallScale = 0.3f;
 	const float grabHeight = 13;
@@ -78,7 +80,7 @@ public class ActMan : MonoBehaviour
 			return;
 		}
 		state = 3;
-		stateTimer = actTime;
+		stateTimer = dodgeTime;
 		bool toRight = Random.Range(0, 2) == 0;
 		transform.localPosition = new Vector3(toRight ? dodgeDis : -dodgeDis, 0, 0);
 		GetComponent<SpriteRenderer>().flipX = !toRight;

@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -85,6 +88,33 @@ public class NewStageTests
 		foreach (var m in men) m.GetComponent<BoxCollider2D>().enabled = false;
 		while (stage.GetTimer().GetStar() < 1) StandIn.Step(0.25f);
 		Assert.Equal(1, stage.starCount);
+	}
+
+	[Fact]
+	public void ActManDodgeOutlastsASlowFallingBladeAndALateOneLoses() {
+		var main = Play("StageActMan");
+		foreach (var cage in Setup.All<ActCage>())
+			((List<int>)typeof(ActCage).GetField("genPos", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(cage)).RemoveAll(p => p != 0);
+		Func<float, Transform> fallingTo = y => {
+			Transform knife = null;
+			while (knife == null || knife.localPosition.y > y) {
+				StandIn.Step(Setup.Frame);
+				knife = Setup.All<ActKnife>().Select(k => k.transform).FirstOrDefault();
+			}
+			return knife;
+		};
+		var men = Setup.All<ActMan>();
+		Vector2 dodge = main.inputCtrl.GetButton(true, 2).transform.position;
+
+		fallingTo(19);
+		Setup.Tap(dodge);
+		Setup.Run(1.5f);
+		Assert.Empty(Setup.All<ActKnife>());
+		Assert.DoesNotContain(men, m => m.die);
+
+		fallingTo(14.5f);
+		Setup.Tap(dodge);
+		Assert.Contains(men, m => m.die);
 	}
 
 	[Fact]
