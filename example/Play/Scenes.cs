@@ -331,15 +331,22 @@ public static class Scenes
 			m.bloodEffect = RunnerBlood();
 		});
 		// The floor-side block carries a spike that thrusts 25 out of the floor and draws back under it;
-		// the other side is open.
-		GameObject down = Prefab("Prefab/GravityBlockDown", go => {
-			go.AddComponent<GravityBlock>().length = 100;
-			var spike = new GameObject("Spike");
-			spike.transform.parent = go.transform;
-			spike.transform.localPosition = new Vector3(50, -35, 0);
-			RunnerPiece(spike, "Trap", 10, 30, true);
-			spike.AddComponent<GravityTrap>().dis = 30;
-		});
+		// the other side is open. The three types start their spikes' cycles 0.4 s apart, so at any
+		// speed some spikes reach the man thrust out.
+		var downs = new GameObject[3];
+		for (int i = 0; i < downs.Length; i++) {
+			float delay = i * 0.4f;
+			downs[i] = Prefab("Prefab/GravityBlockDown" + i, go => {
+				go.AddComponent<GravityBlock>().length = 100;
+				var spike = new GameObject("Spike");
+				spike.transform.parent = go.transform;
+				spike.transform.localPosition = new Vector3(50, -35, 0);
+				RunnerPiece(spike, "Trap", 10, 30, true);
+				var trap = spike.AddComponent<GravityTrap>();
+				trap.dis = 30;
+				trap.delay = delay;
+			});
+		}
 		GameObject up = Prefab("Prefab/GravityBlockUp", go => go.AddComponent<GravityBlock>().length = 100);
 		GameObject shuriken = Prefab("Prefab/Shuriken", go => {
 			RunnerPiece(go, "Trap", 12, 12);
@@ -348,8 +355,8 @@ public static class Scenes
 		Prefab("Stage/StageGravityMan", go => {
 			var s = go.AddComponent<StageGravityMan>();
 			s.manType = man;
-			s.blocksSetDown = new[] { down };
-			s.blocksSetUp = new[] { up };
+			s.blocksSetDown = downs;
+			s.blocksSetUp = new[] { up, up, up };
 			s.weaponType = new[] { shuriken };
 		});
 	}

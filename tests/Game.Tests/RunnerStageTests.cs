@@ -78,6 +78,27 @@ public class RunnerStageTests
 	}
 
 	[Fact]
+	public void GravityManStandingStillOnTheFloorAtSpeed64IsReachedByAThrustOutSpike() {
+		var man = Play<GravityMan>("StageGravityMan");
+		One<StageGravityMan>().GetTimer().onUpgrade(2);
+		// Away from the blocks while the stage speeds up from 48 through 56 to 64, as in level 5.
+		var body = man.GetComponent<Rigidbody2D>();
+		Vector3 floor = man.transform.position;
+		float gravity = body.gravityScale;
+		body.gravityScale = 0;
+		man.transform.position = new Vector3(3000, 0, 0);
+		Setup.Run(70);
+		Assert.Equal(64, One<GravityBlock>().speed);
+
+		man.transform.position = floor;
+		body.gravityScale = gravity;
+		for (float t = 0; !man.die; t += 1) {
+			Assert.True(t < 30, "no spike reached the man thrust out");
+			Setup.Run(1);
+		}
+	}
+
+	[Fact]
 	public void JumpManJumpsSlamsAndMeetsKnivesAtTheSecondStar() {
 		var man = Play<JumpMan>("StageJumpMan");
 		var stage = One<StageJumpMan>();
