@@ -68,7 +68,7 @@ public class MenuMain : MonoBehaviour {
 	public void SetLevelSelectState() {
 		string pass = PlayerPrefs.GetString("LevelPass", new string('0', LevelDefine.levelModeLevelCount));
 		int passed = 0;
-		foreach (char c in pass) {
+		foreach (char c in pass.Substring(0, Mathf.Min(pass.Length, LevelDefine.levelModeLevelCount))) {
 			if (c > '0') {
 				passed++;
 			}

@@ -303,7 +303,7 @@ public class MenuTests : IDisposable
 	[Fact]
 	public void StartResetsRetunedLevelsOnceAndReadsStatForAchievements() {
 		StartWith(dir => {
-			PlayerPrefs.SetString("LevelPass", "01001".PadRight(70, '0'));
+			PlayerPrefs.SetString("LevelPass", "01001".PadRight(69, '0') + "1");
 			PlayerPrefs.SetInt("LevelRecord_1", 70);
 			PlayerPrefs.SetInt("LevelRecord_4", 80);
 			File.WriteAllText(dir + "/Stat.xd", "<Root><Total playCount=\"60\" failCount=\"55\"/><L2 failCount=\"12\"/></Root>");
