@@ -96,7 +96,7 @@ public class SignWindow : MonoBehaviour
 
         AlralioAppTool.IAPPurchase("com.ixsarel.brainsplit.giftpack");
         gameObject.SetActive(false);
-        MenuMain.inst.OnClickShopMenu();
+        MenuMain.inst.shopMenu.SetActive(true);
     }
 
     public void OnClickDailySign()

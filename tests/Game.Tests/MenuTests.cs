@@ -217,6 +217,10 @@ public class MenuTests : IDisposable
 		Assert.True(MenuMain.inst.signWindow.imageSigned.activeSelf);
 		MenuMain.inst.signWindow.OnClickDailySign();
 		Assert.Equal(1, PlayerPrefs.GetInt("Respawn"));
+
+		MenuMain.inst.OnClickShopMenu();
+		MenuMain.inst.signWindow.OnClickGiftPack();
+		Assert.True(MenuMain.inst.shopMenu.activeSelf);
 	}
 
 	[Fact]
