@@ -200,8 +200,8 @@ public static class Program
 		return string.Format("{0:F2},{1:F2},{2:F2}", c.r, c.g, c.b) + (c.a < 1 ? string.Format(",{0:F2}", c.a) : "");
 	}
 
-	/// The active texts ("parent/name: text"), images' sprites and controls of the UI under t; each panel straight
-	/// on a canvas (a window) as its name with its own lines indented below.
+	/// The active texts ("parent/name: text"), images' sprites and controls of the UI under t; each
+	/// panel straight on a canvas (a window) as its name with its own lines indented below.
 	static void ShowUI(Transform t, int depth, List<string> lines) {
 		foreach (Transform c in t) {
 			if (!c.gameObject.activeSelf || depth == 0 && !(c is RectTransform)) continue;
