@@ -217,7 +217,7 @@ public class GameTimer {
 			}
 			else if (upgradeCount == 1) {
 				if (useStar2Upgrade && onStarAdd != null) {
-					onStarAdd (2);
+					onStarAdd (useStar1Upgrade ? 2 : 1);
 				}
 			}
 		}
