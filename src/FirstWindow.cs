@@ -51,6 +51,15 @@ public class FirstWindow : MonoBehaviour {
 		show = true;
 		gameObject.SetActive(true);
 		scanline.SetActive(false);
+		// Children faded out by an earlier show start opaque again.
+		for (int i = 0; i < transform.childCount; i++) {
+			Graphic g = transform.GetChild(i).GetComponent<Graphic>();
+			if (g != null) {
+				Color c = g.color;
+				c.a = 1;
+				g.color = c;
+			}
+		}
 	}
 
 }

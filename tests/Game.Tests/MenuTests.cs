@@ -255,6 +255,11 @@ public class MenuTests : IDisposable
 			Assert.True(Mathf.Abs(Mathf.Abs(q.x) - 98) < 0.01f || Mathf.Abs(Mathf.Abs(q.y) - 38) < 0.01f);
 			Assert.True(Mathf.Abs(q.x) <= 98.01f && Mathf.Abs(q.y) <= 38.01f);
 		}
+
+		first.Show();
+		StandIn.Step(Setup.Frame);
+		Assert.Equal(1, first.transform.Find("Title").GetComponent<Text>().color.a);
+		Assert.Equal(1, first.transform.Find("Logo").GetComponent<Image>().color.a);
 	}
 
 	[Fact]
