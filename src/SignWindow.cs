@@ -27,10 +27,11 @@ public class SignWindow : MonoBehaviour
     {
         Load();
 
-        if (today == string.Empty)
+        string now = "D" + System.DateTime.Now.ToString("yyyy-MM-dd");
+        if (today != now)
         {
             //记录今天的日期
-            today = "D" + System.DateTime.Now.ToString("yyyy-MM-dd");
+            today = now;
             if (doc.FirstChild.SelectSingleNode(today) != null)
             {
                 //已签到过

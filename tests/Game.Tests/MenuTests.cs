@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -189,6 +190,8 @@ public class MenuTests : IDisposable
 	[Fact]
 	public void DailySignInGivesOneOfEachOnceADayKeptInTheSaveWithOldDaysPruned() {
 		string yesterday = "D" + DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd");
+		// The program has run since yesterday.
+		typeof(SignWindow).GetField("today", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, yesterday);
 		string dir = StartWith(d => File.WriteAllText(d + "/DailySign.xd", "<Root><D2000-01-01/><" + yesterday + "/></Root>"));
 		var menu = MenuMain.inst;
 		var sign = menu.signWindow;
