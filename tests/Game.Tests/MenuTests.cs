@@ -334,5 +334,8 @@ public class MenuTests : IDisposable
 		SceneManager.LoadScene("Menu");
 		StandIn.Step(Setup.Frame);
 		Assert.Equal('2', PlayerPrefs.GetString("LevelPass", "")[4]);
+
+		StartWith(dir => File.WriteAllText(dir + "/Stat.xd", "<?xml version=\"1.0\" encoding=\"utf-8\"?><Root><L2 failCount=\"12\"/></Root>"));
+		Assert.True(Achivement.IsUnlock("SameFail"));
 	}
 }
