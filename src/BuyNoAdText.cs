@@ -17,6 +17,7 @@ public class BuyNoAdText : MonoBehaviour {
 	}
 
 	void OnDisable() {
+		CancelInvoke("_Hide");
 	}
 
 	void _Hide() {
