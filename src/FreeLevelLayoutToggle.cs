@@ -63,7 +63,7 @@ public class FreeLevelLayoutToggle : MonoBehaviour {
 			if (_check)
 				transform.GetChild(1).GetComponent<Text>().color = FreeSelectMain.inst.highlightColor2;
 			else
-				transform.GetChild(1).GetComponent<Text>().color = FreeSelectMain.inst.activeColor;
+				transform.GetChild(1).GetComponent<Text>().color = FreeSelectMain.inst.activeColor2nd;
 		}
 	}
 }
