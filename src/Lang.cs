@@ -158,9 +158,8 @@ public class Lang
             MemoryStream ms = new MemoryStream(ta.bytes);
             xmlDoc.Load(ms);
             XmlElement element = (XmlElement)xmlDoc.SelectSingleNode("/Lang");
-            // Each child is cast to XmlElement, so a comment or text node under /Lang throws and
-            // ends loading.
-            foreach (XmlElement node in element.ChildNodes)
+            // Only the element children are read; comments and text under /Lang are skipped.
+            foreach (XmlElement node in element.SelectNodes("*"))
             {
                 // A repeated element name makes Add throw, and the entries already read are kept.
                 m_Dict.Add(node.Name, TextTrans(node.InnerText));
