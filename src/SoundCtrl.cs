@@ -168,6 +168,7 @@ public class SoundCtrl : MonoBehaviour {
 		int i = UnityEngine.Random.Range(0, bgmClip.Length);
 
 		bgm.clip = bgmClip[i];
+		bgm.pitch = 1f;
 		bgm.Play();
 	}
 
