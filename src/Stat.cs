@@ -58,9 +58,7 @@ public class Stat
             root.SetAttribute("failCount", (failCount + 1).ToString());
         }
         float playTime = AlralioUtils.ReadAttrFloat(root, "playTime");
-        // "f0" rounds the stored total each time, so fractions are lost: 10 + 2.4 is stored as
-        // "12".
-        root.SetAttribute("playTime", (playTime + time).ToString("f0"));
+        root.SetAttribute("playTime", (playTime + time).ToString());
     }
 
     public static int GetLevelMostFail()
@@ -110,7 +108,7 @@ public class Stat
         XmlElement root = AlralioUtils.SelectNodeL1(doc, levelName, "Root");
 
         float playTime = AlralioUtils.ReadAttrFloat(root, "playTime");
-        root.SetAttribute("playTime", (playTime + addTime).ToString("f0"));
+        root.SetAttribute("playTime", (playTime + addTime).ToString());
 
         // Moves one result from fail to win without changing playCount.
         if (changeFailToSucc)
