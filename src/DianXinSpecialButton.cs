@@ -12,12 +12,14 @@ public class DianXinSpecialButton : MonoBehaviour {
 
 	public void OnClickMoreGame() {
 		// Each click calls a static method on that Java class.
-		AndroidJavaClass jc = new AndroidJavaClass(_javaClassname);
-		jc.CallStatic("moreGame");
+		using (AndroidJavaClass jc = new AndroidJavaClass(_javaClassname)) {
+			jc.CallStatic("moreGame");
+		}
 	}
 
 	public void OnClickAbout() {
-		AndroidJavaClass jc = new AndroidJavaClass(_javaClassname);
-		jc.CallStatic("about");
+		using (AndroidJavaClass jc = new AndroidJavaClass(_javaClassname)) {
+			jc.CallStatic("about");
+		}
 	}
 }

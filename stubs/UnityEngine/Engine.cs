@@ -162,11 +162,12 @@ namespace UnityEngine
 	}
 
 	/// There is no Java VM here: the class records the static calls made to it.
-	public class AndroidJavaClass
+	public class AndroidJavaClass : IDisposable
 	{
 		public static List<string> calls = new List<string>();
 		string className;
 		public AndroidJavaClass(string className) { this.className = className; }
 		public void CallStatic(string methodName, params object[] args) { calls.Add(className + "." + methodName); }
+		public void Dispose() { }
 	}
 }
