@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -189,6 +190,8 @@ public class MenuTests : IDisposable
 	[Fact]
 	public void DailySignInGivesOneOfEachOnceADayKeptInTheSaveWithOldDaysPruned() {
 		string yesterday = "D" + DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd");
+		// The program has run since yesterday.
+		typeof(SignWindow).GetField("today", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, yesterday);
 		string dir = StartWith(d => File.WriteAllText(d + "/DailySign.xd", "<Root><D2000-01-01/><" + yesterday + "/></Root>"));
 		var menu = MenuMain.inst;
 		var sign = menu.signWindow;
@@ -255,6 +258,11 @@ public class MenuTests : IDisposable
 			Assert.True(Mathf.Abs(Mathf.Abs(q.x) - 98) < 0.01f || Mathf.Abs(Mathf.Abs(q.y) - 38) < 0.01f);
 			Assert.True(Mathf.Abs(q.x) <= 98.01f && Mathf.Abs(q.y) <= 38.01f);
 		}
+
+		first.Show();
+		StandIn.Step(Setup.Frame);
+		Assert.Equal(1, first.transform.Find("Title").GetComponent<Text>().color.a);
+		Assert.Equal(1, first.transform.Find("Logo").GetComponent<Image>().color.a);
 	}
 
 	[Fact]
@@ -326,5 +334,8 @@ public class MenuTests : IDisposable
 		SceneManager.LoadScene("Menu");
 		StandIn.Step(Setup.Frame);
 		Assert.Equal('2', PlayerPrefs.GetString("LevelPass", "")[4]);
+
+		StartWith(dir => File.WriteAllText(dir + "/Stat.xd", "<?xml version=\"1.0\" encoding=\"utf-8\"?><Root><L2 failCount=\"12\"/></Root>"));
+		Assert.True(Achivement.IsUnlock("SameFail"));
 	}
 }
