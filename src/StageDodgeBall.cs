@@ -65,8 +65,9 @@ public class StageDodgeBall : MonoBehaviour, IStage
 
 		//摄像机转动，并停止游戏
 		GameMain.inst.CameraLose(leftOrRight);
+		gameTimer.Stop();
 
-		// The stop is deferred so the camera turn can play first; isOver is set and the balls are
+		// The end is deferred so the camera turn can play first; isOver is set and the balls are
 		// frozen only after 1.25 s.
 		Invoke("_SetLoseDelay", 1.25f);
 	}

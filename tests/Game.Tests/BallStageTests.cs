@@ -37,6 +37,10 @@ public class BallStageTests
 
 		box.enabled = true;
 		Hit(balls[0], bat);
+		var timer = Setup.All<StageDodgeBall>()[0].GetTimer();
+		float lostAt = timer.totalTime;
+		Setup.Run(1);
+		Assert.Equal(lostAt, timer.totalTime);
 		var main = Setup.Revive();
 		StandIn.Step(Setup.Frame);
 		Assert.DoesNotContain(balls, b => b);
