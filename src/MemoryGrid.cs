@@ -186,10 +186,11 @@ public class MemoryGrid : MonoBehaviour, IPointerDownHandler, IPointerUpHandler{
 		// A decoy has number -1, which never equals a required number, so every decoy tap counts
 		// as wrong.
 		if( stage.GetReqNumber() == number ){
-			// Stops any fade or appear still running so the correct colour is not overwritten next
-			// frame.
+			// Stops any fade, appear or pending ResetColor still running so the correct colour is
+			// not overwritten later.
 			fade = false;
 			appear = false;
+			CancelInvoke("ResetColor");
 			stage.SetRight();
 			GetComponent<Quad>().material.color = StageUtils.styleColors[1];
 			Array.ForEach(borders, b => b.material.color = StageUtils.styleColors[1]);
