@@ -326,7 +326,7 @@ public class StageGoDown : MonoBehaviour, IStage
 			}
 			else
 			{
-				x = UnityEngine.Random.Range(this.lastFloorPosX1 + margin, this.lastFloorPosX2 - margin);
+				x = UnityEngine.Random.Range(this.stageBorder.left + margin, this.stageBorder.right - margin);
 				this.lastFloorPosX = x;
 			}
 			this._CreateOneFloor(x, this.stageBorder.bottom + 25f);

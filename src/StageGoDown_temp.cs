@@ -283,7 +283,7 @@ public class StageGoDown_temp : MonoBehaviour, IStage
 			}
 			else
 			{
-				x = UnityEngine.Random.Range(this.lastFloorPosX1 + margin, this.lastFloorPosX2 - margin);
+				x = UnityEngine.Random.Range(this.stageBorder.left + margin, this.stageBorder.right - margin);
 				this.lastFloorPosX = x;
 			}
 			this._CreateOneFloor(x, this.stageBorder.bottom + 15f);
