@@ -46,9 +46,12 @@ public class Stone : MonoBehaviour {
 		}
 	}
 	/// <summary>
-	/// Any collision explodes the rock; it is removed on the next Update.
+	/// The first collision explodes the rock; it is removed on the next Update.
 	/// </summary>
 	void OnCollisionEnter2D(Collision2D col){
+		if (hit) {
+			return;
+		}
 		stage.CreateExplode (transform.position);
 		hit = true;
 		SoundCtrl.instance.PlayExp ();
