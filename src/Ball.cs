@@ -116,6 +116,7 @@ public class Ball : MonoBehaviour {
 			} else {
 				var superSpeed = speed;
 				if (this.superMode == 2) {
+					superSpeed = this.superSpeed;
 					if (rigid.velocity.y < 0) {
 						var stageP = (StagePingPong)stage;
 						if (stageP != null) {
@@ -202,6 +203,7 @@ public class Ball : MonoBehaviour {
 		// A Bat hit ends a slowdown early and restores the color saved in SlowDown.
 		if (coll.gameObject.name == "Bat" && slowDown) {
 			slowDown = false;
+			CancelInvoke ("_SlowCover");
 			GetComponent<Quad> ().material.color = oldColor;
 		}
 

@@ -163,7 +163,7 @@ public class NewStageTests
 		StandIn.Step(Time.fixedDeltaTime);
 
 		// A star-mode return from Bat is either a faster shot or, once the ball falls below 60% of
-		// the table, a zigzag at base speed that starts sideways.
+		// the table, a zigzag at 0.8 of base speed that starts sideways.
 		for (int i = 0; i < 20 && ball.velocity.magnitude > 200; i++) {
 			ball.velocity = new Vector2(0, -100);
 			bounce(bat);
@@ -171,7 +171,7 @@ public class NewStageTests
 		ball.transform.position = Vector3.zero;
 		ball.velocity = new Vector2(10, -150);
 		StandIn.Step(Time.fixedDeltaTime);
-		Assert.Equal(152, ball.velocity.magnitude, 1);
+		Assert.Equal(152 * 0.8f, ball.velocity.magnitude, 1);
 		Assert.True(Mathf.Abs(ball.velocity.x) > Mathf.Abs(ball.velocity.y));
 	}
 }
