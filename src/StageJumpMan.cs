@@ -355,6 +355,11 @@ public class JumpWeapon : MonoBehaviour
       // Knives travel with the traps at a fixed 250/s, whatever the difficulty.
       var speed = toRightOrLeft ? 250 : -250;
       transform.position += new Vector3(speed, 0, 0) * Time.deltaTime;
+      // Like the traps, a knife past x ±250 is removed.
+      if (toRightOrLeft ? transform.position.x > 250 : transform.position.x < -250)
+      {
+        Destroy(gameObject);
+      }
     }
   }
 }

@@ -121,7 +121,10 @@ public class RunnerStageTests
 
 		Object.Destroy(holder.gameObject);
 		stage.GetTimer().onStarAdd(2);
-		Setup.Run(8.1f);
+		for (float t = 0; Setup.All<JumpWeapon>().Length == 0; t += 0.1f) {
+			Assert.True(t < 8.1f, "no knife at the second star");
+			Setup.Run(0.1f);
+		}
 		var knife = One<JumpWeapon>();
 		knife.transform.position = man.transform.position + new Vector3(0, 12, 0);
 		Meet();
