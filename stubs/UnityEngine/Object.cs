@@ -92,7 +92,7 @@ namespace UnityEngine
 				return rt;
 			}
 			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-				if (GetComponent<Component>(req.m_Type0) == null) AddComponent(req.m_Type0);
+				if (GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
 			var comp = (Component)Activator.CreateInstance(type);
 			comp._gameObject = this;
 			components.Add(comp);
@@ -100,7 +100,7 @@ namespace UnityEngine
 			return comp;
 		}
 
-		internal Component GetComponent<T>(Type type) {
+		internal Component GetComponent(Type type) {
 			foreach (Component c in components)
 				if (type.IsInstanceOfType(c) && !c.destroyed) return c;
 			return null;
