@@ -21,8 +21,7 @@ public class AlralioChlFactory
             for (int ic = 0; ic < cfg.adsClassNameList.Count; ++ic)
             {
                 Debug.LogError(cfg.adsClassNameList[ic] + " not created");
-                AlralioAdsBase adsBase = new AlralioAdsBase();
-                adsList.Add(adsBase);
+                adsList.Add(new AlralioAdsBase());
             }
             return adsList;
         }
