@@ -120,15 +120,15 @@ public class AlralioUtils
 	{
 		// key becomes part of an XPath, so it must be a plain element name.
 		string path = "/" + rootName + "/" + key;
-        XmlElement root = (XmlElement)doc.SelectSingleNode(path);
-        if (root == null)
+        XmlElement node = (XmlElement)doc.SelectSingleNode(path);
+        if (node == null)
         {
-            root = doc.CreateElement(key);
+            node = doc.CreateElement(key);
             // The new element goes under the root element and stays in memory, so the next save
             // writes it.
-            doc.DocumentElement.AppendChild(root);
+            doc.DocumentElement.AppendChild(node);
         }
-        return root;
+        return node;
     }
 
     public static XmlElement SelectNodeL2(XmlDocument doc, string key1, string key2, string rootName = "Root") {
