@@ -119,7 +119,7 @@ public class GameStageBorder
 
         float wHeight = GameStageBorder.stageHeight;
         // The extra 20 units keep the side walls and a little of the background inside the view.
-        float wWidth = 360 + 20.0f;
+        float wWidth = GameStageBorder.stageWidth + 20.0f;
 
         float outSize;
         if (wHeight / wWidth > height / width)
