@@ -236,16 +236,16 @@ public class StageUtils {
 	/// search walks forward to the next free slot. count 0 gives an empty array.
 	/// </summary>
 	public static int[] CreateDisorderArray(int count) {
-		bool[] ret = new bool[count];
+		bool[] taken = new bool[count];
 		int[] order = new int[count];
 		int left = count;
 
 		for (int i = 0 ; i < count; ++ i ) {
 			int picked = UnityEngine.Random.Range(0, count);
-			if (ret [picked]) 
+			if (taken [picked]) 
 				picked = UnityEngine.Random.Range(0, count);
-			for (; ret[picked] ; picked = (picked+1)%count);
-			ret [picked] = true;
+			for (; taken[picked] ; picked = (picked+1)%count);
+			taken [picked] = true;
 			order [i] = picked;
 			}
 		return order;
