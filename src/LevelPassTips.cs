@@ -9,14 +9,14 @@ public class LevelPassTips : MonoBehaviour
 
     private Vector2 startPos;
 
-    private Vector2 p;
+    private Vector2 hidePos;
 
     private Vector2 leave;
 
     private void Awake()
     {
         startPos = tips.GetComponent<RectTransform>().anchoredPosition;
-        p = startPos + new Vector2(0f, 400f);
+        hidePos = startPos + new Vector2(0f, 400f);
         for (int i = 0; i < tips.childCount; i++)
         {
             tips.GetChild(i).gameObject.SetActive(false);
@@ -84,7 +84,7 @@ public class LevelPassTips : MonoBehaviour
         {
             {
                 "position",
-                p
+                hidePos
             },
             {
                 "time",
