@@ -13,10 +13,10 @@ public class LevelPassTips_SpeedUpPointer : MonoBehaviour
 
     private void Update()
     {
-        Quaternion quaternion = Quaternion.AngleAxis(Time.deltaTime * _speed, Vector3.back);
+        Quaternion turn = Quaternion.AngleAxis(Time.deltaTime * _speed, Vector3.back);
         // Gains 540 degrees per second each second; scaled time, so it freezes while timeScale is
         // 0.
         _speed += Time.deltaTime * 360 * 1.5f;
-        base.transform.up = quaternion * base.transform.up;
+        base.transform.up = turn * base.transform.up;
     }
 }
