@@ -31,8 +31,7 @@ public class StageEmpty : MonoBehaviour,IStage {
 	}
 	public InputCtrlMode GetInputCtrlMode(){
 		// Default mode with no callbacks set.
-		var res = new InputCtrlMode ();
-		return res;
+		return new InputCtrlMode ();
 	}
 	public void StartGame(){
 	}
