@@ -97,7 +97,7 @@ public class FreeStageSelectFrame : MonoBehaviour {
 					}
 				}
 
-				GameObject btn = (GameObject)Instantiate(buttonType);
+				GameObject btn = Instantiate(buttonType);
 				btn.transform.SetParent(viewContent.transform);
 				// The scale is reset to 1 after reparenting into the layout.
 				btn.transform.localScale = new Vector3(1,1,1);
