@@ -52,7 +52,7 @@ public class SoundCtrl : MonoBehaviour {
 		
 		if (instance == null) {
 			// Runs only while no instance exists, so repeated Init calls reuse the first one.
-			instance = (Instantiate(Resources.Load<GameObject>("SoundCtrl")) as GameObject).GetComponent<SoundCtrl>();
+			instance = Instantiate(Resources.Load<GameObject>("SoundCtrl")).GetComponent<SoundCtrl>();
 		}
 	}
 	
@@ -61,8 +61,7 @@ public class SoundCtrl : MonoBehaviour {
 	void Awake() {
 		// The saved mute flag is applied before any clip plays. DontDestroyOnLoad keeps this
 		// object, and its music, playing across scene loads.
-		int muteInt = PlayerPrefs.GetInt("Mute", 0);
-		Mute( muteInt > 0 );
+		Mute( PlayerPrefs.GetInt("Mute", 0) > 0 );
 		DontDestroyOnLoad(gameObject);
 	}
 
