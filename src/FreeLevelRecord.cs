@@ -217,8 +217,7 @@ public class FreeLevelRecord {
 			if (node.NodeType != XmlNodeType.Element)
 				continue;
 
-			XmlElement nodeChannel = (XmlElement)node;
-			Record record = new Record (nodeChannel);
+			Record record = new Record ((XmlElement)node);
 
 			// A quest stays complete once any record satisfies it. Already-complete quests are
 			// skipped, so the loop direction does not change the result.
