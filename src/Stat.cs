@@ -67,8 +67,7 @@ public class Stat
             Load();
 
         int retFail = 0;
-        string path = "/Root";
-        XmlElement root = (XmlElement)doc.SelectSingleNode(path);
+        XmlElement root = (XmlElement)doc.SelectSingleNode("/Root");
         foreach (XmlNode node in root.ChildNodes)
         {
             if (node.NodeType != XmlNodeType.Element)
