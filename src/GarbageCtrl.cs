@@ -29,9 +29,9 @@ class GarbageCtrl {
 		if (jd.IsArray) {
 			keyIsOn.Clear ();
 			for (int i = 0; i < jd.Count; i++) {
-				JsonData oneLevelData = jd [i];
+				JsonData entry = jd [i];
 				// Dictionary.Add throws on a duplicate key. Any nonzero "pop" means on.
-				keyIsOn.Add ((string)oneLevelData ["key"], !((int)oneLevelData ["pop"] == 0)); // int to bool
+				keyIsOn.Add ((string)entry ["key"], !((int)entry ["pop"] == 0)); // int to bool
 			}
 		}
 	}
@@ -45,8 +45,8 @@ class GarbageCtrl {
 				// false.
 				keyIsOn.Clear ();
 				for (int i = 0; i < jd.Count; i++) {
-					JsonData oneLevelData = jd [i];
-					keyIsOn.Add ((string)oneLevelData ["key"], !((int)oneLevelData ["pop"] == 0)); // int to bool
+					JsonData entry = jd [i];
+					keyIsOn.Add ((string)entry ["key"], !((int)entry ["pop"] == 0)); // int to bool
 				}
 				return true;
 			}
