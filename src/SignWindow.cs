@@ -40,9 +40,9 @@ public class SignWindow : MonoBehaviour
 
             //删除所有1个月前的记录
             var items = new List<XmlElement>();
-            foreach (var tmp in doc.FirstChild)
+            foreach (var node in doc.FirstChild)
             {
-                var item = (XmlElement)tmp;
+                var item = (XmlElement)node;
                 if (Mathf.Abs(DateTime.Parse(item.Name.Substring(1)).Subtract(System.DateTime.Now).Days) > 31)
                 {
                     items.Add(item);
