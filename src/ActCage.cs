@@ -118,7 +118,7 @@ public class ActCage : MonoBehaviour {
 
 	void _CreateKnifeGO(int posIdx)
 	{
-		GameObject knife = (GameObject) Instantiate(knifeType[Random.Range(0, knifeType.Length)]);
+		GameObject knife = Instantiate(knifeType[Random.Range(0, knifeType.Length)]);
 		knife.transform.parent = transform;
 		knife.name = "Knife";
 		knife.GetComponent<SpriteRenderer>().color = color;
