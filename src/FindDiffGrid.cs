@@ -21,23 +21,22 @@ public class FindDiffGrid : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
 
 		GetComponent<Quad>().material.color = StageUtils.styleColors[4];
 
-		// Despite the names, these are the full size minus 2, so each bar sits at half of that
-		// offset from the centre.
-		float halfWidth  = GetComponent<Quad>().width - 2;
-		float halfHeight = GetComponent<Quad>().height - 2;
+		// The full size minus 2, so each bar sits at half of that offset from the centre.
+		float innerWidth  = GetComponent<Quad>().width - 2;
+		float innerHeight = GetComponent<Quad>().height - 2;
 
 		borders = new Quad[4];
 
 		var topbar = new GameObject();
 		topbar.layer = gameObject.layer;
 		topbar.transform.parent = transform;
-		topbar.transform.localPosition = new Vector3(0, halfHeight/2, 0);
+		topbar.transform.localPosition = new Vector3(0, innerHeight/2, 0);
 		topbar.transform.localScale = new Vector3(1, 1, 1);
 		topbar.transform.localEulerAngles = new Vector3(0, 0, 0);
 
 		var topbarComp = topbar.AddComponent<Quad>();
 		// The extra 1 lets the horizontal and vertical bars overlap at the corners.
-		topbarComp.width = halfWidth + 1;
+		topbarComp.width = innerWidth + 1;
 		topbarComp.height = 1;
 		topbarComp.material.color = StageUtils.styleColors[3];
 
@@ -46,12 +45,12 @@ public class FindDiffGrid : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
 		var bottombar = new GameObject();
 		bottombar.layer = gameObject.layer;
 		bottombar.transform.parent = transform;
-		bottombar.transform.localPosition = new Vector3(0, -halfHeight/2, 0);
+		bottombar.transform.localPosition = new Vector3(0, -innerHeight/2, 0);
 		bottombar.transform.localScale = new Vector3(1, 1, 1);
 		bottombar.transform.localEulerAngles = new Vector3(0, 0, 0);
 
 		var bottombarComp = bottombar.AddComponent<Quad>();
-		bottombarComp.width = halfWidth + 1;
+		bottombarComp.width = innerWidth + 1;
 		bottombarComp.height = 1;
 		bottombarComp.material.color = StageUtils.styleColors[3];
 
@@ -60,13 +59,13 @@ public class FindDiffGrid : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
 		var leftbar = new GameObject();
 		leftbar.layer = gameObject.layer;
 		leftbar.transform.parent = transform;
-		leftbar.transform.localPosition = new Vector3(-halfWidth/2, 0, 0);
+		leftbar.transform.localPosition = new Vector3(-innerWidth/2, 0, 0);
 		leftbar.transform.localScale = new Vector3(1, 1, 1);
 		leftbar.transform.localEulerAngles = new Vector3(0, 0, 0);
 
 		var leftbarComp = leftbar.AddComponent<Quad>();
 		leftbarComp.width = 1;
-		leftbarComp.height = halfHeight + 1;
+		leftbarComp.height = innerHeight + 1;
 		leftbarComp.material.color = StageUtils.styleColors[3];
 
 		borders[2] = leftbarComp;
@@ -74,13 +73,13 @@ public class FindDiffGrid : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
 		var rightbar = new GameObject();
 		rightbar.layer = gameObject.layer;
 		rightbar.transform.parent = transform;
-		rightbar.transform.localPosition = new Vector3(halfWidth/2, 0, 0);
+		rightbar.transform.localPosition = new Vector3(innerWidth/2, 0, 0);
 		rightbar.transform.localScale = new Vector3(1, 1, 1);
 		rightbar.transform.localEulerAngles = new Vector3(0, 0, 0);
 
 		var rightbarComp = rightbar.AddComponent<Quad>();
 		rightbarComp.width = 1;
-		rightbarComp.height = halfHeight + 1;
+		rightbarComp.height = innerHeight + 1;
 		rightbarComp.material.color = StageUtils.styleColors[3];
 
 		borders[3] = rightbarComp;
