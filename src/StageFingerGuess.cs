@@ -157,8 +157,8 @@ public class StageFingerGuess : MonoBehaviour, IStage, ISetLose  {
 	int myCurFinger = 0;
 	bool newRoundDelay = false;
 
-	void _WinTest (int finerType) {
-		myFinger [myCurFinger].GetComponent<FingerGuess> ().SetFinger (finerType);
+	void _WinTest (int fingerType) {
+		myFinger [myCurFinger].GetComponent<FingerGuess> ().SetFinger (fingerType);
 		bool won = oppFinger [myCurFinger].GetComponent<FingerGuess> ().IsOppWin(myFinger [myCurFinger].GetComponent<FingerGuess>());
 		myFinger [myCurFinger].GetComponent<FingerGuess> ().SetColor (won);
 		if (won) {
