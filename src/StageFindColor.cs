@@ -160,8 +160,7 @@ public class StageFindColor : MonoBehaviour, IStage
 
 	public InputCtrlMode GetInputCtrlMode()
 	{
-		var result = new InputCtrlMode();
-		return result;
+		return new InputCtrlMode();
 	}
 
 	public void SetRight()
