@@ -19,7 +19,7 @@ public class FindDiffGrid : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
 		stage = s;
 		this.isDiff = isDiff;
 
-		GetComponent<Quad>().material.color = StageUtils.styleColors[4];
+		GetComponent<Quad>().material.color = StageUtils.styleColors[StageUtils.StyleNormal2nd];
 
 		// The full size minus 2, so each bar sits at half of that offset from the centre.
 		float innerWidth  = GetComponent<Quad>().width - 2;
@@ -38,7 +38,7 @@ public class FindDiffGrid : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
 		// The extra 1 lets the horizontal and vertical bars overlap at the corners.
 		topbarComp.width = innerWidth + 1;
 		topbarComp.height = 1;
-		topbarComp.material.color = StageUtils.styleColors[3];
+		topbarComp.material.color = StageUtils.styleColors[StageUtils.StyleDisable];
 
 		borders[0] = topbarComp;
 
@@ -52,7 +52,7 @@ public class FindDiffGrid : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
 		var bottombarComp = bottombar.AddComponent<Quad>();
 		bottombarComp.width = innerWidth + 1;
 		bottombarComp.height = 1;
-		bottombarComp.material.color = StageUtils.styleColors[3];
+		bottombarComp.material.color = StageUtils.styleColors[StageUtils.StyleDisable];
 
 		borders[1] = bottombarComp;
 
@@ -66,7 +66,7 @@ public class FindDiffGrid : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
 		var leftbarComp = leftbar.AddComponent<Quad>();
 		leftbarComp.width = 1;
 		leftbarComp.height = innerHeight + 1;
-		leftbarComp.material.color = StageUtils.styleColors[3];
+		leftbarComp.material.color = StageUtils.styleColors[StageUtils.StyleDisable];
 
 		borders[2] = leftbarComp;
 
@@ -80,28 +80,28 @@ public class FindDiffGrid : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
 		var rightbarComp = rightbar.AddComponent<Quad>();
 		rightbarComp.width = 1;
 		rightbarComp.height = innerHeight + 1;
-		rightbarComp.material.color = StageUtils.styleColors[3];
+		rightbarComp.material.color = StageUtils.styleColors[StageUtils.StyleDisable];
 
 		borders[3] = rightbarComp;
 	}
 
 	public void ShowColor()
 	{
-		GetComponent<Quad>().material.color = StageUtils.styleColors[2];
+		GetComponent<Quad>().material.color = StageUtils.styleColors[StageUtils.StyleWarning];
 		// The borders array is filled only in Init, so ShowColor, ResetColor and OnPointerDown
 		// need Init to have run first.
 		System.Array.ForEach(borders, b =>
 			{
-				b.material.color = StageUtils.styleColors[2];
+				b.material.color = StageUtils.styleColors[StageUtils.StyleWarning];
 			});
 	}
 
 	public void ResetColor()
 	{
-		GetComponent<Quad>().material.color = StageUtils.styleColors[4];
+		GetComponent<Quad>().material.color = StageUtils.styleColors[StageUtils.StyleNormal2nd];
 		System.Array.ForEach(borders, b =>
 			{
-				b.material.color = StageUtils.styleColors[3];
+				b.material.color = StageUtils.styleColors[StageUtils.StyleDisable];
 			});
 	}
 
@@ -114,10 +114,10 @@ public class FindDiffGrid : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
 		if (isDiff)
 		{
 			stage.SetRight();
-			GetComponent<Quad>().material.color = StageUtils.styleColors[1];
+			GetComponent<Quad>().material.color = StageUtils.styleColors[StageUtils.StyleHighlight];
 			System.Array.ForEach(borders, b =>
 				{
-					b.material.color = StageUtils.styleColors[1];
+					b.material.color = StageUtils.styleColors[StageUtils.StyleHighlight];
 				});
 
 			SoundCtrl.instance.PlayRight();
@@ -125,10 +125,10 @@ public class FindDiffGrid : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
 		else
 		{
 			stage.SetWrong();
-			GetComponent<Quad>().material.color = StageUtils.styleColors[2];
+			GetComponent<Quad>().material.color = StageUtils.styleColors[StageUtils.StyleWarning];
 			System.Array.ForEach(borders, b =>
 				{
-					b.material.color = StageUtils.styleColors[2];
+					b.material.color = StageUtils.styleColors[StageUtils.StyleWarning];
 				});
 
 			SoundCtrl.instance.PlayWrong();

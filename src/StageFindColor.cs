@@ -33,7 +33,7 @@ public class FindColorGrid : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 	{
 		showColor = true;
 		showColorTimer = 0;
-		GetComponent<Quad>().material.color = StageUtils.styleColors[1];
+		GetComponent<Quad>().material.color = StageUtils.styleColors[StageUtils.StyleHighlight];
 	}
 
 	public void ResetColor()
@@ -67,7 +67,7 @@ public class FindColorGrid : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 		if (isDiff)
 		{
 			stage.SetRight();
-			GetComponent<Quad>().material.color = StageUtils.styleColors[1];
+			GetComponent<Quad>().material.color = StageUtils.styleColors[StageUtils.StyleHighlight];
 			GetComponent<Quad>().material.mainTexture = right;
 
 			SoundCtrl.instance.PlayRight();
@@ -75,7 +75,7 @@ public class FindColorGrid : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 		else
 		{
 			stage.SetWrong();
-			GetComponent<Quad>().material.color = StageUtils.styleColors[2];
+			GetComponent<Quad>().material.color = StageUtils.styleColors[StageUtils.StyleWarning];
 			GetComponent<Quad>().material.mainTexture = wrong;
 
 			SoundCtrl.instance.PlayWrong();
@@ -390,7 +390,7 @@ public class StageFindColor : MonoBehaviour, IStage
 			return;
 		}
 
-		string strWrong = string.Format("{0}<color=#"+StageUtils.GetStyleColorStr(1)+">{1}/{2}</color>", Lang.Get("WrongCount"), wrongCounter, wrongCount);
+		string strWrong = string.Format("{0}<color=#"+StageUtils.GetStyleColorStr(StageUtils.StyleHighlight)+">{1}/{2}</color>", Lang.Get("WrongCount"), wrongCounter, wrongCount);
 		string strTime;
 		if (curTimer > 3.999f)
 		{
@@ -398,7 +398,7 @@ public class StageFindColor : MonoBehaviour, IStage
 		}
 		else
 		{
-			strTime = string.Format("{1}<color=#"+StageUtils.GetStyleColorStr(1)+">{0}</color>", StageUtils.TimeToStr(curTimer), Lang.Get("TimeLimit"));
+			strTime = string.Format("{1}<color=#"+StageUtils.GetStyleColorStr(StageUtils.StyleHighlight)+">{0}</color>", StageUtils.TimeToStr(curTimer), Lang.Get("TimeLimit"));
 		}
 		topText.text = strWrong + "  " + strTime;
 

@@ -247,7 +247,7 @@ public class StageFindDiff : MonoBehaviour, IStage, ISetLose
 
 		if (!inRightWait)
 		{
-			string strWrong = string.Format("{0}<color=#" + StageUtils.GetStyleColorStr(1) + ">{1}/{2}</color>", Lang.Get("WrongCount"), wrongCounter, wrongCount);
+			string strWrong = string.Format("{0}<color=#" + StageUtils.GetStyleColorStr(StageUtils.StyleHighlight) + ">{1}/{2}</color>", Lang.Get("WrongCount"), wrongCounter, wrongCount);
 			string strTime;
 			if (curTimer > 3.999f)
 			{
@@ -255,7 +255,7 @@ public class StageFindDiff : MonoBehaviour, IStage, ISetLose
 			}
 			else
 			{
-				strTime = string.Format("{1}<color=#" + StageUtils.GetStyleColorStr(1) + ">{0}</color>", StageUtils.TimeToStr(curTimer), Lang.Get("TimeLimit"));
+				strTime = string.Format("{1}<color=#" + StageUtils.GetStyleColorStr(StageUtils.StyleHighlight) + ">{0}</color>", StageUtils.TimeToStr(curTimer), Lang.Get("TimeLimit"));
 			}
 			topText.text = strWrong + "  " + strTime;
 		}

@@ -271,7 +271,7 @@ public class StageFingerGuess : MonoBehaviour, IStage, ISetLose  {
 		// Drops a pending _SetLoseLater so the revived stage is not marked over again.
 		CancelInvoke ();
 		for (int i = 0; i < myFinger.Length; i++) {
-			myFinger [i].GetComponent<SpriteRenderer> ().color = StageUtils.styleColors [0];
+			myFinger [i].GetComponent<SpriteRenderer> ().color = StageUtils.styleColors [StageUtils.StyleNormal];
 		}
 	}
 }
