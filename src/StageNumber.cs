@@ -123,8 +123,7 @@ public class StageNumber : MonoBehaviour, IStage {
 	}
 
 	public InputCtrlMode GetInputCtrlMode() {
-		var b = new InputCtrlMode();
-		return b;
+		return new InputCtrlMode();
 	}
 
 	public void Input(int number) {
@@ -265,28 +264,28 @@ public class StageNumber : MonoBehaviour, IStage {
 				var n2 = UnityEngine.Random.Range (op [s, 1, 0], op [s, 1, 1] + 1);
 
 				answer = n1 + n2;
-				numberQuestion.Create (n1, n2, 10, leftOrRight);
+				numberQuestion.Create (n1, n2, NumberShow.ADD, leftOrRight);
 			} else {
 				var n1 = UnityEngine.Random.Range (op [s, 0, 0], op [s, 0, 1] + 1);
 				var n2 = UnityEngine.Random.Range (op [s, 1, 0], op [s, 1, 1] + 1);
 
 				answer = n1;
 				// The question shows the sum and n2, so the answer is n1 and never negative.
-				numberQuestion.Create (n1 + n2, n2, 11, leftOrRight);
+				numberQuestion.Create (n1 + n2, n2, NumberShow.SUB, leftOrRight);
 			}
 		} else if (n == 1) {
 			var n1 = UnityEngine.Random.Range (op [s, 0, 0], op [s, 0, 1] + 1);
 			var n2 = UnityEngine.Random.Range (op [s, 1, 0], op [s, 1, 1] + 1);
 
 			answer = n1 * n2;
-			numberQuestion.Create (n1, n2, 12, leftOrRight);
+			numberQuestion.Create (n1, n2, NumberShow.MUL, leftOrRight);
 		} else if (n == 2) {
 			var n1 = UnityEngine.Random.Range (op [s, 0, 0], op [s, 0, 1] + 1);
 			var n2 = UnityEngine.Random.Range (op [s, 1, 0], op [s, 1, 1] + 1);
 
 			answer = n1;
 			// The dividend is built as a product, so the division is always exact.
-			numberQuestion.Create (n1 * n2, n2, 13, leftOrRight);
+			numberQuestion.Create (n1 * n2, n2, NumberShow.DIV, leftOrRight);
 		}
 
 		answerInput = 0;
