@@ -186,12 +186,11 @@ public class JumpMan : MonoBehaviour
     SoundCtrl.instance.PlayDie();
     animPlayer.Play("die", 1, true);
     die = true;
-    var effect = Object.Instantiate(bloodEffect) as GameObject;
+    var effect = Object.Instantiate(bloodEffect);
     StageUtils.SetLayer(leftOrRight, effect);
     // Parenting keeps the blood effect on the man.
     effect.transform.parent = transform;
     effect.transform.localPosition = new Vector3(0, 10, -0.1f);
-    var body = GetComponent<Rigidbody2D>();
     manSpriteRenderer.enabled = false;
 
     Achivement.AddManDieCount();
@@ -470,7 +469,6 @@ public class StageJumpMan : MonoBehaviour, IStage, ISetLose
     {
       diffcult = 10;
     }
-    var oriSpeed = speed;
     // Difficulty is clamped to 0..10, so speed runs 45..90; difficulty 4 gives 45 + 18 = 63.
     speed = 45 + 4.5f * diffcult;
     BroadcastMessage("MB_UpgradeDiffcult", speed, SendMessageOptions.DontRequireReceiver);
@@ -528,7 +526,7 @@ public class StageJumpMan : MonoBehaviour, IStage, ISetLose
       manOffsetX = -80;
     }
 
-    var man = Object.Instantiate(manType) as GameObject;
+    var man = Object.Instantiate(manType);
     StageSetter.SetLayer(man.transform, StageUtils.GetLayer(leftOrRight));
     man.transform.parent = transform;
     man.transform.position = new Vector3(manOffsetX, bottom, 0);
@@ -559,7 +557,7 @@ public class StageJumpMan : MonoBehaviour, IStage, ISetLose
       // every 4–8 s.
       if (isStartGame && starCount >= 2)
       {
-        var weapon = Object.Instantiate(weaponType[Random.Range(0, weaponType.Length)]) as GameObject;
+        var weapon = Object.Instantiate(weaponType[Random.Range(0, weaponType.Length)]);
         weapon.transform.parent = transform;
         weapon.GetComponent<JumpWeapon>().Init(this, toRightOrLeft, !toRightOrLeft ? right + 30 : left - 30);
         weapon.name = "W";
@@ -650,15 +648,15 @@ public class StageJumpMan : MonoBehaviour, IStage, ISetLose
     GameObject trap;
     if (starCount == 1)
     {
-      trap = Object.Instantiate(trapStar1Type[Random.Range(0, trapStar1Type.Length)]) as GameObject;
+      trap = Object.Instantiate(trapStar1Type[Random.Range(0, trapStar1Type.Length)]);
     }
     else if (starCount == 2)
     {
-      trap = Object.Instantiate(trapStar2Type[Random.Range(0, trapStar2Type.Length)]) as GameObject;
+      trap = Object.Instantiate(trapStar2Type[Random.Range(0, trapStar2Type.Length)]);
     }
     else
     {
-      trap = Object.Instantiate(trapStar0Type[Random.Range(0, trapStar0Type.Length)]) as GameObject;
+      trap = Object.Instantiate(trapStar0Type[Random.Range(0, trapStar0Type.Length)]);
     }
 
     trap.transform.parent = trapParent.transform;
