@@ -188,8 +188,6 @@ public class GravityMan : MonoBehaviour
         effect.transform.parent = transform;
         effect.transform.localPosition = new Vector3(0, 10, -0.1f);
 
-        var rigi = GetComponent<Rigidbody2D>();
-
         GetComponent<Renderer>().enabled = false;
 
         Achivement.AddManDieCount();

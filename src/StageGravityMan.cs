@@ -168,7 +168,6 @@ public class StageGravityMan : MonoBehaviour, IStage, ISetLose
         if (diffcult > 10)
             diffcult = 10;
 
-        var lastSpeed = speed;
         speed = 40 + diffcult * 4;
 
         // Every child that has MB_UpgradeDiffcult gets the new speed, which lets blocks already on
