@@ -67,8 +67,7 @@ public class StageMemory : MonoBehaviour, IStage{
 	}
 	
 	public InputCtrlMode GetInputCtrlMode(){
-		InputCtrlMode m = new InputCtrlMode();
-		return m;
+		return new InputCtrlMode();
 	}
 	
 	public bool inRightWait{get;private set;}
@@ -142,10 +141,10 @@ public class StageMemory : MonoBehaviour, IStage{
 			
 			// Cell centres start at the top-left corner (-175, 175) of the 350-wide board and move
 			// right and down.
-			float posX = -175f + (x) * (width + padding) + width / 2f;
-			float posY = 175f - (y) * (width + padding) - width / 2f;
+			float posX = -halfWidth + (x) * (width + padding) + width / 2f;
+			float posY = halfHeight - (y) * (width + padding) - width / 2f;
 			
-			GameObject grid = Instantiate(gridType) as GameObject;
+			GameObject grid = Instantiate(gridType);
 			
 			grid.transform.parent = transform;
 			grid.transform.position = new Vector3(posX, posY, 0f);
@@ -178,10 +177,10 @@ public class StageMemory : MonoBehaviour, IStage{
 					int x = all % gridCount;
 					int y = all / gridCount;
 
-					float posX = -175f + (x) * (width + padding) + width / 2f;
-					float posY = 175f - (y) * (width + padding) - width / 2f;
+					float posX = -halfWidth + (x) * (width + padding) + width / 2f;
+					float posY = halfHeight - (y) * (width + padding) - width / 2f;
 					
-					GameObject grid = Instantiate(gridType) as GameObject;
+					GameObject grid = Instantiate(gridType);
 					
 					grid.transform.parent = transform;
 					grid.transform.position = new Vector3(posX, posY, 0f);
@@ -210,10 +209,10 @@ public class StageMemory : MonoBehaviour, IStage{
 				int x = i % gridCount;
 				int y = i / gridCount;
 
-				float posX = -175f + (x) * (width + padding) + width / 2f;
-				float posY = 175f - (y) * (width + padding) - width / 2f;
+				float posX = -halfWidth + (x) * (width + padding) + width / 2f;
+				float posY = halfHeight - (y) * (width + padding) - width / 2f;
 				
-				GameObject grid = Instantiate(gridType) as GameObject;
+				GameObject grid = Instantiate(gridType);
 				
 				grid.transform.parent = transform;
 				grid.transform.position = new Vector3(posX, posY, 0f);
