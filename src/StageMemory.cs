@@ -130,14 +130,14 @@ public class StageMemory : MonoBehaviour, IStage{
 		float width = 350 / gridCount - padding;
 		
 		// Marks used cells; numbers are placed first, so decoys only go into cells still free.
-		bool[] b = new bool[gridCount * gridCount];
+		bool[] usedCells = new bool[gridCount * gridCount];
 		
 		for( int i=0; i<numberCount; ++i ){
 			
-			int all = StageUtils.RandomPick(b);
+			int cell = StageUtils.RandomPick(usedCells);
 			
-			int x = all % gridCount;
-			int y = all / gridCount;
+			int x = cell % gridCount;
+			int y = cell / gridCount;
 			
 			// Cell centres start at the top-left corner (-175, 175) of the 350-wide board and move
 			// right and down.
@@ -166,16 +166,16 @@ public class StageMemory : MonoBehaviour, IStage{
 			if( restSpace > 0 ){
 				// Decoy count: with numberCount 6 this is Random.Range(3, 4), which is 3, then
 				// capped at half the free cells plus one.
-				int width2Spawn = Random.Range(numberCount / 3 + 1, numberCount / 3 * 2);
-				width2Spawn = Mathf.Min(restSpace / 2 + 1, width2Spawn);
+				int decoyCount = Random.Range(numberCount / 3 + 1, numberCount / 3 * 2);
+				decoyCount = Mathf.Min(restSpace / 2 + 1, decoyCount);
 				
-				while( width2Spawn > 0 ){
-					width2Spawn--;
+				while( decoyCount > 0 ){
+					decoyCount--;
 					
-					int all = StageUtils.RandomPick(b);
+					int cell = StageUtils.RandomPick(usedCells);
 					
-					int x = all % gridCount;
-					int y = all / gridCount;
+					int x = cell % gridCount;
+					int y = cell / gridCount;
 
 					float posX = -halfWidth + (x) * (width + padding) + width / 2f;
 					float posY = halfHeight - (y) * (width + padding) - width / 2f;
@@ -203,7 +203,7 @@ public class StageMemory : MonoBehaviour, IStage{
 			int numberRange = gridCount * gridCount;
 			
 			for( int i=0; i<numberRange; ++i ){
-				if( b[i] )
+				if( usedCells[i] )
 					continue;
 
 				int x = i % gridCount;
