@@ -169,26 +169,26 @@ public class StageHitGrid : MonoBehaviour, IStage, ISetLose {
 
 		// Outside mode 0, a new batch appears only after every tile has gone.
 		if (mode != 0) {
-			bool o = true;
+			bool allHidden = true;
 			for (int i = 0; i < grids.Count; i++) {
 				if (grids[i].IsAppear()) {
-					o = false;
+					allHidden = false;
 				}
 			}
-			if (o) {
+			if (allHidden) {
 				_SelectGrid();
 			}
 		}
 
 		if (mode == 0) {
-			bool o = true;
+			bool allHidden = true;
 			for (int i = 0; i < grids.Count; i++) {
 				if (grids[i].IsAppear()) {
-					o = false;
+					allHidden = false;
 				}
 			}
 			genTimer -= Time.deltaTime;
-			if (genTimer < 0 || o) {
+			if (genTimer < 0 || allHidden) {
 				_SelectGrid();
 				// The next batch comes after half the pop-up duration, or sooner if the grid
 				// empties.
