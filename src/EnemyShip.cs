@@ -86,8 +86,7 @@ public class EnemyShip : MonoBehaviour {
 				stage.CreateHit (col.transform.position);
 				// 0.1 s to yellow and, with two yoyo loops, 0.1 s back.
 				DOVirtual.Float(0,1,0.1f,(f)=>{
-					var c = Color.Lerp(color, Color.yellow, f);
-					GetComponent<SpriteRenderer>().color = c;
+					GetComponent<SpriteRenderer>().color = Color.Lerp(color, Color.yellow, f);
 				}).SetTarget(this).SetLoops(2, LoopType.Yoyo).OnKill(()=>{
 					GetComponent<SpriteRenderer>().color = color;
 				});

@@ -150,8 +150,7 @@ public class MemoryGrid : MonoBehaviour, IPointerDownHandler, IPointerUpHandler{
 				color.a = 0f;
 				// timer / fadeTime goes from 1 to 0, so the colour moves from full style colour to
 				// transparent.
-				Color c = Color.Lerp(color, StageUtils.styleColors[0], timer / fadeTime);
-				GetComponent<Quad>().material.color = c;
+				GetComponent<Quad>().material.color = Color.Lerp(color, StageUtils.styleColors[0], timer / fadeTime);
 				Array.ForEach(borders, b => b.material.color = StageUtils.styleColors[0]);
 			}
 		}
@@ -167,8 +166,7 @@ public class MemoryGrid : MonoBehaviour, IPointerDownHandler, IPointerUpHandler{
 			Color color = new Color(0f, 0f, 0f, 0f);
 			// timer / appearTime goes from 1 to 0, so the cell moves from transparent up to
 			// styleColors[3].
-			Color c = Color.Lerp(StageUtils.styleColors[3], color, timer / appearTime);
-			GetComponent<Quad>().material.color = c;
+			GetComponent<Quad>().material.color = Color.Lerp(StageUtils.styleColors[3], color, timer / appearTime);
 			Array.ForEach(borders, b => b.material.color = StageUtils.styleColors[0]);
 		}
 	}
