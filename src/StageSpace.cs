@@ -33,16 +33,16 @@ public class StageSpace : MonoBehaviour, IStage {
 	}
 
 	public void CreateExplode(Vector2 position){
-		var d = GameObject.Instantiate (explodeEffect);
-		StageUtils.SetLayer (leftOrRight, d);
-		d.transform.parent = this.transform;
-		d.transform.position = new Vector3 (position.x, position.y, -0.01f);
+		var effect = GameObject.Instantiate (explodeEffect);
+		StageUtils.SetLayer (leftOrRight, effect);
+		effect.transform.parent = this.transform;
+		effect.transform.position = new Vector3 (position.x, position.y, -0.01f);
 	}
 	public void CreateHit(Vector2 position){
-		var d = GameObject.Instantiate (hitEffect);
-		StageUtils.SetLayer (leftOrRight, d);
-		d.transform.parent = this.transform;
-		d.transform.position = new Vector3 (position.x, position.y, -0.01f);
+		var effect = GameObject.Instantiate (hitEffect);
+		StageUtils.SetLayer (leftOrRight, effect);
+		effect.transform.parent = this.transform;
+		effect.transform.position = new Vector3 (position.x, position.y, -0.01f);
 	}
 	/// <summary>
 	/// force always drops an item. Otherwise the chance is 8% with a powered-up weapon and 15% with
@@ -150,8 +150,8 @@ public class StageSpace : MonoBehaviour, IStage {
 			__disablePos = new bool[c];
 		}
 
-		float d = (right - left) / c;
-		float start = left + d / 2;
+		float colWidth = (right - left) / c;
+		float start = left + colWidth / 2;
 
 		bool[] ctmp = new bool[c];
 		bool hadDisable = false;
@@ -177,7 +177,7 @@ public class StageSpace : MonoBehaviour, IStage {
 			res.transform.parent = this.transform;
 			res.transform.name = "EnemyShip";
 			// Raised 15.4 units, half of GEN_DIS, above the normal spawn height.
-			res.transform.position = new Vector3 (start + d * (x + 0.5f), top + 20 + 15.4f, 0);
+			res.transform.position = new Vector3 (start + colWidth * (x + 0.5f), top + 20 + 15.4f, 0);
 			res.GetComponent<EnemyShip> ().Init (this, enemySpeed);
 			res.transform.localScale *= 1.2f;
 			ctmp [x] = true;
@@ -203,58 +203,58 @@ public class StageSpace : MonoBehaviour, IStage {
 		}
 		if (tmpEnemyCount > 0) {
 			// The enemy set follows the star count; any value other than 1 or 2 uses set 0.
-			GameObject[] fs = enemy0Type;
+			GameObject[] enemyTypes = enemy0Type;
 			if (starCount == 1) {
-				fs = enemy1Type;
+				enemyTypes = enemy1Type;
 			} else if (starCount == 2) {
-				fs = enemy2Type;
+				enemyTypes = enemy2Type;
 			}
 			for (int i = 0; i < tmpEnemyCount; i++) {
 				// Three random tries to find a free column. If all are taken the spawn is skipped,
 				// so counts are upper bounds.
-				int wy = Random.Range(0, c);
-				if (ctmp [wy]) {
-					wy = Random.Range(0, c);
+				int col = Random.Range(0, c);
+				if (ctmp [col]) {
+					col = Random.Range(0, c);
 				}
-				if (ctmp [wy]) {
-					wy = Random.Range(0, c);
+				if (ctmp [col]) {
+					col = Random.Range(0, c);
 				}
-				if (ctmp [wy]) {
+				if (ctmp [col]) {
 					continue;
 				}
-				var perfab = fs [Random.Range (0, fs.Length)];
+				var perfab = enemyTypes [Random.Range (0, enemyTypes.Length)];
 				var res = GameObject.Instantiate (perfab);
 				res.transform.parent = this.transform;
 				res.transform.name = "EnemyShip";
-				res.transform.position = new Vector3 (start + d * wy, top + 20, 0);
+				res.transform.position = new Vector3 (start + colWidth * col, top + 20, 0);
 				res.GetComponent<EnemyShip> ().Init (this, enemySpeed);
 				res.transform.localScale *= 1.2f;
-				ctmp [wy] = true;
+				ctmp [col] = true;
 			}
 		}
 
-		int elseCount = 0;
+		int stoneCount = 0;
 		int rand = Random.Range (0, 100);
 		// Each threshold rises 1.5 per difficulty level. At 0 they are 10/20/70, at 10 they are
 		// 25/35/85, leaving 15% of rows rock-free.
 		if (rand < 10 + diffcult * 1.5f) {
-			elseCount = Random.Range (3, 5);
+			stoneCount = Random.Range (3, 5);
 		} else if (rand < 20 + diffcult * 1.5f) {
-			elseCount = Random.Range (2, 4);
+			stoneCount = Random.Range (2, 4);
 		} else if (rand < 70 + diffcult * 1.5f) {
-			elseCount = Random.Range (1, 3);
+			stoneCount = Random.Range (1, 3);
 		} else {
-			elseCount = 0;
+			stoneCount = 0;
 		}
-		for (int i = 0; i < elseCount; i++) {
-			int wy = Random.Range(0, c);
-			if (ctmp [wy]) {
-				wy = Random.Range(0, c);
+		for (int i = 0; i < stoneCount; i++) {
+			int col = Random.Range(0, c);
+			if (ctmp [col]) {
+				col = Random.Range(0, c);
 			}
-			if (ctmp [wy]) {
-				wy = Random.Range(0, c);
+			if (ctmp [col]) {
+				col = Random.Range(0, c);
 			}
-			if (ctmp [wy]) {
+			if (ctmp [col]) {
 				continue;
 			}
 			var perfab = stoneType [Random.Range (0, stoneType.Length)];
@@ -262,9 +262,9 @@ public class StageSpace : MonoBehaviour, IStage {
 			res.transform.parent = this.transform;
 			res.transform.name = "Stone";
 			res.transform.localScale *= 1.2f;
-			res.transform.position = new Vector3 (start + d * wy, top + 20, 0);
+			res.transform.position = new Vector3 (start + colWidth * col, top + 20, 0);
 			res.GetComponent<Stone> ().Init (this, enemySpeed);
-			ctmp [wy] = true;
+			ctmp [col] = true;
 		}
 	}
 
@@ -420,9 +420,9 @@ public class StageSpace : MonoBehaviour, IStage {
 			return;
 		}
 
-		float a = 1;
+		float touchScale = 1;
 		// Touch movement maps 1:1 to ship movement.
-		Vector3 pos = playerShip.transform.position + new Vector3 (deltaX * a, 0, 0);
+		Vector3 pos = playerShip.transform.position + new Vector3 (deltaX * touchScale, 0, 0);
 		pos.x = Mathf.Clamp (pos.x, left + 16, right - 16);
 		playerShip.transform.position = pos;
 	}
