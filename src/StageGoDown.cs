@@ -150,7 +150,7 @@ public class StageGoDown : MonoBehaviour, IStage
 		// Difficulty is capped at 10, so speed runs from 17.5 (level 0) to 17.5 + 45 = 62.5 (level
 		// 10). genDuration is the time a floor takes to rise 85 units: 85 / 17.5 ≈ 4.86 s, and 85
 		// / 62.5 = 1.36 s.
-		this.speed = 17.5f + ((float)this.diffcult * 4.5f);
+		this.speed = 17.5f + (this.diffcult * 4.5f);
 		float floorSpacing = 85f;
 		this.genDuration = floorSpacing / this.speed;
 		// Floors and other children that are already alive pick up the new speed through this

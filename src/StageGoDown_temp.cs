@@ -149,7 +149,7 @@ public class StageGoDown_temp : MonoBehaviour, IStage
 		}
 		// Speed runs from 25 (level 0) to 25 + 35 = 60 (level 10). A spawn interval of 85 / speed
 		// gives 3.4 s down to about 1.42 s.
-		this.speed = 25f + (float)this.diffcult * 3.5f;
+		this.speed = 25f + this.diffcult * 3.5f;
 		float floorSpacing = 85f;
 		this.genDuration = floorSpacing / this.speed;
 		base.BroadcastMessage("MB_UpgradeDiffcult", this.speed, SendMessageOptions.DontRequireReceiver);
@@ -216,15 +216,15 @@ public class StageGoDown_temp : MonoBehaviour, IStage
 		// One roll from 0 to 99 is checked against cumulative thresholds. At level 0: below 5 is
 		// JumpUp, 5–14 is left, 15–24 is right, and the rest is plain. At level 10 the cut points
 		// move to 10, 25 and 40.
-		if ((float)roll < 5f + (float)this.diffcult / 2f && this.hasSpecialFloor)
+		if (roll < 5f + this.diffcult / 2f && this.hasSpecialFloor)
 		{
 			floor = UnityEngine.Object.Instantiate<GameObject>(this.JumpUpType);
 		}
-		else if ((float)roll < 15f + 2f * ((float)this.diffcult / 2f) && this.hasSpecialFloor)
+		else if (roll < 15f + 2f * (this.diffcult / 2f) && this.hasSpecialFloor)
 		{
 			floor = UnityEngine.Object.Instantiate<GameObject>(this.moveLeftType);
 		}
-		else if ((float)roll < 25f + (float)(3 * this.diffcult) / 2f && this.hasSpecialFloor)
+		else if (roll < 25f + 3 * this.diffcult / 2f && this.hasSpecialFloor)
 		{
 			floor = UnityEngine.Object.Instantiate<GameObject>(this.moveRightType);
 		}
