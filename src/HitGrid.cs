@@ -74,11 +74,11 @@ public class HitGrid : MonoBehaviour, IPointerDownHandler
                     // The colour fades from the base style colour toward the warning colour as
                     // time runs out. The divisor is 0.25 s short of the full duration, so the
                     // ratio starts slightly above 1.
-                    GetComponent<Quad>().material.color = Color.Lerp(color1, StageUtils.styleColors[0], timer / (upDuration - 0.25f));
+                    GetComponent<Quad>().material.color = Color.Lerp(color1, StageUtils.styleColors[StageUtils.StyleNormal], timer / (upDuration - 0.25f));
                 }
                 else
                 {
-                    GetComponent<Quad>().material.color = Color.Lerp(color2, StageUtils.styleColors[0], timer / (upDuration - 0.25f));
+                    GetComponent<Quad>().material.color = Color.Lerp(color2, StageUtils.styleColors[StageUtils.StyleNormal], timer / (upDuration - 0.25f));
                 }
 
 

@@ -49,7 +49,7 @@ public class MemoryGrid : MonoBehaviour, IPointerDownHandler, IPointerUpHandler{
 		Quad topBorderQuad = topBorder.AddComponent<Quad>();
 		topBorderQuad.width = width + 1f;
 		topBorderQuad.height = 1f;
-		topBorderQuad.material.color = StageUtils.styleColors[3];
+		topBorderQuad.material.color = StageUtils.styleColors[StageUtils.StyleDisable];
 		borders[0] = topBorderQuad;
 
 
@@ -62,7 +62,7 @@ public class MemoryGrid : MonoBehaviour, IPointerDownHandler, IPointerUpHandler{
 		Quad bottomBorderQuad = bottomBorder.AddComponent<Quad>();
 		bottomBorderQuad.width = width + 1f;
 		bottomBorderQuad.height = 1f;
-		bottomBorderQuad.material.color = StageUtils.styleColors[3];
+		bottomBorderQuad.material.color = StageUtils.styleColors[StageUtils.StyleDisable];
 		borders[1] = bottomBorderQuad;
 
 		GameObject leftBorder = new GameObject();
@@ -74,7 +74,7 @@ public class MemoryGrid : MonoBehaviour, IPointerDownHandler, IPointerUpHandler{
 		Quad leftBorderQuad = leftBorder.AddComponent<Quad>();
 		leftBorderQuad.width = 1f;
 		leftBorderQuad.height = height + 1f;
-		leftBorderQuad.material.color = StageUtils.styleColors[3];
+		leftBorderQuad.material.color = StageUtils.styleColors[StageUtils.StyleDisable];
 		borders[2] = leftBorderQuad;
 
 
@@ -87,7 +87,7 @@ public class MemoryGrid : MonoBehaviour, IPointerDownHandler, IPointerUpHandler{
 		Quad rightBorderQuad = rightBorder.AddComponent<Quad>();
 		rightBorderQuad.width = 1f;
 		rightBorderQuad.height = height + 1f;
-		rightBorderQuad.material.color = StageUtils.styleColors[3];
+		rightBorderQuad.material.color = StageUtils.styleColors[StageUtils.StyleDisable];
 		borders[3] = rightBorderQuad;
 	}
 	
@@ -95,8 +95,8 @@ public class MemoryGrid : MonoBehaviour, IPointerDownHandler, IPointerUpHandler{
 		this.number = number;
 		// number must lie within numberTex, so numberCount can never exceed the texture count.
 		GetComponent<Quad>().material.mainTexture = numberTex[number];
-		GetComponent<Quad>().material.color = StageUtils.styleColors[0];
-		Array.ForEach(borders, b => b.material.color = StageUtils.styleColors[0]);
+		GetComponent<Quad>().material.color = StageUtils.styleColors[StageUtils.StyleNormal];
+		Array.ForEach(borders, b => b.material.color = StageUtils.styleColors[StageUtils.StyleNormal]);
 	}
 	
 	public void HideNumber(){
@@ -115,8 +115,8 @@ public class MemoryGrid : MonoBehaviour, IPointerDownHandler, IPointerUpHandler{
 		
 		if( number >= 0 ){
 			GetComponent<Quad>().material.mainTexture = numberTex[number];
-			GetComponent<Quad>().material.color = StageUtils.styleColors[0];
-			Array.ForEach(borders, b => b.material.color = StageUtils.styleColors[0]);
+			GetComponent<Quad>().material.color = StageUtils.styleColors[StageUtils.StyleNormal];
+			Array.ForEach(borders, b => b.material.color = StageUtils.styleColors[StageUtils.StyleNormal]);
 		}
 		else{
 			GetComponent<Quad>().material.color = new Color(0f, 0f, 0f, 0f);
@@ -125,8 +125,8 @@ public class MemoryGrid : MonoBehaviour, IPointerDownHandler, IPointerUpHandler{
 	}
 
 	public void ResetColor(){
-		GetComponent<Quad>().material.color = StageUtils.styleColors[3];
-		Array.ForEach(borders, b => b.material.color = StageUtils.styleColors[0]);
+		GetComponent<Quad>().material.color = StageUtils.styleColors[StageUtils.StyleDisable];
+		Array.ForEach(borders, b => b.material.color = StageUtils.styleColors[StageUtils.StyleNormal]);
 	}
 
 	public void Update(){
@@ -138,7 +138,7 @@ public class MemoryGrid : MonoBehaviour, IPointerDownHandler, IPointerUpHandler{
 			if( timer < 0f ){
 				GetComponent<Quad>().material.mainTexture = unknown;
 				GetComponent<Quad>().material.color = new Color(0f, 0f, 0f, 0f);
-				Array.ForEach(borders, b => b.material.color = StageUtils.styleColors[0]);
+				Array.ForEach(borders, b => b.material.color = StageUtils.styleColors[StageUtils.StyleNormal]);
 				fade = false;
 				appear = true;
 				timer = appearTime;
@@ -146,28 +146,28 @@ public class MemoryGrid : MonoBehaviour, IPointerDownHandler, IPointerUpHandler{
 			
 			// Decoy cells skip the fade-out; they were already transparent from Unvisual.
 			if( number >= 0 ){
-				Color color = StageUtils.styleColors[0];
+				Color color = StageUtils.styleColors[StageUtils.StyleNormal];
 				color.a = 0f;
 				// timer / fadeTime goes from 1 to 0, so the colour moves from full style colour to
 				// transparent.
-				GetComponent<Quad>().material.color = Color.Lerp(color, StageUtils.styleColors[0], timer / fadeTime);
-				Array.ForEach(borders, b => b.material.color = StageUtils.styleColors[0]);
+				GetComponent<Quad>().material.color = Color.Lerp(color, StageUtils.styleColors[StageUtils.StyleNormal], timer / fadeTime);
+				Array.ForEach(borders, b => b.material.color = StageUtils.styleColors[StageUtils.StyleNormal]);
 			}
 		}
 		
 		if( appear ){
 			timer -= Time.deltaTime;
 			if( timer < 0f ){
-				GetComponent<Quad>().material.color = StageUtils.styleColors[3];
-				Array.ForEach(borders, b => b.material.color = StageUtils.styleColors[0]);
+				GetComponent<Quad>().material.color = StageUtils.styleColors[StageUtils.StyleDisable];
+				Array.ForEach(borders, b => b.material.color = StageUtils.styleColors[StageUtils.StyleNormal]);
 				appear = false;
 				timer = 0f;
 			}
 			Color color = new Color(0f, 0f, 0f, 0f);
 			// timer / appearTime goes from 1 to 0, so the cell moves from transparent up to
-			// styleColors[3].
-			GetComponent<Quad>().material.color = Color.Lerp(StageUtils.styleColors[3], color, timer / appearTime);
-			Array.ForEach(borders, b => b.material.color = StageUtils.styleColors[0]);
+			// styleColors[StageUtils.StyleDisable].
+			GetComponent<Quad>().material.color = Color.Lerp(StageUtils.styleColors[StageUtils.StyleDisable], color, timer / appearTime);
+			Array.ForEach(borders, b => b.material.color = StageUtils.styleColors[StageUtils.StyleNormal]);
 		}
 	}
 	
@@ -190,8 +190,8 @@ public class MemoryGrid : MonoBehaviour, IPointerDownHandler, IPointerUpHandler{
 			appear = false;
 			CancelInvoke("ResetColor");
 			stage.SetRight();
-			GetComponent<Quad>().material.color = StageUtils.styleColors[1];
-			Array.ForEach(borders, b => b.material.color = StageUtils.styleColors[1]);
+			GetComponent<Quad>().material.color = StageUtils.styleColors[StageUtils.StyleHighlight];
+			Array.ForEach(borders, b => b.material.color = StageUtils.styleColors[StageUtils.StyleHighlight]);
 			
 			SoundCtrl.instance.PlayRight();
 			
@@ -202,8 +202,8 @@ public class MemoryGrid : MonoBehaviour, IPointerDownHandler, IPointerUpHandler{
 		else{
 			stage.SetWrong();
 			
-			GetComponent<Quad>().material.color = StageUtils.styleColors[2];
-			Array.ForEach(borders, b => b.material.color = StageUtils.styleColors[2]);
+			GetComponent<Quad>().material.color = StageUtils.styleColors[StageUtils.StyleWarning];
+			Array.ForEach(borders, b => b.material.color = StageUtils.styleColors[StageUtils.StyleWarning]);
 			
 			SoundCtrl.instance.PlayWrong();
 			

@@ -15,7 +15,7 @@ public class NumberButton :MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 	public StageNumber stage;
 	
 	void Awake () {
-		GetComponent<SpriteRenderer>().color = StageUtils.styleColors[4];
+		GetComponent<SpriteRenderer>().color = StageUtils.styleColors[StageUtils.StyleNormal2nd];
 	}
 	
 	public void OnPointerDown( PointerEventData data ){
@@ -33,12 +33,12 @@ public class NumberButton :MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 		
 		SpriteRenderer sprite = GetComponent<SpriteRenderer>();
 		// Pressed colour stays until OnPointerUp puts back the idle colour.
-		Color c = StageUtils.styleColors[5];
+		Color c = StageUtils.styleColors[StageUtils.StyleHighlight2];
 		GetComponent<SpriteRenderer>().color = c;
 		sprite.color = c;
 	}
 	
 	public void OnPointerUp( PointerEventData data ){
-		GetComponent<SpriteRenderer>().color = StageUtils.styleColors[4];
+		GetComponent<SpriteRenderer>().color = StageUtils.styleColors[StageUtils.StyleNormal2nd];
 	}
 }

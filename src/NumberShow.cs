@@ -39,7 +39,7 @@ public class NumberShow : MonoBehaviour {
 			// The character minus '0' turns a digit into its sprite index, so number1 must be
 			// non-negative.
 			sp.GetComponent<SpriteRenderer>().sprite = numberSprite[number1_str[i] - '0'];
-			sp.GetComponent<SpriteRenderer> ().color = StageUtils.styleColors [5];
+			sp.GetComponent<SpriteRenderer> ().color = StageUtils.styleColors [StageUtils.StyleHighlight2];
 			sp.transform.position = stPoint;
 			sp.transform.eulerAngles = Vector3.zero;
 			// Width in world units is pixel width over pixelsPerUnit plus the gap; a 64 px sprite
@@ -64,7 +64,7 @@ public class NumberShow : MonoBehaviour {
 			sp.AddComponent<SpriteRenderer>();
 			sp.GetComponent<SpriteRenderer>().sprite = numberSprite[number1_str[i] - '0'];
 			// Sums are drawn in style color 0, while single numbers use color 5.
-			sp.GetComponent<SpriteRenderer> ().color = StageUtils.styleColors [0];
+			sp.GetComponent<SpriteRenderer> ().color = StageUtils.styleColors [StageUtils.StyleNormal];
 			sp.transform.position = stPoint;
 			sp.transform.eulerAngles = Vector3.zero;
 			float width = sp.GetComponent<SpriteRenderer>().sprite.rect.width/sp.GetComponent<SpriteRenderer>().sprite.pixelsPerUnit + interval1;
@@ -82,7 +82,7 @@ public class NumberShow : MonoBehaviour {
 		op_sp.AddComponent<SpriteRenderer>();
 		// op must be ADD, SUB, MUL or DIV, since it is used directly as a sprite index.
 		op_sp.GetComponent<SpriteRenderer>().sprite = numberSprite[op];
-		op_sp.GetComponent<SpriteRenderer> ().color = StageUtils.styleColors [0];
+		op_sp.GetComponent<SpriteRenderer> ().color = StageUtils.styleColors [StageUtils.StyleNormal];
 		op_sp.transform.position = stPoint;
 		op_sp.transform.eulerAngles = Vector3.zero;
 		float op_width = op_sp.GetComponent<SpriteRenderer>().sprite.rect.width/op_sp.GetComponent<SpriteRenderer>().sprite.pixelsPerUnit + interval1;
@@ -97,7 +97,7 @@ public class NumberShow : MonoBehaviour {
 			StageUtils.SetLayer (leftOrRight, sp);
 			sp.AddComponent<SpriteRenderer>();
 			sp.GetComponent<SpriteRenderer>().sprite = numberSprite[number2_str[i] - '0'];
-			sp.GetComponent<SpriteRenderer> ().color = StageUtils.styleColors [0];
+			sp.GetComponent<SpriteRenderer> ().color = StageUtils.styleColors [StageUtils.StyleNormal];
 			sp.transform.position = stPoint;
 			sp.transform.eulerAngles = Vector3.zero;
 			float width = sp.GetComponent<SpriteRenderer>().sprite.rect.width/sp.GetComponent<SpriteRenderer>().sprite.pixelsPerUnit + interval1;
@@ -113,7 +113,7 @@ public class NumberShow : MonoBehaviour {
 		StageUtils.SetLayer (leftOrRight, equal_sp);
 		equal_sp.AddComponent<SpriteRenderer>();
 		equal_sp.GetComponent<SpriteRenderer>().sprite = numberSprite[EQUAL];
-		equal_sp.GetComponent<SpriteRenderer> ().color = StageUtils.styleColors [0];
+		equal_sp.GetComponent<SpriteRenderer> ().color = StageUtils.styleColors [StageUtils.StyleNormal];
 		equal_sp.transform.position = stPoint;
 		equal_sp.transform.eulerAngles = Vector3.zero;
 		float equal_width = equal_sp.GetComponent<SpriteRenderer>().sprite.rect.width/equal_sp.GetComponent<SpriteRenderer>().sprite.pixelsPerUnit + interval1;

@@ -437,9 +437,9 @@ public class StageMemory : MonoBehaviour, IStage{
 	
 	void _ShowFindNumber(){
 
-		bottomText.text = Lang.Get("FindNumber") + "  <color=#" + StageUtils.GetStyleColorStr(1) + ">" + ( GetReqNumber() + 1 ).ToString() + "</color>";
+		bottomText.text = Lang.Get("FindNumber") + "  <color=#" + StageUtils.GetStyleColorStr(StageUtils.StyleHighlight) + ">" + ( GetReqNumber() + 1 ).ToString() + "</color>";
 
-		string html = "<color=#" + StageUtils.GetStyleColorStr(5) + ">" + Lang.Get("FindNumber") + "  <color=#" + StageUtils.GetStyleColorStr(1) + "><size=65>" + ( GetReqNumber() + 1 ).ToString() + "</size></color></color>";
+		string html = "<color=#" + StageUtils.GetStyleColorStr(StageUtils.StyleHighlight2) + ">" + Lang.Get("FindNumber") + "  <color=#" + StageUtils.GetStyleColorStr(StageUtils.StyleHighlight) + "><size=65>" + ( GetReqNumber() + 1 ).ToString() + "</size></color></color>";
 		GameMain.inst.ShowDescSmall(leftOrRight, html);			
 	}
 	
@@ -488,12 +488,12 @@ public class StageMemory : MonoBehaviour, IStage{
 			// Between rounds the wrong-tap and time text stays frozen on the completion message.
 			if( inRightWait ) return;
 			
-			string wrong = string.Format("{0}<color=#" + StageUtils.GetStyleColorStr(1) + ">{1}/{2}</color>", Lang.Get("WrongCount"), wrongCounter, wrongCount);
+			string wrong = string.Format("{0}<color=#" + StageUtils.GetStyleColorStr(StageUtils.StyleHighlight) + ">{1}/{2}</color>", Lang.Get("WrongCount"), wrongCounter, wrongCount);
 			string timeS;
 			if( curTimer > 3.999f )
 				timeS = string.Format("{1}{0}", StageUtils.TimeToStr(curTimer), Lang.Get("TimeLimit"));
 			else
-				timeS = string.Format("{1}<color=#" + StageUtils.GetStyleColorStr(1) + ">{0}</color>", StageUtils.TimeToStr(curTimer), Lang.Get("TimeLimit"));
+				timeS = string.Format("{1}<color=#" + StageUtils.GetStyleColorStr(StageUtils.StyleHighlight) + ">{0}</color>", StageUtils.TimeToStr(curTimer), Lang.Get("TimeLimit"));
 
 			topText.text = wrong + "  " + timeS;
 

@@ -354,7 +354,7 @@ public class StageNumber : MonoBehaviour, IStage {
 		if (curTimer > 3.999f) {
 			topText.text = string.Format ("{1}{0}", StageUtils.TimeToStr (curTimer), Lang.Get ("TimeLimit"));
 		} else {
-			topText.text = string.Format ("{1}<color=#" + StageUtils.GetStyleColorStr(2) + ">{0}</color>", StageUtils.TimeToStr (curTimer), Lang.Get ("TimeLimit"));
+			topText.text = string.Format ("{1}<color=#" + StageUtils.GetStyleColorStr(StageUtils.StyleWarning) + ">{0}</color>", StageUtils.TimeToStr (curTimer), Lang.Get ("TimeLimit"));
 		}
 	}
 	public void Respawn() {
