@@ -168,7 +168,7 @@ public class GameStageBorder
         topBorderQuad.height = size;
         // The walls always start in the first style colour; the StageSetter with colorSetter set
         // is what lets the colour be changed later.
-        topBorderQuad.material.color = StageUtils.styleColors[0];
+        topBorderQuad.material.color = StageUtils.styleColors[StageUtils.StyleNormal];
         BoxCollider2D topBorderCollider = topBorder.AddComponent<BoxCollider2D>();
         // The collider matches the quad exactly, so what the player sees is where things bounce.
         topBorderCollider.offset = Vector2.zero;
@@ -185,7 +185,7 @@ public class GameStageBorder
         Quad bottomBorderQuad = bottomBorder.AddComponent<Quad>();
         bottomBorderQuad.width = r - l + size;
         bottomBorderQuad.height = size;
-        bottomBorderQuad.material.color = StageUtils.styleColors[0];
+        bottomBorderQuad.material.color = StageUtils.styleColors[StageUtils.StyleNormal];
         BoxCollider2D bottomBorderCollider = bottomBorder.AddComponent<BoxCollider2D>();
         bottomBorderCollider.offset = Vector2.zero;
         bottomBorderCollider.size = new Vector2(r - l + size, size);
@@ -203,7 +203,7 @@ public class GameStageBorder
         // The side walls are only t - b long; the corner squares belong to the top and bottom
         // walls.
         leftBorderQuad.height = t - b;
-        leftBorderQuad.material.color = StageUtils.styleColors[0];
+        leftBorderQuad.material.color = StageUtils.styleColors[StageUtils.StyleNormal];
         BoxCollider2D leftBorderCollider = leftBorder.AddComponent<BoxCollider2D>();
         leftBorderCollider.offset = Vector2.zero;
         leftBorderCollider.size = new Vector2(size, t - b);
@@ -219,7 +219,7 @@ public class GameStageBorder
         Quad rightBorderQuad = rightBorder.AddComponent<Quad>();
         rightBorderQuad.width = size;
         rightBorderQuad.height = t - b;
-        rightBorderQuad.material.color = StageUtils.styleColors[0];
+        rightBorderQuad.material.color = StageUtils.styleColors[StageUtils.StyleNormal];
         BoxCollider2D rightBorderCollider = rightBorder.AddComponent<BoxCollider2D>();
         rightBorderCollider.offset = Vector2.zero;
         rightBorderCollider.size = new Vector2(size, t - b);
@@ -324,7 +324,7 @@ public class GameStageBorder
         Quad topBorderQuad = topBorder.AddComponent<Quad>();
         topBorderQuad.width = r - l + size;
         topBorderQuad.height = size;
-        topBorderQuad.material.color = StageUtils.styleColors[0];
+        topBorderQuad.material.color = StageUtils.styleColors[StageUtils.StyleNormal];
         BoxCollider2D topBorderCollider = topBorder.AddComponent<BoxCollider2D>();
         topBorderCollider.offset = Vector2.zero;
         topBorderCollider.size = new Vector2(r - l + size, size);
@@ -340,7 +340,7 @@ public class GameStageBorder
         Quad bottomBorderQuad = bottomBorder.AddComponent<Quad>();
         bottomBorderQuad.width = r - l + size;
         bottomBorderQuad.height = size;
-        bottomBorderQuad.material.color = StageUtils.styleColors[0];
+        bottomBorderQuad.material.color = StageUtils.styleColors[StageUtils.StyleNormal];
         BoxCollider2D bottomBorderCollider = bottomBorder.AddComponent<BoxCollider2D>();
         bottomBorderCollider.offset = Vector2.zero;
         bottomBorderCollider.size = new Vector2(r - l + size, size);
@@ -356,7 +356,7 @@ public class GameStageBorder
         Quad leftBorderQuad = leftBorder.AddComponent<Quad>();
         leftBorderQuad.width = size;
         leftBorderQuad.height = t - b;
-        leftBorderQuad.material.color = StageUtils.styleColors[0];
+        leftBorderQuad.material.color = StageUtils.styleColors[StageUtils.StyleNormal];
         BoxCollider2D leftBorderCollider = leftBorder.AddComponent<BoxCollider2D>();
         leftBorderCollider.offset = Vector2.zero;
         leftBorderCollider.size = new Vector2(size, t - b);
@@ -372,7 +372,7 @@ public class GameStageBorder
         Quad rightBorderQuad = rightBorder.AddComponent<Quad>();
         rightBorderQuad.width = size;
         rightBorderQuad.height = t - b;
-        rightBorderQuad.material.color = StageUtils.styleColors[0];
+        rightBorderQuad.material.color = StageUtils.styleColors[StageUtils.StyleNormal];
         BoxCollider2D rightBorderCollider = rightBorder.AddComponent<BoxCollider2D>();
         rightBorderCollider.offset = Vector2.zero;
         rightBorderCollider.size = new Vector2(size, t - b);
@@ -472,7 +472,7 @@ public class GameStageBorder
         Quad bottomBorderQuad = bottomBorder.AddComponent<Quad>();
         bottomBorderQuad.width = r - l + size;
         bottomBorderQuad.height = size;
-        bottomBorderQuad.material.color = StageUtils.styleColors[0];
+        bottomBorderQuad.material.color = StageUtils.styleColors[StageUtils.StyleNormal];
         BoxCollider2D bottomBorderCollider = bottomBorder.AddComponent<BoxCollider2D>();
         bottomBorderCollider.offset = Vector2.zero;
         bottomBorderCollider.size = new Vector2(r - l + size, size);
@@ -596,7 +596,7 @@ public class GameStageBorder
         Quad leftBorderQuad = leftBorder.AddComponent<Quad>();
         leftBorderQuad.width = size;
         leftBorderQuad.height = t - b;
-        leftBorderQuad.material.color = StageUtils.styleColors[0];
+        leftBorderQuad.material.color = StageUtils.styleColors[StageUtils.StyleNormal];
         BoxCollider2D leftBorderCollider = leftBorder.AddComponent<BoxCollider2D>();
         leftBorderCollider.offset = Vector2.zero;
         leftBorderCollider.size = new Vector2(size, t - b);
@@ -612,7 +612,7 @@ public class GameStageBorder
         Quad rightBorderQuad = rightBorder.AddComponent<Quad>();
         rightBorderQuad.width = size;
         rightBorderQuad.height = t - b;
-        rightBorderQuad.material.color = StageUtils.styleColors[0];
+        rightBorderQuad.material.color = StageUtils.styleColors[StageUtils.StyleNormal];
         BoxCollider2D rightBorderCollider = rightBorder.AddComponent<BoxCollider2D>();
         rightBorderCollider.offset = Vector2.zero;
         rightBorderCollider.size = new Vector2(size, t - b);

@@ -25,7 +25,7 @@ public class Wall : MonoBehaviour
             quad.height = 2;
 
             // Each strip uses the first style colour.
-            quad.material.color = StageUtils.styleColors[0];
+            quad.material.color = StageUtils.styleColors[StageUtils.StyleNormal];
         }
 
         //bottom
@@ -41,7 +41,7 @@ public class Wall : MonoBehaviour
             quad.width = widthQuad + 2;
             quad.height = 2;
 
-            quad.material.color = StageUtils.styleColors[0];
+            quad.material.color = StageUtils.styleColors[StageUtils.StyleNormal];
         }
 
         //left
@@ -57,7 +57,7 @@ public class Wall : MonoBehaviour
             quad.width = 2;
             quad.height = heightQuad + 2;
 
-            quad.material.color = StageUtils.styleColors[0];
+            quad.material.color = StageUtils.styleColors[StageUtils.StyleNormal];
         }
 
         //right
@@ -73,7 +73,7 @@ public class Wall : MonoBehaviour
             quad.width = 2;
             quad.height = heightQuad + 2;
 
-            quad.material.color = StageUtils.styleColors[0];
+            quad.material.color = StageUtils.styleColors[StageUtils.StyleNormal];
         }
     }
 }
