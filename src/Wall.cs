@@ -12,15 +12,15 @@ public class Wall : MonoBehaviour
 
         //top
         {
-            var gameObject = new GameObject();
-            gameObject.layer = base.gameObject.layer;
-            gameObject.transform.parent = transform;
+            var strip = new GameObject();
+            strip.layer = gameObject.layer;
+            strip.transform.parent = transform;
 
             // The edge strips sit 0.01 toward the camera so they draw over the quad itself.
-            gameObject.transform.localPosition = new Vector3(0, heightQuad / 2, -0.01f);
-            gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
-            gameObject.transform.localEulerAngles = new Vector3(0, 0f, 0f);
-            var quad = gameObject.AddComponent<Quad>();
+            strip.transform.localPosition = new Vector3(0, heightQuad / 2, -0.01f);
+            strip.transform.localScale = new Vector3(1f, 1f, 1f);
+            strip.transform.localEulerAngles = new Vector3(0, 0f, 0f);
+            var quad = strip.AddComponent<Quad>();
             quad.width = widthQuad + 2;
             quad.height = 2;
 
@@ -30,14 +30,14 @@ public class Wall : MonoBehaviour
 
         //bottom
         {
-            var gameObject = new GameObject();
-            gameObject.layer = base.gameObject.layer;
-            gameObject.transform.parent = transform;
+            var strip = new GameObject();
+            strip.layer = gameObject.layer;
+            strip.transform.parent = transform;
 
-            gameObject.transform.localPosition = new Vector3(0, -heightQuad / 2, -0.01f);
-            gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
-            gameObject.transform.localEulerAngles = new Vector3(0, 0, 0);
-            var quad = gameObject.AddComponent<Quad>();
+            strip.transform.localPosition = new Vector3(0, -heightQuad / 2, -0.01f);
+            strip.transform.localScale = new Vector3(1f, 1f, 1f);
+            strip.transform.localEulerAngles = new Vector3(0, 0, 0);
+            var quad = strip.AddComponent<Quad>();
             quad.width = widthQuad + 2;
             quad.height = 2;
 
@@ -46,14 +46,14 @@ public class Wall : MonoBehaviour
 
         //left
         {
-            var gameObject = new GameObject();
-            gameObject.layer = base.gameObject.layer;
-            gameObject.transform.parent = transform;
+            var strip = new GameObject();
+            strip.layer = gameObject.layer;
+            strip.transform.parent = transform;
 
-            gameObject.transform.localPosition = new Vector3(-widthQuad / 2, 0, -0.01f);
-            gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
-            gameObject.transform.localEulerAngles = new Vector3(0, 0f, 0f);
-            var quad = gameObject.AddComponent<Quad>();
+            strip.transform.localPosition = new Vector3(-widthQuad / 2, 0, -0.01f);
+            strip.transform.localScale = new Vector3(1f, 1f, 1f);
+            strip.transform.localEulerAngles = new Vector3(0, 0f, 0f);
+            var quad = strip.AddComponent<Quad>();
             quad.width = 2;
             quad.height = heightQuad + 2;
 
@@ -62,14 +62,14 @@ public class Wall : MonoBehaviour
 
         //right
         {
-            var gameObject = new GameObject();
-            gameObject.layer = base.gameObject.layer;
-            gameObject.transform.parent = transform;
+            var strip = new GameObject();
+            strip.layer = gameObject.layer;
+            strip.transform.parent = transform;
 
-            gameObject.transform.localPosition = new Vector3(widthQuad / 2, 0, -0.01f);
-            gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
-            gameObject.transform.localEulerAngles = new Vector3(0, 0, 0);
-            var quad = gameObject.AddComponent<Quad>();
+            strip.transform.localPosition = new Vector3(widthQuad / 2, 0, -0.01f);
+            strip.transform.localScale = new Vector3(1f, 1f, 1f);
+            strip.transform.localEulerAngles = new Vector3(0, 0, 0);
+            var quad = strip.AddComponent<Quad>();
             quad.width = 2;
             quad.height = heightQuad + 2;
 
