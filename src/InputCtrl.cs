@@ -555,7 +555,6 @@ public class InputCtrl
     /// </summary>
     private GameObject _CreateButton(int buttonCount, InputCtrlMode mode, bool leftOrRight, int idx, bool setPos = false, Vector3[] buttonPosOrign = null)
     {
-        float reverse = leftOrRight ? 1.0f : -1.0f;
         Vector3[] buttonPos = null;
 
         GameObject button = GameObject.Instantiate(GameMain.inst.buttonType);

@@ -238,7 +238,6 @@ public class StageUtils {
 	public static int[] CreateDisorderArray(int count) {
 		bool[] taken = new bool[count];
 		int[] order = new int[count];
-		int left = count;
 
 		for (int i = 0 ; i < count; ++ i ) {
 			int picked = UnityEngine.Random.Range(0, count);
